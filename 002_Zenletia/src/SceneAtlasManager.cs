@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty singleton with no members of its own.
+/// </summary>
+public class SceneAtlasManager : SingletonGameobject<SceneAtlasManager>
+{
+
+}
