@@ -16,14 +16,6 @@ public enum QuestionType
 	ETC
 }
 
-public enum OperationStatus
-{
-	NONE,
-	RECEIPTED,
-	INPROGRESS,
-	DONE
-}
-
 public class KakaoHelp
 {
 	public long id;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using Valvador.LitJson;
+using LitJson;
 
 /// <summary>
 /// Stores objects in PlayerPrefs as JSON text.

@@ -237,13 +237,13 @@ public class SceneManager : MonoBehaviour
 	}
 
 #region ShowLayer
-    public T ShowLayer<T>(string name, HidePrevLayerType hidePrevLayerType, object[] param) where T : WindowBase
+    public T ShowLayer<T>(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param) where T : WindowBase
     {
         return ShowLayer(name, hidePrevLayerType, param) as T;
     }
 
     // 레이어 표시 요청 - 이름으로 로딩 & setcurrentlayer호출
-    public WindowBase ShowLayer(string name, HidePrevLayerType hidePrevLayerType, object[] param)
+    public WindowBase ShowLayer(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param)
     {
         name = AltLayer(name);
         return _ShowLayer(name, hidePrevLayerType, param);
@@ -504,7 +504,7 @@ public class SceneManager : MonoBehaviour
 
     #region HideLayer
 
-    public void HideLayer(System.Action action)        // Popup 닫기(X 버튼 등)
+    public void HideLayer(System.Action action = null)        // Popup 닫기(X 버튼 등)
 	{
         if (onPlayAnim == false)
         {
@@ -662,7 +662,7 @@ public class SceneManager : MonoBehaviour
         return layerManagerHistories [layerManagerHistories.Count-1];
     }
     
-    public void GoToScene(string sceneName, System.Action<System.Action> preloadApi)
+    public void GoToScene(string sceneName, System.Action<System.Action> preloadApi = null)
     {
         // clear window's history
         layerManagerHistories.Clear();
@@ -678,7 +678,7 @@ public class SceneManager : MonoBehaviour
         DimFadeOut();
     }
 
-    public void GoToPreviousScene(System.Action<System.Action> preloadApi)
+    public void GoToPreviousScene(System.Action<System.Action> preloadApi = null)
     {
         GoToScene(((SharedData)AlwaysOnMonoBehaviour<SharedData>.instance).beforeWorldSceneName, preloadApi);
     }

@@ -1,3 +1,4 @@
+using LitJson;
 namespace Valvador.LitJson
 {
     /// <summary>

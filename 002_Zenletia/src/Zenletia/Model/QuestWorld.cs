@@ -38,7 +38,8 @@ namespace Zenletia.Model
     /// </summary>
     public enum QuestRewardType
     {
-        GOODS, FRIEND, TREASURE
+        GOODS, FRIEND, TREASURE,
+        PREMIUM_PET_SPIN_COUPON, GOLD_BOX, SILVER_BOX, BRONZE_BOX, NORMAL_FRIEND_SPIN_COUPON
     }
 
     public class QuestWorldClearReward

@@ -1,0 +1,2 @@
+// Stand-in for the MiniJSON library: its namespace, named only in a using.
+namespace MiniJSON { }
