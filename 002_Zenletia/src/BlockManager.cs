@@ -818,7 +818,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
         return candidate2;
     }
 
-    public void CoverBlock(IBlock block, SelectionType type, bool first)
+    public void CoverBlock(IBlock block, SelectionType type, bool first = true)
     {
         if (block != null)
         {
@@ -1472,7 +1472,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
         bool rc = false;
         bool firstPhase = AlwaysOnMonoBehaviour<MapData>.instance.AmountPhases == 0;       
 
-        if (firstPhase && AlwaysOnMonoBehaviour<SharedData>.instance.ingameTreasureBoxType != Zenletia.Model.PlayMapBox.BoxType.NONE)
+        if (firstPhase && AlwaysOnMonoBehaviour<SharedData>.instance.ingameTreasureBoxType != TreasureBoxType.NONE)
         {
             List<BlockCombi> combis = TransformNormalBlockTo(BlockType.TreasureBlock);
             foreach (BlockCombi combi in combis)
@@ -2090,7 +2090,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
         return false;
     }
 
-    public bool CheckMatch(IBlock b1, IBlock b2, bool buildFoldingPoints)
+    public bool CheckMatch(IBlock b1, IBlock b2, bool buildFoldingPoints = true)
     {
         if (b1 == null || b2 == null || !b1.IsSame(b2) || !b2.IsSame(b1))
         {
@@ -2601,7 +2601,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
     /// <param name="stepEffect">flip animation effect</param>
     /// <param name="baseDelay">base delay before flip operation starts</param>
     /// <returns></returns>
-    public float FlipBlocks(bool forward, FlipEffectType stepEffect, float baseDelay)
+    public float FlipBlocks(bool forward, FlipEffectType stepEffect = FlipEffectType.Step, float baseDelay = 0)
     {
         // 0.01 / 0.015 / 0.02f
         float delay = 0;

@@ -149,7 +149,7 @@ public class Block_Mission : Block_Frame, IBlockShuffle, IBlockMission {
 	/// Builds a stand-alone pot for UI use: no camera and position (0,0), drawn at depth 950 unless
 	/// MakeNormalObject's panel depth is overridden by it.
 	/// </summary>
-	public static GameObject GetBlockInstance (GameObject parent, int blockNo, int amount) {
+	public static GameObject GetBlockInstance (GameObject parent, int blockNo, int amount = 0) {
 		
 		GameObject go = SingletonGameobject<AssetBundleManager>.instance.GetObjectInstance (AssetBundleManager.ASSET_BUNDLES.INGAME_BLOCKS, "Block_Mission", parent);
 

@@ -404,7 +404,7 @@ public class BoardController : SingletonGameobject<BoardController>
         }
 
         if (SharedData.instance.gameStartResult != null &&
-            SharedData.instance.gameStartResult.puzzleType != SpecialDayPuzzleType.NONE &&
+            SharedData.instance.gameStartResult.puzzleType != PuzzleType.NONE &&
             SharedData.instance.gameStartResult.puzzleIndex >= 0)
         {
             puzzlePieces = SharedData.instance.gameStartResult.puzzleEventResult != null 
@@ -966,7 +966,7 @@ public class BoardController : SingletonGameobject<BoardController>
 
             // 퀘스트 월드 클리어 정보가 있으면 갱신.
 
-            if (apiResult.questWorldClearRewardType != QuestWorldRewardType.NONE)
+            if (apiResult.questWorldClearRewardType != QuestRewardType.NONE)
             {
                 SharedData.instance.questWorldClearRewardType = apiResult.questWorldClearRewardType;
             }

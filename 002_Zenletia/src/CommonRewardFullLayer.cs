@@ -578,7 +578,7 @@ public class CommonRewardFullLayer : WindowBase
 		bool productCheck = false;
 		for (int i = 0; i < skillInfoList.Length; i++)
 		{
-			if (i < pet.petSkills.Length && pet.petSkills[i].skillType != PetSkillType.NONE)
+			if (i < pet.petSkills.Length && pet.petSkills[i].skillType != FRIEND_SKILL_TYPE.NONE)
 			{
 				skillInfoList[i].InitNormalSkill(pet.friendId, i, pet.petSkills[i], -1);
 			}

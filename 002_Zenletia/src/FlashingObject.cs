@@ -37,7 +37,7 @@ public class FlashingObject : MonoBehaviour
         this.StartFlash(_delay);
     }
 
-    public void StopFlash(bool offAll)
+    public void StopFlash(bool offAll = false)
     {
         base.StopCoroutine("PlayFlash");
         if (this.flashObjects_1 != null)

@@ -296,7 +296,7 @@ public class Friend : MonoBehaviour {
 	}
 
 	// 그림의 중심점 위치 변경시키기
-	public void ChangePivotPoint(bool bottom) {
+	public void ChangePivotPoint(bool bottom = true) {
 		pivotBottom = bottom;
 
 		if (pivotBottom) {

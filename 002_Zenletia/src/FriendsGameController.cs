@@ -2,20 +2,15 @@ using UnityEngine;
 using System.Collections;
 using Zenletia.Support;
 using UnityEngine.SceneManagement;
-using Zenletia.User;
 using LitJson;
 using System;
 using System.IO;
-using Localization = NGUIHelper.Localization;
 using System.Collections.Generic;
 using System.Linq;
 using Zenletia.Events;
 using Zenletia.Common;
 using Zenletia.Model;
 using Event = Zenletia.Model.Event;
-using SubMission = Zenletia.Model.SubMission;
-using ASideType = Zenletia.Common.Constants.AChallengeSideType;
-using LifeItemType = Zenletia.Common.Constants.LifeItemType;
 using PopupLayer = Zenletia.Common.PopupLayer;
 using Logger = Zentazo.Logger;
 
@@ -254,7 +249,7 @@ public class FriendsGameController : SingletonGameobject<FriendsGameController>
 									{
 										if (exist)
 										{
-											SdkManager.instance.OpenPromotion(true);
+											SdkManager.instance.OpenPromotion(true, null);
 										}
 										else
 										{

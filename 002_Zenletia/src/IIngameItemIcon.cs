@@ -13,7 +13,7 @@ public interface IIngameItemIcon {
     /// <param name="itemType">아이템 종류</param>
     /// <param name="onComplete">준비 시퀀스 끝난다음 놀러...??</param>
     /// <returns>자기 자신을 돌려줌 어레이...</returns>
-    IIngameItemIcon Initialize(GoodsType itemType, Action onComplete);
+    IIngameItemIcon Initialize(GoodsType itemType, Action onComplete = null);
 
     // 게임 시작시 클라이언트측 준비
     void Ready(bool first);

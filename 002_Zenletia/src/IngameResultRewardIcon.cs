@@ -17,7 +17,7 @@ public class IngameResultRewardIcon : MonoBehaviour
 	private float iconScale = 0.45f;
 	private int amount;
 	private Zenletia.Model.GoodsType itemType;
-	public IngameResultRewardIcon Initizlize(float scale)
+	public IngameResultRewardIcon Initizlize(float scale = 1f)
 	{
 		gameObject.SetActive(true);
 		transform.localScale = new Vector3(scale, scale, 1f);

@@ -57,7 +57,7 @@ public class MoleHole : MonoBehaviour {
 	private int voiceSoundNum = 1;
 	private readonly int MAX_VOICE_HIT_SOUND_NUM = 4;
 
-	public void Init(int row, int col, Vector3 initialPos, bool demo) {
+	public void Init(int row, int col, Vector3 initialPos, bool demo = false) {
 		rowIndex = row;
 		colIndex = col;
 

@@ -216,7 +216,7 @@ public class ResourceDownloadLayer : MonoBehaviour
 		}, delegate(Exception e)
 		{
 			string content = "네트워크 에러가 발생했습니다.\n네트워크 상태를 확인해 주세요.";
-			if (e is Zenletia.Support.FileDownloader.FileDownloadWrongFileSizeException)
+			if (e is FileDownloader.FileDownloadWrongFileSizeException)
 			{
 				content = "자료를 받는 중 오류가 발생했어요.\n다시 시도해주세요.";
 			}

@@ -337,7 +337,7 @@ public class RewardWindow : WindowBase
 
 	private string petSpinProductId = null;
 	
-	public void ShowTouch(bool visible)
+	public void ShowTouch(bool visible = true)
 	{
 		touch.SetActive(visible);
 	}
@@ -464,7 +464,7 @@ public class RewardWindow : WindowBase
 		}
 	}
 
-	public void ShowReward(bool visible)
+	public void ShowReward(bool visible = true)
 	{
 		if (currentRewardInfo != null && currentRewardInfo.rewardObjectInstance != null)
 		{

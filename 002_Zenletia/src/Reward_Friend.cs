@@ -340,7 +340,7 @@ public class Reward_Friend : MonoBehaviour, IRewardObject
         int level = PetInspector.instance.GetLevel(friendsId);
         for (int i = 0; i < skillInfoList.Length; ++i)
         {
-            if (i < petInfo.petSkills.Length && petInfo.petSkills[i].skillType != FriendSkillType.None)
+            if (i < petInfo.petSkills.Length && petInfo.petSkills[i].skillType != FRIEND_SKILL_TYPE.NONE)
             {
                 skillInfoList[i].InitNormalSkill(petInfo.friendId, i, petInfo.petSkills[i], level - 1);
             }
@@ -363,7 +363,7 @@ public class Reward_Friend : MonoBehaviour, IRewardObject
         productSkill = false;
         for (int i = 0; i < skillInfoList2.Length; ++i)
         {
-            if (i < petInfo.petSkills.Length && petInfo.petSkills[i].skillType != FriendSkillType.None)
+            if (i < petInfo.petSkills.Length && petInfo.petSkills[i].skillType != FRIEND_SKILL_TYPE.NONE)
             {
                 skillInfoList2[i].InitNormalSkill(petInfo.friendId, i, petInfo.petSkills[i]);
             }

@@ -11,10 +11,6 @@ public class BetterList<T>
 
 	public void Add(T item) { mList.Add(item); }
 
-	public void Clear() { mList.Clear(); }
-
-	public bool Remove(T item) { return mList.Remove(item); }
-
 	// Stable: equal items keep their order.
 	public void Sort(System.Func<T, T, int> comparer)
 	{

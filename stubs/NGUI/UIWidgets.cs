@@ -8,6 +8,9 @@ public abstract class UIRect : MonoBehaviour
 
 	public AnchorUpdate updateAnchors = AnchorUpdate.OnUpdate;
 
+	// The nearest rect above this one.
+	public UIRect parent { get { return transform.parent != null ? transform.parent.GetComponentInParent<UIRect>() : null; } }
+
 	public abstract float alpha { get; set; }
 }
 

@@ -27,7 +27,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
 		public bool IsInvoking() => Invokes.Has(this, null);
 		public bool IsInvoking(string methodName) => Invokes.Has(this, methodName);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 }

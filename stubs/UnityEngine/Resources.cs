@@ -49,6 +49,13 @@ namespace UnityEngine
 		}
 
 		// Through its shortest constructor that works (ints as 2, other arguments default), e.g. a 2x2 Texture2D.
+		internal static Object Blank(Type type, string name)
+		{
+			var o = Blank(type);
+			o.name = name;
+			return o;
+		}
+
 		static Object Blank(Type type)
 		{
 			foreach (var c in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length))

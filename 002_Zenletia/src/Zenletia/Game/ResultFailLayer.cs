@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using Zenletia.Support;
 using Zenletia.Model;
+using ZenleTia.Extensions;
 using Zentazo;
 using Spine.Unity;
 using I2.Loc;

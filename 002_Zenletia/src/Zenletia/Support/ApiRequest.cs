@@ -827,7 +827,7 @@ namespace Zenletia.Support
 								{
 									SdkManager.instance.Logout(() => {
 										LineGameManager.instance.ClearUser();
-									});
+									}, null);
 
 									SharedData.instance.skipIntroAnimation = true;
 									SceneManager.instance.GoToScene("Intro");
@@ -927,7 +927,7 @@ namespace Zenletia.Support
 		/// With saveData set, the result is stored locally before the request is sent. It is
 		/// deleted again only when the server answers with code 914.
 		/// </summary>
-		public static ApiRequest SaveGame(Hashtable reqParams, bool saveData = false)
+		public static ApiRequest SaveGame(Hashtable reqParams = null, bool saveData = false)
 		{
 			if (saveData)
 			{

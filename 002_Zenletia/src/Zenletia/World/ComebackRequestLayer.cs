@@ -111,7 +111,7 @@ namespace Zenletia.World
 						};
 						// The link message is sent only after the player dismisses the success
 						// popup, and the layer then closes.
-						SdkManager.instance.SendLinkMessage(SdkManager.LinkMessageType.COMBACK_REQUEST, comebackRequest.friendProfile.mid, keys);
+						SdkManager.instance.SendLinkMessage(SdkManager.LinkMessageType.COMBACK_REQUEST, comebackRequest.friendProfile.mid, keys, null, null);
 
 						Close();
 					},

@@ -55,7 +55,7 @@ namespace Zenletia.World
             }
         }
 
-        public void InitProductSkill(string friendId, ExploreFriend exploreInfo)
+        public void InitProductSkill(string friendId, ExploreFriend exploreInfo = null)
         {
             this.exploreInfo = exploreInfo;
             string str = PetInspector.instance.GetPetProductSkillStr(friendId);

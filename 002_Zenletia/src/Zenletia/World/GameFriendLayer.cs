@@ -320,7 +320,7 @@ namespace Zenletia.World
 			// gift popup is cleared first, so the next open no longer forces send-gift mode.
 			if (ZenleTiaUtils.IsQuestWorld())
 			{
-				Zenletia.Support.SceneManager.instance.HideLayer (null);
+				SceneManager.instance.HideLayer (null);
 			}
 			else
 			{

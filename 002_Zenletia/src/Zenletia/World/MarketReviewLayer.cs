@@ -1,5 +1,6 @@
 namespace Zenletia.World
 {
+    using Common;
     using Model;
     using Support;
     using System.Collections;

@@ -69,7 +69,7 @@ namespace Zenletia.World
 			{
 				for (int i = 0; i < moles.Count; i++)
 				{
-					if (moles[i].currentState == MoleStateType.HIDE)
+					if (moles[i].currentState == MoleHoleStateType.HIDE)
 					{
 						// Each second, every hidden hole gets a mole, with a 20% chance of the
 						// special kind.

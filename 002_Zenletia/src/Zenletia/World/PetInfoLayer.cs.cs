@@ -161,7 +161,7 @@ namespace Zenletia.World
             {
                 // Skills of type NONE get no row and do not advance num, so the rows stay packed
                 // together.
-                if (i < pet.petSkills.Length && pet.petSkills[i].skillType == FriendSkill.TYPE.NONE) continue;
+                if (i < pet.petSkills.Length && pet.petSkills[i].skillType == FRIEND_SKILL_TYPE.NONE) continue;
 
                 FriendSkillInfo skillInfo = Instantiate(skillObj).AddComponent<FriendSkillInfo>();
                 skillInfo.gameObject.name = "Skill"+num;

@@ -905,7 +905,7 @@ namespace Zenletia.World
             // skill, and any slots after that are hidden.
             for (int i = 0; i < this.skillInfoList.Length; i++)
             {
-                if (i < petMeta.petSkills.Length && petMeta.petSkills[i].skillType != SkillType.NONE)
+                if (i < petMeta.petSkills.Length && petMeta.petSkills[i].skillType != FRIEND_SKILL_TYPE.NONE)
                 {
                     this.skillInfoList[i].InitNormalSkill(petMeta.friendId, i, petMeta.petSkills[i]);
                 }

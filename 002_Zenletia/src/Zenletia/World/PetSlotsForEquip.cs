@@ -43,7 +43,7 @@ namespace Zenletia.World
             {
                 SceneManager.instance.HideLayer(()=>{
                     Model.Pet petInfo = PetInspector.instance.GetPetInfo(_petUpToEquip, true);
-                    Common.Observer.Call(SubscribeType.SELECT_SLOT, _nSelectedSlotIndex.ToString());
+                    Observer.Call(SubscribeType.SELECT_SLOT, _nSelectedSlotIndex.ToString());
                 });
             }
         }

@@ -136,7 +136,7 @@ namespace Zenletia.World {
             // calls Close again.
             if(AlwaysOnMonoBehaviour<SharedData>.instance.displayLastWeekStarRanking &&
                 AlwaysOnMonoBehaviour<SharedData>.instance.lastWeekStageRankReward != null && 
-                AlwaysOnMonoBehaviour<SharedData>.instance.lastWeekStageRankReward.goodsType != Common.EGoodsType.None) {
+                AlwaysOnMonoBehaviour<SharedData>.instance.lastWeekStageRankReward.goodsType != GoodsType.NONE) {
                 RewardWindow window = SceneManager.instance.ShowLayer<RewardWindow>("RewardWindow", SceneManager.HidePrevLayerType.NONE, null);
                 window.InitializeWindow(RewardWindow.RewardFrom.StageRank, null, AlwaysOnMonoBehaviour<SharedData>.instance.lastWeekStageRankReward);
                 window.onClose = () => {

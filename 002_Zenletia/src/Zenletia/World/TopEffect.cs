@@ -1,6 +1,6 @@
-using Model;
+using Zenletia.Model;
 using Spine.Unity;
-using Support;
+using Zenletia.Support;
 using UnityEngine;
 
 namespace Zenletia.World

@@ -117,7 +117,7 @@ namespace Zenletia.World
 		}
 
 		private void ShowTutorial() {
-			SimpleTutorialLayer layer = SceneManager.instance.ShowLayer<Zenletia.World.SimpleTutorialLayer>("SimpleTutorialLayer");
+			SimpleTutorialLayer layer = SceneManager.instance.ShowLayer<SimpleTutorialLayer>("SimpleTutorialLayer");
 			layer.ShowTutorial(Zenletia.Model.TutorialType.TREASURE);
 		}
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// Alarm ids of local notifications.
+/// </summary>
+public enum AlertType
+{
+	LocalPush
+}
