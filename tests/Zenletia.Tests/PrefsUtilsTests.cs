@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Assert = Xunit.Assert;
 
 namespace Zenletia.Tests
 {
+	using Assert = Xunit.Assert;
+
 	[Collection("engine")]
 	public class PrefsUtilsTests : EngineTest
 	{
