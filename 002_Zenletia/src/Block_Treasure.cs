@@ -30,7 +30,7 @@ public class Block_Treasure : Block_Frame,IBlockShuffle, IBlockHammer {
             frameSprite = UnitySpriteColleciton.GetSprite(frameStr);
 
             if (!isFlipped) {
-                OnChangeFrameSprite(MATCHABLE);
+                OnChangeFrameSprite((int)AnimationOfflineSprite.ShowFront);
             }
         }
     }

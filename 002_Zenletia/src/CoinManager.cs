@@ -197,7 +197,7 @@ public class CoinManager : MonoBehaviour {
         Zenletia.Model.Product prd,
         string msg,
         DelegateOnComplete callBackOnComplete,
-        DelegateOnFail callBackOnFail
+        DelegateOnFail callBackOnFail = null
     ) {
         OnComplete = callBackOnComplete;
         OnFail = callBackOnFail;

@@ -15,3 +15,4 @@ namespace Zenletia.Model.Enum {}
 namespace Zenletia.UnityUtility {}
 namespace Zenletia.Common.Layouts {}
 namespace Zenletia.Centralized.Characters {}
+namespace Valrinor.Audio {}

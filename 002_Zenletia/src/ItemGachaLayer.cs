@@ -188,12 +188,12 @@ public class ItemGachaLayer : WindowBase
             if (buttonState == GachaButtonState.CON && conProduct.salePrice > LineGameManager.instance.GetUser().totalCoin)
             {
                 SceneManager.instance.ShowPopup(PopupLayer.PopupType.CONFIRM, SceneManager.HidePrevLayerType.NONE, ScriptLocalization.Get("Text.CoinLack"),
-                        onConfirm: () => SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.NONE, ProductGroup.COIN));
+                        okCallback: () => SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.NONE, ProductGroup.COIN));
             }
             else
             {
                 SceneManager.instance.ShowPopup(PopupLayer.PopupType.CONFIRM, SceneManager.HidePrevLayerType.NONE, "아이템 뽑기를 돌리실래요?",
-                        onConfirm: ProcessBuyItemGacha);
+                        okCallback: ProcessBuyItemGacha);
             }
         }
     }
@@ -289,7 +289,7 @@ public class ItemGachaLayer : WindowBase
     {
         isPlayingGacha = false;
         SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, msg,
-            onConfirm: () => { CloseByButton(); });
+            okCallback: () => { CloseByButton(); });
     }
     #endregion
 

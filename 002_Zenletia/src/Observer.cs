@@ -31,7 +31,7 @@ public class Observer
     /// Notifies subscribers in the order they were added. Null entries are skipped. Removing a
     /// subscriber during a callback shifts the indexes, which can skip the next subscriber.
     /// </summary>
-    public static void Call(SubscribeType type, string value)
+    public static void Call(SubscribeType type, string value = null)
     {
         for (int i = 0; i < _list.Count; ++i)
         {

@@ -314,7 +314,7 @@ public class PopupManager : SingletonGameobject<PopupManager>
         {
             IngameUIManager.instance.SetDimmed(
                 (value == true) ? 
-                    IngameUIManager.DimmingLevel.HIGH : 
+                    IngameUIManager.DimmingLevel.WORLD_PANEL : 
                     IngameUIManager.DimmingLevel.NONE
                 );
         }

@@ -113,6 +113,11 @@ public class RewardWindow : WindowBase
 		QuestBronze = 4,
 		QuestSilver = 5,
 		QuestGold = 6,
+
+		Popup = 7,
+		ANNIVERSARY = 8,
+		EVENT = 9,
+		ATTENDANCE = 10,
 	}
 	
 
@@ -417,7 +422,7 @@ public class RewardWindow : WindowBase
 		// TP001 and TP004 count as premium. A retry always buys TP004 (premium) or TP003 (normal),
 		// whichever product was shown.
 		bool premium = petSpinProductId == "TP001" || petSpinProductId == "TP004";
-		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.SPECIAL_SPIN_COUPON : ItemsType.SPIN_COUPON) > 0;
+		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PREMIUM_FRIEND_SPIN_COUPON : ItemsType.NORMAL_FRIEND_SPIN_COUPON) > 0;
 
 		string pid = premium ? "TP004" : "TP003";
 		Product product = AlwaysOnMonoBehaviour<SharedData>.instance.products.ContainsKey(pid) ? AlwaysOnMonoBehaviour<SharedData>.instance.products[pid] : null;
@@ -438,7 +443,7 @@ public class RewardWindow : WindowBase
 				, product.purchaseMethod == PurchaseMethod.COIN ? ScriptLocalization.Get("Text.CoinLack") : ScriptLocalization.Get("Text.DiamondLack"), UIWidget.Pivot.Center,
 				delegate ()
 				{
-					SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.NONE, product.purchaseMethod == PurchaseMethod.COIN ? ProductGroup.Coin : ProductGroup.Diamond);
+					SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.NONE, product.purchaseMethod == PurchaseMethod.COIN ? ProductGroup.COIN : ProductGroup.DIAMOND);
 				}, null);
 		}
 		else
@@ -541,7 +546,7 @@ public class RewardWindow : WindowBase
 			return;
 		}
 		bool premium = petSpinProductId == "TP001" || petSpinProductId == "TP004";
-		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.SPECIAL_SPIN_COUPON : ItemsType.SPIN_COUPON) > 0;
+		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PREMIUM_FRIEND_SPIN_COUPON : ItemsType.NORMAL_FRIEND_SPIN_COUPON) > 0;
 		string pid = premium ? "TP004" : "TP003";
 		Product product = AlwaysOnMonoBehaviour<SharedData>.instance.products.ContainsKey(pid) ? AlwaysOnMonoBehaviour<SharedData>.instance.products[pid] : null;
 		if (product == null)

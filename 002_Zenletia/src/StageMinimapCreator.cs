@@ -97,7 +97,7 @@ public class StageMinimapCreator {
 
     private MINIMAP_BLOCK_TYPE GetBlockType(int block) {
         BlockType type = BlockRange.GetBlockTypeByNo(block);
-        if (type != BlockType.Block) {
+        if (type != BlockType.None) {
             if(type == BlockType.Mission || type == BlockType.Monster) {
                 return MINIMAP_BLOCK_TYPE.MISSION;
             }

@@ -206,7 +206,7 @@ public class TreasureInspector
 				
 				Treasure treasure = treasureBookList [i];
 				
-				if (treasure.type == TreasureType.NONE || treasure.type == TreasureType.MAGIC_MATCH) {
+				if (treasure.type == TreasureType.MAGIC_STAGE || treasure.type == TreasureType.MAGIC_MATCH) {
 					magicTreasureList.Add (treasure);
 				}
 			}
@@ -261,7 +261,7 @@ public class TreasureInspector
 			{
 				treasure = GetTreasureByID(LineGameManager.instance.GetUser().ownTreasures[i].treasureId);
 
-				if(0 < LineGameManager.instance.GetUser().ownTreasures[i].level && (treasure.type == TreasureType.NONE || treasure.type == TreasureType.MAGIC_MATCH))
+				if(0 < LineGameManager.instance.GetUser().ownTreasures[i].level && (treasure.type == TreasureType.MAGIC_STAGE || treasure.type == TreasureType.MAGIC_MATCH))
 				{
 					++count;
 				}
@@ -273,7 +273,7 @@ public class TreasureInspector
 			{
 				treasure = GetTreasureByID(LineGameManager.instance.GetUser().ownTreasures[i].treasureId);
 
-				if(0 < LineGameManager.instance.GetUser().ownTreasures[i].level && ((treasure.type == TreasureType.NONE || treasure.type == TreasureType.MAGIC_MATCH)))
+				if(0 < LineGameManager.instance.GetUser().ownTreasures[i].level && ((treasure.type == TreasureType.MAGIC_STAGE || treasure.type == TreasureType.MAGIC_MATCH)))
 				{
 					userTreasures[index ] = LineGameManager.instance.GetUser().ownTreasures[i];
 					index++;

@@ -217,9 +217,9 @@ public class ValrinorSdkManager : SdkManager
 
     public override void SetPushEnable(SdkManager.PushType type, bool enable, System.Action<bool> callback)
     {
-        if (type == SdkManager.PushType.NOTICE)
+        if (type == SdkManager.PushType.LOCAL)
         {
-            // The notice push flag is a local preference keyed by user id; it never reaches the
+            // The local push flag is a local preference keyed by user id; it never reaches the
             // SDK. It defaults to true in IsPushEnable.
             PlayerPrefs.SetString("localPushEnable" + this.userId, enable.ToString());
             PlayerPrefs.Save();
@@ -256,7 +256,7 @@ public class ValrinorSdkManager : SdkManager
 
     public override bool IsPushEnable(SdkManager.PushType type)
     {
-        if (type == SdkManager.PushType.NOTICE)
+        if (type == SdkManager.PushType.LOCAL)
         {
             return bool.Parse(PlayerPrefs.GetString("localPushEnable" + this.userId, bool.TrueString));
         }

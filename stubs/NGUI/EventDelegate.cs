@@ -12,7 +12,6 @@ public class EventDelegate
 	MonoBehaviour mTarget;
 	string mMethodName;
 
-	public EventDelegate() { }
 	public EventDelegate(Callback call) { mCallback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
@@ -49,13 +48,6 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
-	}
-
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
@@ -68,15 +60,6 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-	{
-		if (list == null || list.Contains(ev)) return;
-		ev.oneShot = oneShot;
-		list.Add(ev);
-	}
-
 	public static bool Remove(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null) return false;
@@ -84,6 +67,4 @@ public class EventDelegate
 			if (list[i] != null && list[i].Matches(callback)) { list.RemoveAt(i); return true; }
 		return false;
 	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev) { return list != null && list.Remove(ev); }
 }

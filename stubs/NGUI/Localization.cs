@@ -14,7 +14,8 @@ public static class Localization
 	static Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 
 	// The file "Localization": through loadFunction when set, else Resources.
-	// Either {"key": "text", …} or {"key": {"<language>": "text", …}, …} (the first language is used).
+	// Either {"key": "text", …} or {"key": {"<language>": "text", …}, …}: the language the game keeps in
+	// PlayerPrefs "LANGUAGE" (e.g. "Korean"), else the first one.
 	static void LoadDictionary()
 	{
 		localizationHasBeenSet = true;
@@ -27,6 +28,7 @@ public static class Localization
 			if (asset != null) bytes = asset.bytes;
 		}
 		if (bytes == null) return;
+		string language = PlayerPrefs.GetString("LANGUAGE", "");
 		using (JsonDocument doc = JsonDocument.Parse(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF')))
 		{
 			foreach (JsonProperty p in doc.RootElement.EnumerateObject())
@@ -35,7 +37,8 @@ public static class Localization
 				if (p.Value.ValueKind != JsonValueKind.Object) continue;
 				foreach (JsonProperty lang in p.Value.EnumerateObject())
 				{
-					if (lang.Value.ValueKind == JsonValueKind.String) { mDictionary[p.Name] = lang.Value.GetString(); break; }
+					if (lang.Value.ValueKind != JsonValueKind.String) continue;
+					if (!mDictionary.ContainsKey(p.Name) || lang.Name == language) mDictionary[p.Name] = lang.Value.GetString();
 				}
 			}
 		}

@@ -8,8 +8,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public enum Style { Once, Loop, PingPong }
 
-	public static UITweener current;
-
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
 	public AnimationCurve animationCurve;
@@ -21,8 +19,6 @@ public abstract class UITweener : MonoBehaviour
 
 	float mFactor = 0f;
 	bool mForward = true;
-
-	public float tweenFactor { get { return mFactor; } }
 
 	// One frame stands for the whole run: the tween lands on its end and finishes. Loops never finish.
 	void Update()
@@ -36,15 +32,12 @@ public abstract class UITweener : MonoBehaviour
 	{
 		Sample(mFactor, true);
 		enabled = false;
-		UITweener before = current;
-		current = this;
 		// Like the real kit: the callbacks run from a copy and the list is rebuilt afterwards, so a
 		// callback clearing or setting the list does not drop the callbacks that are not one-shot.
 		List<EventDelegate> ran = onFinished;
 		onFinished = new List<EventDelegate>();
 		EventDelegate.Execute(ran);
-		foreach (EventDelegate ed in ran) if (ed != null && !ed.oneShot) EventDelegate.Add(onFinished, ed, ed.oneShot);
-		current = before;
+		foreach (EventDelegate ed in ran) if (ed != null && !ed.oneShot && !onFinished.Contains(ed)) onFinished.Add(ed);
 	}
 
 	public void Sample(float factor, bool isFinished)
@@ -91,11 +84,7 @@ public abstract class UITweener : MonoBehaviour
 
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
 
-	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
 	public virtual void SetStartToCurrentValue() { }
 
@@ -208,13 +197,8 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace = false;
 
-	public Vector3 value
-	{
-		get { return worldSpace ? transform.position : transform.localPosition; }
-		set { if (worldSpace) transform.position = value; else transform.localPosition = value; }
-	}
+	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
 
@@ -272,13 +256,12 @@ public class SpringPosition : MonoBehaviour
 
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
-	public bool worldSpace = false;
 	public OnFinished onFinished;
 
 	// The spring settles within one frame.
 	void Update()
 	{
-		if (worldSpace) transform.position = target; else transform.localPosition = target;
+		transform.localPosition = target;
 		enabled = false;
 		if (onFinished != null) onFinished();
 	}

@@ -35,7 +35,7 @@ public class UIToggle : UIWidgetContainer
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	[SerializeField] bool mIsActive = true;
+	[SerializeField] bool mIsActive = false;
 
 	public bool value { get { return mIsActive; } set { Set(value, true); } }
 

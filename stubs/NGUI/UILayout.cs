@@ -121,8 +121,8 @@ public class UITable : UIWidgetContainer
 		foreach (Transform t in GetChildList())
 		{
 			Bounds b = NGUIMath.CalculateRelativeWidgetBounds(t);
-			Vector3 s = t.localScale;
-			Vector3 min = Vector3.Scale(b.min, s), max = Vector3.Scale(b.max, s);
+			Vector3 s = t.localScale, lo = b.center - b.extents, hi = b.center + b.extents;
+			Vector3 min = new Vector3(lo.x * s.x, lo.y * s.y), max = new Vector3(hi.x * s.x, hi.y * s.y);
 			t.localPosition = new Vector3(x + padding.x - min.x, -(y + padding.y) - max.y, t.localPosition.z);
 			x += max.x - min.x + padding.x * 2f;
 			rowHeight = Mathf.Max(rowHeight, max.y - min.y + padding.y * 2f);

@@ -246,8 +246,6 @@ public class UIDrawCall : MonoBehaviour
 public class UISpriteData
 {
 	public string name;
-	public int width;
-	public int height;
 }
 
 public class UIAtlas : MonoBehaviour

@@ -31,15 +31,7 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 	}
 
-	public class Collider2D : Behaviour
-	{
-		public bool isTrigger { get; set; }
-	}
-
-	public class BoxCollider2D : Collider2D
-	{
-		public Vector2 size { get; set; } = Vector2.one;
-	}
+	public class Collider2D : Behaviour { }
 
 	public class CircleCollider2D : Collider2D
 	{

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -94,7 +93,6 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public int renderQueue { get; set; } = 2000;
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)
 		{
@@ -102,10 +100,7 @@ namespace UnityEngine
 			foreach (var kv in source.props) props[kv.Key] = kv.Value;
 		}
 		public void SetColor(string n, Color c) => props[n] = c;
-		public Color GetColor(string n) => props.TryGetValue(n, out var v) && v is Color c ? c : Color.white;
 		public void SetFloat(string n, float f) => props[n] = f;
-		public float GetFloat(string n) => props.TryGetValue(n, out var v) && v is float f ? f : 0f;
-		public void SetTexture(string n, Texture t) { if (n == "_MainTex") mainTexture = t; else props[n] = t; }
 		public void SetTextureOffset(string n, Vector2 offset) => props[n + "_ST_offset"] = offset;
 	}
 
@@ -121,11 +116,9 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
-		public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
 		public Texture2D(int width, int height) { Resize(width, height); }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.format = format; Resize(width, height); }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Resize(width, height); }
 		void Resize(int w, int h) { width = w; height = h; pixels = new Color[Math.Max(0, w * h)]; }
-		public Color GetPixel(int x, int y) => pixels[y * width + x];
 		public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
 		public Color[] GetPixels() => (Color[])pixels.Clone();
 		public Color[] GetPixels(int x, int y, int w, int h)
@@ -162,11 +155,8 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-			new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+			new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
 	}
 
 	public class Font : Object { }

@@ -234,7 +234,7 @@ namespace Zenletia.Game {
 
 				if(isBossStage == false)
 				{
-					if (product.bundleGoodsType == GoodsType.Null) {
+					if (product.bundleGoodsType == GoodsType.NONE) {
 						if (items[n]) items[n].transform.Find("display/item").gameObject.SetActive(false);
 					}
 					else {
@@ -418,7 +418,7 @@ namespace Zenletia.Game {
 				timeAdd = 20;
 			}
 			// Bundled goods are granted before the board resumes.
-			if (product.bundleGoodsType != GoodsType.Null && product.bundleGoodsAmount > 0) {
+			if (product.bundleGoodsType != GoodsType.NONE && product.bundleGoodsAmount > 0) {
 				SingletonGameobject<BoardController>.instance.AddItem(product.bundleGoodsType, product.bundleGoodsAmount);
 			}
 			if (timeAdd > 0) {
@@ -434,7 +434,7 @@ namespace Zenletia.Game {
 		private IEnumerator CloseWithAnimation()
 		{
 			// Touch is turned off for the whole closing sequence, until the layer is hidden.
-			SceneManager.instance.SetTouchActivate(isActive:false);
+			SceneManager.instance.SetTouchActivate(value:false);
 
 			if(spine)
 			{
@@ -529,7 +529,7 @@ namespace Zenletia.Game {
 			
 			//퍼즐획득 여부
 			if(SharedData.instance.gameStartResult != null &&
-				SharedData.instance.gameStartResult.puzzleType != PuzzleType.NULL &&
+				SharedData.instance.gameStartResult.puzzleType != PuzzleType.NONE &&
 				PuzzleEvent.EventIsHolding &&
 				SharedData.instance.gameStartResult.puzzleIndex >= 0)
 			{

@@ -14,6 +14,6 @@ namespace Zenletia.Model
         /// <summary>
         /// The gap after 7 leaves room for new mission types below 99.
         /// </summary>
-        ALL_CLEAR = 99 // 프론트에서 보여줄 때만 쓰는 타입
+        DAILY_ALL_CLEAR = 99 // 프론트에서 보여줄 때만 쓰는 타입
     }
 }

@@ -24,6 +24,7 @@ namespace Zenletia.Model
 		THREE_SEQ_STAGE  = 15,
 
 		// 아래는 월드 입장 시 매칭 스테이지 수 필요 처리안되는 튜토리얼
+		FOCUSING = 100000,
 		PET_SHOP = 100001,
 		/// <summary>
 		/// Values at or above 100000 set this group apart.

@@ -213,9 +213,9 @@ namespace Zenletia.Quest
             WorldInfo worldInfo = worldInfos[int.Parse(questWorld.questMapId) - 1];
             // worldInfo.stages must have at least as many entries as the stages array.
             for (int i = 0; i < stages.Length; i++)
-                stages[i].transform.localPosition = new Vector3(worldInfo.stages[i].position.x, worldInfo.stages[i].position.y, 0);
+                stages[i].transform.localPosition = new Vector3((float)worldInfo.stages[i].position.x, (float)worldInfo.stages[i].position.y, 0);
 
-            float gateY = (worldInfo != null && worldInfo.gatePosition != null) ? worldInfo.gatePosition.y : 0;
+            float gateY = (worldInfo != null && worldInfo.gatePosition != null) ? (float)worldInfo.gatePosition.y : 0;
             rewardObj.transform.localPosition = new Vector3(0, gateY, 0);
         }
 

@@ -445,7 +445,7 @@ namespace Zenletia.Support
 		/// A null callback does not replace one set earlier, so an earlier callback stays in
 		/// effect.
 		/// </summary>
-		public void Call(Action<Zenletia.Model.Result> successCallback, Action<ApiErrorType> errorCallback)
+		public void Call(Action<Zenletia.Model.Result> successCallback = null, Action<ApiErrorType> errorCallback = null)
 		{
 			if (successCallback != null)
 				_successCallback = successCallback;

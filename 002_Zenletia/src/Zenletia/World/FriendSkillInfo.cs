@@ -48,7 +48,7 @@ namespace Zenletia.World
                 }
                 else
                 {
-                    point = PetInspector.instance.GetPetSkillPoint(friendId, index);
+                    point = PetInspector.instance.GetPetSkillPoint(friendId, index, false);
                 }
                 this.desc.text = string.Format(skillStr, point);
                 this.icon.spriteName = PetInspector.instance.GetNormalSkillIconName(skillInfo.skillType);

@@ -741,7 +741,7 @@ namespace Zenletia.World
             // that slot.
             this.SortPet(this.enablePetList, this.currentSortType);
             Pet meta = this.enablePetList[nPetIndex];
-            SceneManager.instance.ShowLayer("PetInfoLayer", SceneManager.HidePrevLayerType.NONE, new object[] { meta, this.isExploreMode ? PET_INFO_CALL_TYPE.EXPLORE : PET_INFO_CALL_TYPE.WORLD, this.GetExploreInfo(meta.friendId) });
+            SceneManager.instance.ShowLayer("PetInfoLayer", SceneManager.HidePrevLayerType.NONE, new object[] { meta, this.isExploreMode ? PET_INFO_CALL_TYPE.PET_EXPLORE : PET_INFO_CALL_TYPE.PET_SHOP, this.GetExploreInfo(meta.friendId) });
         }
 
         private bool _isDragged(float posX)
@@ -1280,7 +1280,7 @@ namespace Zenletia.World
                     if (boxType != RewardWindow.BoxType.None)
                     {
                         var window = SceneManager.instance.ShowLayer<RewardWindow>("RewardWindow", SceneManager.HidePrevLayerType.NONE);
-                        window.InitializeWindow(RewardWindow.RewardFrom.EXPLORER, boxType, result.exploreReward.treasurePieceResult != null
+                        window.InitializeWindow(RewardWindow.RewardFrom.Box, boxType, result.exploreReward.treasurePieceResult != null
                             ? (object)result.exploreReward.treasurePieceResult : result.exploreReward.goods);
 
                         window.Show();

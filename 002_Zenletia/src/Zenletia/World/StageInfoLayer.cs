@@ -521,10 +521,10 @@ namespace Zenletia.World
                 }
                 else
                 {
-                    // Plain descriptions appear only for single-phase stages with no detail type,
+                    // Plain descriptions appear only for single-phase stages of the NORMAL detail type,
                     // desc1 for normal and desc2 for special stages.
-                    desc1.SetActive (MapData.instance.StageDetailType == StageDetailType.NONE && MapData.instance.TotalPhaseCount == 1 && !isSpecialStage);
-                    desc2.SetActive (MapData.instance.StageDetailType == StageDetailType.NONE && MapData.instance.TotalPhaseCount == 1 && isSpecialStage);
+                    desc1.SetActive (MapData.instance.StageDetailType == StageDetailType.NORMAL && MapData.instance.TotalPhaseCount == 1 && !isSpecialStage);
+                    desc2.SetActive (MapData.instance.StageDetailType == StageDetailType.NORMAL && MapData.instance.TotalPhaseCount == 1 && isSpecialStage);
                 }
             }
             // From here on Initialize will not request the stage again.

@@ -137,7 +137,7 @@ namespace Zenletia.World
       friendsInfo.Init(GetComponent<UIPanel>());
       friendsInfo.SetActiveFriends(SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID),
                                    LineGameManager.instance.GetUser().GetEquipPet(),
-                                   showTeacher: true);
+                                   isMe: true);
 
       ShowReadyInfo();
 
@@ -213,7 +213,7 @@ namespace Zenletia.World
 
       var isBossStage = AlwaysOnMonoBehaviour<SharedData>.instance.bossStages != null && AlwaysOnMonoBehaviour<SharedData>.instance.bossStages.ContainsKey(AlwaysOnMonoBehaviour<SharedData>.instance.stage.ToString());
       equipItemOrder[0] = GoodsType.EASY_ITEM;
-      equipItemOrder[1] = isBossStage ? GoodsType.COLOR_LIGHTNING_ITEM : GoodsType.PLUS_3_SEC_ITEM;
+      equipItemOrder[1] = isBossStage ? GoodsType.LIGHTNING_ITEM : GoodsType.PLUS_3_SEC_ITEM;
       equipItemOrder[2] = GoodsType.AUTO_HINT_ITEM;
 
       for (int i = 0; i < itemCountMax; i++)
@@ -486,8 +486,6 @@ namespace Zenletia.World
       // window.
       AlwaysOnMonoBehaviour<SharedData>.instance.gameStart_EasyItemEquipped = IsItemEquipped(GoodsType.EASY_ITEM);
       AlwaysOnMonoBehaviour<SharedData>.instance.gameStart_Plus3SecItemEquipped = IsItemEquipped(GoodsType.PLUS_3_SEC_ITEM);
-      // LIGHTNING_ITEM is not among the equip slots, which use COLOR_LIGHTNING_ITEM, so this
-      // lookup returns false.
       AlwaysOnMonoBehaviour<SharedData>.instance.gameStart_LightningItemEquipped = IsItemEquipped(GoodsType.LIGHTNING_ITEM);
 
       AlwaysOnMonoBehaviour<SharedData>.instance.gameStart_AutoHintItemEquipped = IsItemEquipped(GoodsType.AUTO_HINT_ITEM);

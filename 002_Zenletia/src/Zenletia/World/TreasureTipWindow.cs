@@ -33,8 +33,8 @@ namespace Zenletia.World
 
 		private string InitTipMagic(TreasureTabType tabType) {
 			// Magic tabs use four tip keys, other tabs two, numbered from 1.
-			int maxTipCount = tabType == TreasureTabType.MAGIC ? 4 : 2;
-			string key = tabType == TreasureTabType.MAGIC ? "MAGIC_" : "REWARD_";
+			int maxTipCount = tabType == TreasureTabType.Magic ? 4 : 2;
+			string key = tabType == TreasureTabType.Magic ? "MAGIC_" : "REWARD_";
 			string[] tips = new string[maxTipCount];
 			for (int i = 0; i < maxTipCount; i++) {
 				tips[i] = ScriptLocalization.Get("Text.Treasure.Tip."+key+(i + 1));
