@@ -100,5 +100,7 @@ public class BlockFriendsCreateEffect : MonoBehaviour, IBlockCreateEffect
         PuzzleEvent,
         AlphabetEvent,
         SpecialDay,
+        ByStarPouch,
+        ItemBlock,
     }
 }

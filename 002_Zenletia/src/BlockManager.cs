@@ -1441,7 +1441,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
         }
         // Linear by level. For example, baseFactor 10 and levelFactor 2 at level 4 give 10 + 2·3 =
         // 16.
-        return skill.baseFactor + (skill.levelFactor * (petLevel - 1));
+        return (float)(skill.baseFactor + (skill.levelFactor * (petLevel - 1)));
     }
 
     /// <summary>
@@ -1885,7 +1885,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
         }
 
         b1.Kill(killedBy);
-        b2.Kill(killedBy, killer: b1);
+        b2.Kill(killedBy, pairBlock: b1);
 
         CoverBlock(b1, SelectionType.ByPlayer, true);
         CoverBlock(b2, SelectionType.ByPlayer, false);

@@ -87,7 +87,7 @@ public class Block_Key : Block_Frame, IBlockHammer {
 	/// <returns><c>true</c>, if destroy by hammer was caned, <c>false</c> otherwise.</returns>
 	public bool CanDestroyByHammer () {
 		// The hammer is allowed only when every block on the board is a Block_Key, locks included.
-		Block_Base b = BlockManager.instance.Any (delegate (IBlock t) {
+		IBlock b = BlockManager.instance.Any (delegate (IBlock t) {
 			return !(t is Block_Key);
 		});
 

@@ -595,7 +595,7 @@ public class BoardController : SingletonGameobject<BoardController>
                 return;
             }
 
-            if (SingletonGameobject<BlockManager>.instance.lastMatchedBlockType == BlockType.NONE ||
+            if (SingletonGameobject<BlockManager>.instance.lastMatchedBlockType == BlockType.None ||
                 SingletonGameobject<BlockManager>.instance.lastMatchedBlockType == BlockType.Normal ||
                 SingletonGameobject<BlockManager>.instance.lastMatchedBlockType == BlockType.Question ||
                 SingletonGameobject<BlockManager>.instance.lastMatchedBlockType == BlockType.Key ||

@@ -32,7 +32,7 @@ public class ButtonPatch : MonoBehaviour
             return;
         }
         this.oldButtonComponent.enabled = false;
-        this.buttonSoundName = ((this.oldButtonComponent.type == Zenletia.Common.Button.EType.NORMAL) ? "se_select_button" : "se_cancel_button");
+        this.buttonSoundName = ((this.oldButtonComponent.type == 0) ? "se_select_button" : "se_cancel_button");
         this.boxCollider.center += new Vector3(0f, 0f, -1f);
         // Copy the target and function before UIButtonMessage is destroyed just below.
         this.target = this.buttonMessage.target;

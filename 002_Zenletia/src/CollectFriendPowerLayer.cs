@@ -198,7 +198,7 @@ public class CollectFriendPowerLayer : WindowBase
         {
             socialScore = result.mySocialPower;
             // The server gauge is a percentage; for example, 75 becomes 0.75.
-            powerGauge = result.socialPowerGage * 0.01f;
+            powerGauge = (float)result.socialPowerGage * 0.01f;
             if (powerGauge <= 0)
             {
                 // A zero gauge is shown as full when fewer than 10 seconds remain, otherwise as

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class CollectableEventJigsawPuzzle : MonoBehaviour {
-    public void Initialize(List<int> puzzles, int piece = -1, bool withBorder = false)
+    public void Initialize(List<int> puzzles, int piece = -1, bool addTouchDetection = false)
     {
         Transform pieces = this.transform.FindChild("pieces");
         // Child objects named by number are pieces numbered from 1, while the puzzles list is
@@ -17,7 +17,7 @@ public class CollectableEventJigsawPuzzle : MonoBehaviour {
             }
         }
 
-        if(withBorder)
+        if(addTouchDetection)
         {
             pieces = this.transform.FindChild("borders");
             if (pieces)

@@ -787,7 +787,7 @@ public class CommonRewardFullLayer : WindowBase
 		bool premium = petSpinProductId == "TP001" || petSpinProductId == "TP004";
 		// An owned coupon of the matching kind replaces the currency cost, both for the button and
 		// in Retry.
-		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PRODUCT_PREMIUM_FRIEND : ItemsType.PRODUCT_NORMAL_FRIEND) > 0;
+		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PREMIUM_FRIEND_SPIN_COUPON : ItemsType.NORMAL_FRIEND_SPIN_COUPON) > 0;
 		string productId = premium ? "TP004" : "TP003";
 		Zenletia.Model.Product product = SharedData.instance.products.ContainsKey(productId) ? SharedData.instance.products[productId] : null;
 		if (product == null)
@@ -843,7 +843,7 @@ public class CommonRewardFullLayer : WindowBase
 			return;
 
 		bool premium = petSpinProductId == "TP001" || petSpinProductId == "TP004";
-		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PRODUCT_PREMIUM_FRIEND : ItemsType.PRODUCT_NORMAL_FRIEND) > 0;
+		bool hasCoupon = user.GetOwnItemCount(premium ? ItemsType.PREMIUM_FRIEND_SPIN_COUPON : ItemsType.NORMAL_FRIEND_SPIN_COUPON) > 0;
 		string productId = premium ? "TP004" : "TP003";
 		Zenletia.Model.Product product = SharedData.instance.products.ContainsKey(productId) ? SharedData.instance.products[productId] : null;
 		if (product == null)

@@ -353,15 +353,15 @@ public class FailRecommander : UnityEngine.MonoBehaviour
             // ready_item에 아이템을 배치하지 않으면 아이템 구매 레이어에서 아이템 정보를 얻지 못함
             case FailRecommandType.HINT_ITEM:
                 // openStage values are set here for the buy layer's use.
-                return new StageReadyItem { goodsType = GoodsType.HINT_ITEM, itemTypeKey = "HINT", frame = "popup_buy_img_01", openStage = 6 };
+                return new StageReadyItem { goodsType = (int)GoodsType.HINT_ITEM, itemTypeKey = "HINT", frame = "popup_buy_img_01", openStage = 6 };
             case FailRecommandType.SHUFFLE_ITEM:
-                return new StageReadyItem { goodsType = GoodsType.SHUFFLE_ITEM, itemTypeKey = "SHUFFLE", frame = "popup_buy_img_02", openStage = 6 };
+                return new StageReadyItem { goodsType = (int)GoodsType.SHUFFLE_ITEM, itemTypeKey = "SHUFFLE", frame = "popup_buy_img_02", openStage = 6 };
             case FailRecommandType.HAMMER_ITEM:
-                return new StageReadyItem { goodsType = GoodsType.HAMMER_ITEM, itemTypeKey = "HAMMER", frame = "popup_buy_img_03", openStage = 6 };
+                return new StageReadyItem { goodsType = (int)GoodsType.HAMMER_ITEM, itemTypeKey = "HAMMER", frame = "popup_buy_img_03", openStage = 6 };
             case FailRecommandType.MISSILE_ITEM:
-                return new StageReadyItem { goodsType = GoodsType.MISSILE_ITEM, itemTypeKey = "MISSILE", frame = "popup_buy_img_04", openStage = 6 };
+                return new StageReadyItem { goodsType = (int)GoodsType.MISSILE_ITEM, itemTypeKey = "MISSILE", frame = "popup_buy_img_04", openStage = 6 };
             case FailRecommandType.EASY_MODE_ITEM:
-                return new StageReadyItem { goodsType = GoodsType.EASY_MODE_ITEM, itemTypeKey = "EASY", frame = "popup_buy_img_06", openStage = 7 };
+                return new StageReadyItem { goodsType = (int)GoodsType.EASY_ITEM, itemTypeKey = "EASY", frame = "popup_buy_img_06", openStage = 7 };
         }
         return null;
     }

@@ -56,7 +56,7 @@ public class IngameBossHeader : IngameHeader
             spineAnimaitonName = "ingame_scene_ready_eazymode_effect_01",
             useParticle = true
         });
-        this.characterBorderSpineEffects.Add(IngameHeader.CharacterBorderSpineEffectType.ClearBlock, new IngameHeader.CharacterBorderSpineEffect()
+        this.characterBorderSpineEffects.Add(IngameHeader.CharacterBorderSpineEffectType.BlockDestroyEffect, new IngameHeader.CharacterBorderSpineEffect()
         {
             spine = base.transform.FindChild("Character/borderEffects/spineClearBlock").GetComponent<SkeletonAnimation>(),
             spineAnimaitonName = "skilleffect_clearblock",

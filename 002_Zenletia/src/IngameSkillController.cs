@@ -51,7 +51,7 @@ public class IngameSkillController : SingletonGameobject< IngameSkillController 
 		}
 	}
 
-	bool OK( float percent ) 
+	bool OK( double percent ) 
 	{
 		return UnityEngine.Random.Range( 0.0f, 100.0f ) <= percent; 
 	}

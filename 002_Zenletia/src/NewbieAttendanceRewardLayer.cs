@@ -106,7 +106,7 @@ public class NewbieAttendanceRewardLayer : WorldPopupLayer
 
 			// Pet 가 아닌 경우 출석 체크에 추가하지 않는다.
 			if ((rewardItem.reward.friendId != string.Empty && rewardItem.reward.friendId != FRIEND_TYPE.NONE.ToString()) ||
-				(rewardItem.reward.goodsList.Count > 0 && rewardItem.reward.goodsList[0].goodsType != GoodsType.revive))
+				(rewardItem.reward.goodsList.Count > 0 && rewardItem.reward.goodsList[0].goodsType != GoodsType.NONE))
 			{
 				// Dictionary.Add throws if two kept entries share a day, so each rewarded day must
 				// appear once.

@@ -172,6 +172,15 @@ public class UIScrollView : MonoBehaviour
 		MoveRelative(mStart - transform.localPosition);
 	}
 
+	// A mouse-wheel step: moves the content along its axis by delta * scrollWheelFactor (world units).
+	public float scrollWheelFactor = 0.25f;
+
+	public void Scroll(float delta)
+	{
+		float d = delta * scrollWheelFactor;
+		MoveAbsolute(movement == Movement.Vertical ? new Vector3(0f, d, 0f) : new Vector3(d, 0f, 0f));
+	}
+
 	public void DisableSpring() { }
 }
 

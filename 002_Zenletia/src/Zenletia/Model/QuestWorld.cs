@@ -38,6 +38,7 @@ namespace Zenletia.Model
     /// </summary>
     public enum QuestRewardType
     {
+        NONE = -1,
         GOODS, FRIEND, TREASURE,
         PREMIUM_PET_SPIN_COUPON, GOLD_BOX, SILVER_BOX, BRONZE_BOX, NORMAL_FRIEND_SPIN_COUPON
     }
