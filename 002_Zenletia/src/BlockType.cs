@@ -19,5 +19,7 @@ public enum BlockType {
     TreasureBlock,
     StarPouch,
     KakaoFriends,
-    Collectable
+    Collectable,
+    FOG,
+    DOTORI_BLINK
 }

@@ -147,11 +147,13 @@ public class UIScrollView : MonoBehaviour
 
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
 
-	void Awake() { mStart = transform.localPosition; mStarted = true; }
+	// The first move remembers where the content started.
+	void Remember() { if (!mStarted) { mStart = transform.localPosition; mStarted = true; } }
 
 	// Moves the content; the panel's clip area moves back by the same amount, so it stays in place.
-	public virtual void MoveRelative(Vector3 relative)
+	public void MoveRelative(Vector3 relative)
 	{
+		Remember();
 		transform.localPosition += relative;
 		UIPanel p = panel;
 		if (p != null) p.clipOffset -= new Vector2(relative.x, relative.y);
@@ -167,7 +169,7 @@ public class UIScrollView : MonoBehaviour
 	// Back to where the content started.
 	public void ResetPosition()
 	{
-		if (!mStarted) return;
+		Remember();
 		currentMomentum = Vector3.zero;
 		MoveRelative(mStart - transform.localPosition);
 	}

@@ -181,7 +181,7 @@ using Support;
                     lastWorld.transform.FindChild("LastStage/Button").gameObject.SetActive(clearLastWorld);
                     lastWorld.transform.FindChild("LastStage/Desc").gameObject.SetActive(!clearLastWorld);
                     // The panel is placed 270 units above the gate position of this world.
-                    lastWorld.transform.localPosition = new Vector3(0, worldInfo.gatePosition.y + 270, 0);
+                    lastWorld.transform.localPosition = new Vector3(0, (float)worldInfo.gatePosition.y + 270, 0);
                     lastWorld.SetActive(true);
                 }
             }else{

@@ -1,0 +1,80 @@
+// Stands in for the host's part of the Unity engine: the program's start (loads "Intro", runs the frames).
+using System;
+using System.Reflection;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Valrinor.SDK;
+using Valrinor.SDK.Mock;
+
+namespace Player
+{
+	public static class Start
+	{
+		public static GameServerStandIn Server;
+
+		/// <summary>Starts the game-server stand-in (port 0: a free one), points the game at it and loads "Intro".</summary>
+		public static void Begin(int port = 0)
+		{
+			Server = new GameServerStandIn();
+			Server.Start(port);
+			string url = Server.Url, files = url + "/files";
+			Debug.Log("[Player] game server stand-in at " + url);
+
+			// The SDK's simulation loads its presets when its object wakes; the info desk answer is redefined after that.
+			NZApplication.Initialize();
+			TestEnv.DefineResponse("Valrinor://Infodesk.getCurrentInfodesk",
+				"{\"status\": 200, \"desc\": \"Success\", \"content\": {\"infodesk\": {\"marketUrl\": \"\", \"appOption\": {\"gameServerAddr\": \""
+				+ url + "\", \"cdnAddr1\": \"" + files + "\", \"kakaoCSURL\": \"" + files + "/cs.html\"}}}}");
+			Scenes.Script("Zenletia.Support.Constant")?.GetField("GAME_SERVER_HOST")?.SetValue(null, url);
+
+			EngineHost.SceneLoader = Scenes.Load;
+			EngineHost.LoadScene("Intro");
+
+			Type sdk = Scenes.Script("SdkManager");
+			object manager = sdk == null ? null : UnityEngine.Object.FindObjectOfType(sdk);
+			if (manager != null)
+				foreach (string field in new[] { "noticeCdnAddress", "movieCdnAddress" })
+					sdk.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(manager, files);
+		}
+
+		/// <summary>Runs frames until Application.Quit, the frame limit (0: none) or no scene; paced to real time unless fast.</summary>
+		public static int Run(int frames, bool fast)
+		{
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			int n = 0;
+			while (!EngineHost.QuitRequested && !Scenes.NoScene && (frames <= 0 || n < frames))
+			{
+				EngineHost.RunFrame();
+				n++;
+				int wait = (int)(n * EngineHost.FrameTime * 1000 - clock.ElapsedMilliseconds);
+				if (!fast && wait > 0)
+					Thread.Sleep(wait);
+			}
+			return n;
+		}
+
+		public static int Main(string[] args)
+		{
+			int frames = 0, port = 0;
+			bool fast = false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--frames") frames = int.Parse(args[++i]);
+				else if (args[i] == "--port") port = int.Parse(args[++i]);
+				else if (args[i] == "--fast") fast = true;
+				else
+				{
+					Console.Error.WriteLine("options: [--frames N] [--port N] [--fast]");
+					return 2;
+				}
+			}
+			Begin(port);
+			int n = Run(frames, fast);
+			Debug.Log("[Player] stopped after " + n + " frames in scene \"" + Application.loadedLevelName + "\""
+				+ (EngineHost.QuitRequested ? " (Application.Quit)" : Scenes.NoScene ? " (no such scene)" : ""));
+			Server.Stop();
+			return 0;
+		}
+	}
+}
