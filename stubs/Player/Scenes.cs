@@ -20,12 +20,12 @@ namespace Player
 				Type kept = Script("Zenletia.Support.LineGameManager");
 				if (kept == null || UnityEngine.Object.FindObjectOfType(kept) == null)
 					Make("GameManager", "Zenletia.World.DontDestoryGameObj", "Zenletia.Support.LineGameManager", "ValrinorSdkManager");
-				Make("UI Root", "SceneManager", "UIPanel");
+				Without(Make("UI Root", "SceneManager", "UIPanel"), "menu");
 				Child(Make("IntroManager", "IntroManager"), "Logo/spine", "Spine.Unity.SkeletonAnimation");
 			},
 			["Loading"] = () =>
 			{
-				Make("UI Root", "SceneManager", "UIPanel");
+				Without(Make("UI Root", "SceneManager", "UIPanel"), "menu");
 				Make("LoadingUiRootCreator", "LoadingUiRootCreator");
 				Child(Make("LoadingSceneController", "LoadingSceneController"), "tip/DescLabel", "UILabel");
 			},
@@ -69,6 +69,17 @@ namespace Player
 			foreach (string n in names.Take(names.Length - 1))
 				at = at.Find(n) ?? Attach(Make(n), at).transform;
 			return Attach(Make(names.Last(), scripts), at);
+		}
+
+		// The scene sets no object in that field of its scripts (the placeholder rule had filled it).
+		static void Without(GameObject go, string field)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+				if (c.GetType().GetField(field) is System.Reflection.FieldInfo f && f.GetValue(c) is Component placeholder)
+				{
+					UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+					f.SetValue(c, null);
+				}
 		}
 
 		static GameObject Attach(GameObject go, Transform parent)
