@@ -38,7 +38,7 @@ namespace Player
 					sdk.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(manager, files);
 		}
 
-		/// <summary>Runs frames until Application.Quit, the frame limit (0: none) or no scene; paced to real time unless fast.</summary>
+		/// <summary>Runs frames until Application.Quit, the frame limit (0: none) or no scene; paced to real time, or 1 ms apart when fast.</summary>
 		public static int Run(int frames, bool fast)
 		{
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
@@ -47,8 +47,8 @@ namespace Player
 			{
 				EngineHost.RunFrame();
 				n++;
-				int wait = (int)(n * EngineHost.FrameTime * 1000 - clock.ElapsedMilliseconds);
-				if (!fast && wait > 0)
+				int wait = fast ? 1 : (int)(n * EngineHost.FrameTime * 1000 - clock.ElapsedMilliseconds);
+				if (wait > 0)
 					Thread.Sleep(wait);
 			}
 			return n;

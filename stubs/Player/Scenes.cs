@@ -20,28 +20,38 @@ namespace Player
 				Type kept = Script("Zenletia.Support.LineGameManager");
 				if (kept == null || UnityEngine.Object.FindObjectOfType(kept) == null)
 					Make("GameManager", "Zenletia.World.DontDestoryGameObj", "Zenletia.Support.LineGameManager", "ValrinorSdkManager");
-				Without(Make("UI Root", "SceneManager", "UIPanel"), "menu");
+				Set(Make("UI Root", "SceneManager", "UIPanel"), "menu", null);
 				Child(Make("IntroManager", "IntroManager"), "Logo/spine", "Spine.Unity.SkeletonAnimation");
 			},
 			["Loading"] = () =>
 			{
-				Without(Make("UI Root", "SceneManager", "UIPanel"), "menu");
+				Set(Make("SceneManager", "SceneManager", "UIPanel"), "menu", null);
 				Make("LoadingUiRootCreator", "LoadingUiRootCreator");
 				Child(Make("LoadingSceneController", "LoadingSceneController"), "tip/DescLabel", "UILabel");
 			},
-			["World"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator"); Make("WorldInitializer", "Zenletia.World.WorldInitializer"); },
-			["Ingame"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
-			["Battle"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
-			["QuestWorld"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("QuestWorldUiRootCreator", "Zenletia.Quest.QuestWorldUiRootCreator"); Make("QuestWorldManager", "Zenletia.Quest.QuestWorldManager"); },
-			["MoleGame"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("MoleGameUiRootCreator", "Zenletia.Game.MoleGameUiRootCreator"); Make("MoleGameManager", "MoleGameManager"); },
-			["Tutorial"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); Make("TutorialUiRootCreator", "Zenletia.Tutorial.TutorialUiRootCreator"); },
-			["Notice"] = () => { Make("SceneManager", "SceneManager", "UIPanel"); },
+			["World"] = () =>
+			{
+				GameObject menu = Root();
+				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
+				Set(Make("WorldInitializer", "Zenletia.World.WorldInitializer"), "menu", menu);
+			},
+			["Ingame"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
+			["Battle"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
+			["QuestWorld"] = () =>
+			{
+				GameObject menu = Root();
+				Make("QuestWorldUiRootCreator", "Zenletia.Quest.QuestWorldUiRootCreator");
+				Set(Make("QuestWorldManager", "Zenletia.Quest.QuestWorldManager"), "menu", menu);
+			},
+			["MoleGame"] = () => { Root(); Make("MoleGameUiRootCreator", "Zenletia.Game.MoleGameUiRootCreator"); Make("MoleGameManager", "MoleGameManager"); },
+			["Tutorial"] = () => { Root(); Make("TutorialUiRootCreator", "Zenletia.Tutorial.TutorialUiRootCreator"); },
+			["Notice"] = () => { Root(); },
 		};
 
 		/// <summary>EngineHost.SceneLoader: creates the scene's entry objects.</summary>
 		public static void Load(string name)
 		{
-			Debug.Log("[Player] scene \"" + name + "\"");
+			Debug.Log("[Player] frame " + Time.frameCount + ": scene \"" + name + "\"");
 			if (table.TryGetValue(name, out Action make)) make();
 			else { Debug.LogError("[Player] no scene \"" + name + "\""); NoScene = true; }
 		}
@@ -71,14 +81,53 @@ namespace Player
 			return Attach(Make(names.Last(), scripts), at);
 		}
 
-		// The scene sets no object in that field of its scripts (the placeholder rule had filled it).
-		static void Without(GameObject go, string field)
+		// A scene's SceneManager, with its menu.
+		static GameObject Root()
+		{
+			return Menu(Make("SceneManager", "SceneManager", "UIPanel"));
+		}
+
+		// The menu that the SceneManager's field holds, named and with the children Menu looks up by path.
+		static GameObject Menu(GameObject sceneManager)
+		{
+			GameObject menu = Field(sceneManager, "menu");
+			if (menu == null) return null;
+			menu.name = "Menu";
+			foreach (string path in new[] { "Bottom/Post/New", "Bottom/Treasure/New", "Bottom/Treasure/LightTop", "Bottom/Treasure/LightBottom", "Bottom/Setting/New" })
+				Child(menu, path);
+			Child(menu, "Bottom/Treasure/Icon", "UISpriteAnimation");
+			Child(menu, "specialShop/DiscountRate", "UILabel");
+			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
+			foreach (string effect in new[] { "heartEffect", "gemEffect", "coinEffect" })
+				if (Field(menu, effect) is GameObject go)
+				{
+					Child(go, "Icon");
+					Child(go, "IconShadow");
+					Child(go, "spine", "Spine.Unity.SkeletonAnimation");
+				}
+			return menu;
+		}
+
+		// The object held in the field of one of go's scripts.
+		static GameObject Field(GameObject go, string field)
 		{
 			foreach (Component c in go.GetComponents<Component>())
-				if (c.GetType().GetField(field) is System.Reflection.FieldInfo f && f.GetValue(c) is Component placeholder)
+				switch (c.GetType().GetField(field)?.GetValue(c))
 				{
-					UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
-					f.SetValue(c, null);
+					case Component held: return held.gameObject;
+					case GameObject held: return held;
+				}
+			return null;
+		}
+
+		// The field of go's scripts holds target's component of that type (null: nothing) instead of its own placeholder.
+		static void Set(GameObject go, string field, GameObject target)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+				if (c.GetType().GetField(field) is System.Reflection.FieldInfo f && f.GetValue(c) is Component own)
+				{
+					UnityEngine.Object.DestroyImmediate(own.gameObject);
+					f.SetValue(c, target == null ? null : target.GetComponent(f.FieldType));
 				}
 		}
 

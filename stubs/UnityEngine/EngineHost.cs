@@ -96,6 +96,7 @@ namespace UnityEngine
 			Coroutines.Run(false);
 			OnFrame?.Invoke();
 			CallAll("LateUpdate");
+			CallAll("OnGUI");
 			Coroutines.Run(true);
 			foreach (var d in pendingDestroys.ToArray())
 				if (d.due <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.obj); }
