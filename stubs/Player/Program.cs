@@ -16,6 +16,7 @@ namespace Player
 		/// <summary>Starts the game-server stand-in (port 0: a free one), points the game at it and loads "Intro".</summary>
 		public static void Begin(int port = 0)
 		{
+			Scenes.NoScene = false;
 			Server = new GameServerStandIn();
 			Server.Start(port);
 			string url = Server.Url, files = url + "/files";

@@ -1,0 +1,69 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using GameServer;
+using Zenletia.Common;
+using Zenletia.Model;
+using Zenletia.Support;
+using Xunit;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>ApiRequest as the game calls it, once the start has reached the World scene.</summary>
+	[Collection("engine")]
+	public class ApiRequestTests : GameTest
+	{
+		GameServerStandIn server;
+
+		/// <summary>Points the game at a server of the test's own that answers the service check with this body.</summary>
+		void Answer(string body)
+		{
+			string folder = Path.Combine(dataPath, "server");
+			Directory.CreateDirectory(Path.Combine(folder, "api", "service"));
+			File.WriteAllText(Path.Combine(folder, "api", "service", "check.json"), body);
+			server = new GameServerStandIn { Folder = folder };
+			server.Start(0);
+			Constant.GAME_SERVER_HOST = server.Url;
+		}
+
+		public override void Dispose()
+		{
+			if (server != null)
+				server.Stop();
+			base.Dispose();
+		}
+
+		[Fact]
+		public void SuccessGivesTheBodysResultAndSetsTheSharedState()
+		{
+			StartToWorld();
+			Answer("{\"code\":200,\"result\":{\"user\":{\"sessionKey\":\"fresh-session\",\"totalCoin\":321},"
+				+ "\"inplayProducts\":[{\"productId\":\"inplay-1\"}]}}");
+			Result result = null;
+			bool failed = false;
+			ApiRequest.CheckService().Call(r => result = r, e => failed = true);
+			Assert.True(RunUntil(() => result != null || failed));
+
+			Assert.False(failed);
+			Assert.Equal(321, result.user.totalCoin);
+			Assert.Equal("fresh-session", LineGameManager.instance.GetUser().sessionKey);
+			Assert.Equal("inplay-1", SharedData.instance.inplayProducts[0].productId);
+		}
+
+		[Fact]
+		public void ErrorEnvelopeGoesToTheErrorRoutingNotToTheSuccessCallback()
+		{
+			StartToWorld();
+			Answer("{\"code\":978,\"msg\":\"already charged\",\"result\":{}}");
+			bool succeeded = false;
+			ApiErrorType? error = null;
+			ApiRequest.CheckService().Call(r => succeeded = true, e => error = e);
+			Assert.True(RunUntil(() => succeeded || error != null));
+
+			Assert.False(succeeded);
+			Assert.Equal(ApiErrorType.PAYMENT_ALREADY_CHARGED, error);
+		}
+	}
+}
