@@ -27,16 +27,18 @@ namespace Player
 			TestEnv.DefineResponse("Valrinor://Infodesk.getCurrentInfodesk",
 				"{\"status\": 200, \"desc\": \"Success\", \"content\": {\"infodesk\": {\"marketUrl\": \"\", \"appOption\": {\"gameServerAddr\": \""
 				+ url + "\", \"cdnAddr1\": \"" + files + "\", \"kakaoCSURL\": \"" + files + "/cs.html\"}}}}");
-			Scenes.Script("Zenletia.Support.Constant")?.GetField("GAME_SERVER_HOST")?.SetValue(null, url);
+			Zenletia.Support.Constant.GAME_SERVER_HOST = url;
 
 			EngineHost.SceneLoader = Scenes.Load;
 			EngineHost.LoadScene("Intro");
 
-			Type sdk = Scenes.Script("SdkManager");
-			object manager = sdk == null ? null : UnityEngine.Object.FindObjectOfType(sdk);
-			if (manager != null)
-				foreach (string field in new[] { "noticeCdnAddress", "movieCdnAddress" })
-					sdk.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(manager, files);
+			// The download addresses on the scene's SDK manager (the notice address has no setter).
+			SdkManager sdk = UnityEngine.Object.FindObjectOfType<SdkManager>();
+			if (sdk != null)
+			{
+				sdk.movieCdnAddress = files;
+				typeof(SdkManager).GetField("noticeCdnAddress", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sdk, files);
+			}
 		}
 
 		/// <summary>Runs frames until Application.Quit, the frame limit (0: none) or no scene; paced to real time, or 1 ms apart when fast.</summary>

@@ -27,23 +27,89 @@ namespace Player
 			{
 				Set(Make("SceneManager", "SceneManager", "UIPanel"), "menu", null);
 				Make("LoadingUiRootCreator", "LoadingUiRootCreator");
-				Child(Make("LoadingSceneController", "LoadingSceneController"), "tip/DescLabel", "UILabel");
+				GameObject loading = Make("LoadingSceneController", "LoadingSceneController");
+				Child(loading, "tip/DescLabel", "UILabel");
+				// What the equipment view before a game finds by path: the equipped friend and three treasure slots.
+				Child(loading, "Equipment/Friends/FriendsTexture");
+				Child(loading, "Equipment/Friends/p", "CenterAlign");
+				Child(loading, "Equipment/Friends/p/StarSprite", "UISprite");
+				Child(loading, "Equipment/Friends/p/NameLabel", "UILabel");
+				Child(loading, "Equipment/Friends/LevelLabel", "UILabel");
+				for (int i = 1; i <= 3; i++)
+				{
+					string slot = "Equipment/Treasure/TreasureSlot" + i + "/";
+					Child(loading, slot + "EquipPossibleBgSprite");
+					Child(loading, slot + "EquipImpossibleBgSprite");
+					Child(loading, slot + "Equiped/TreasureTexture", "UITexture");
+					Child(loading, slot + "Equiped/StarSprite", "UISprite");
+					Child(loading, slot + "Equiped/NameLabel", "UILabel");
+					Child(loading, slot + "Equiped/LevelLabel", "UILabel");
+				}
 			},
 			["World"] = () =>
 			{
 				GameObject menu = Root();
 				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
 				Set(Make("WorldInitializer", "Zenletia.World.WorldInitializer"), "menu", menu);
+				Make("HeartManager", "HeartManager");
 			},
-			["Ingame"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
+			["Ingame"] = () =>
+			{
+				// The board's floor, which BlockManager finds under the SceneManager.
+				Child(Root().transform.parent.gameObject, "BlockGrid/Floor1");
+				Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator");
+			},
 			["Battle"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
 			["QuestWorld"] = () =>
 			{
 				GameObject menu = Root();
 				Make("QuestWorldUiRootCreator", "Zenletia.Quest.QuestWorldUiRootCreator");
-				Set(Make("QuestWorldManager", "Zenletia.Quest.QuestWorldManager"), "menu", menu);
+				// The manager sits beside the map, which it reaches from its parent; its five stage gates are on the map's panel.
+				GameObject coins = Make("CoinManager", "CoinManager");
+				Put(coins, "menu", menu);
+				UnityEngine.Object.DestroyImmediate(Field(coins, "header"));   // no header over the map
+				GameObject root = Make("QuestWorld"), manager = Make("QuestWorldManager", "Zenletia.Quest.QuestWorldManager");
+				GameObject panel = Child(root, "WorldMap/WorldPanel", "UIPanel", "UIScrollView");
+				Child(panel, "Reward/Gift");
+				Attach(manager, root.transform);
+				Set(manager, "menu", menu);
+				Put(manager, "worldPanel", panel);
+				GameObject[] gates = Enumerable.Range(1, 5).Select(i => Child(panel, "Stage" + i, "Zenletia.World.StageGate")).ToArray();
+				foreach (GameObject gate in gates)
+				{
+					Field(gate, "stageGateSprite").AddComponent(Script("TweenScale"));
+					UnityEngine.Object.DestroyImmediate(Field(gate, "grades"));   // made on the first grade
+					Put(gate, "grades", null);
+				}
+				Put(manager, "stages", gates);
+				Child(Field(manager, "initDim"), "Dim", "TweenAlpha");
 			},
-			["MoleGame"] = () => { Root(); Make("MoleGameUiRootCreator", "Zenletia.Game.MoleGameUiRootCreator"); Make("MoleGameManager", "MoleGameManager"); },
+			["MoleGame"] = () =>
+			{
+				Root();
+				Make("MoleGameUiRootCreator", "Zenletia.Game.MoleGameUiRootCreator");
+				Make("Camera", "UnityEngine.Camera");
+				// The board: the manager, its touch input and its layer on one object, with what the layer and the holes find by path.
+				GameObject board = Make("MoleGameManager", "MoleGameManager", "TouchInputManager", "MoleGameLayer");
+				foreach (string line in new[] { "TimeOver", "Dim", "PauseButton:UIButton", "Background/SideBgSprite:UISprite",
+					"Background/LightLSprite:UISprite:CustomSpriteAnimation", "Background/LightRSprite:UISprite:CustomSpriteAnimation",
+					"Background/BgLightSprite", "Background/BoardWarnSpine", "Background/BoardNeonDecoSpine",
+					"StageInfo/TimeLabel:UILabel:TweenScale", "StageInfo/ScoreLabel:UILabel:TweenScale:TweenRotation",
+					"StageInfo/LostScoreLabel:UILabel:TweenPosition", "StageInfo/CoinCounter/CountLabel:UILabel",
+					"StageInfo/CoinCounter/GainSpineEffect:Spine.Unity.SkeletonAnimation", "StageInfo/StarGauge:UISlider",
+					"StageInfo/StarGauge/GaugeSprite:UISprite", "Stage/Smoke_3x3:TweenScale", "Stage/Smoke_2x3:TweenScale",
+					"Stage/Smoke_3x2:TweenScale", "Stage/Smoke_2x2:TweenScale", "Stage/MoleHole:MoleHole",
+					"Stage/MoleHole/MoleSprite:UISprite:CustomSpriteAnimation", "Stage/MoleHole/MoleSprite/HelmetSprite:UISprite:MoleHelmet",
+					"Stage/MoleHole/HoleFrontSprite:UISprite", "Stage/MoleHole/ThrowingHelmet:TweenPosition", "Stage/MoleHole/HitSprite:TweenScale",
+					"Stage/MoleHole/HitSpine:Spine.Unity.SkeletonAnimation", "Stage/MoleHole/CoinSprite:TweenPosition" })
+				{
+					string[] parts = line.Split(':');
+					Child(board, parts[0], parts.Skip(1).ToArray());
+				}
+				foreach (string star in new[] { "StarSprite2", "StarSprite3" })
+					foreach (string part in new[] { "", "/ItemIconSprite", "/BonusBoxSprite" })
+						Child(board, "StageInfo/StarGauge/" + star + part, "UISprite");
+			},
 			["Tutorial"] = () => { Root(); Make("TutorialUiRootCreator", "Zenletia.Tutorial.TutorialUiRootCreator"); },
 			["Notice"] = () => { Root(); },
 		};
@@ -98,12 +164,14 @@ namespace Player
 			Child(menu, "Bottom/Treasure/Icon", "UISpriteAnimation");
 			Child(menu, "specialShop/DiscountRate", "UILabel");
 			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
+			// The top bar is a panel: the layers shown over the map re-sort it.
+			Field(menu, "top").AddComponent<UIPanel>();
 			foreach (string effect in new[] { "heartEffect", "gemEffect", "coinEffect" })
 				if (Field(menu, effect) is GameObject go)
 				{
 					Child(go, "Icon");
 					Child(go, "IconShadow");
-					Child(go, "spine", "Spine.Unity.SkeletonAnimation");
+					Child(go, "spine", "Spine.Unity.SkeletonAnimation", "UnityEngine.MeshRenderer");
 				}
 			return menu;
 		}
@@ -129,6 +197,13 @@ namespace Player
 					UnityEngine.Object.DestroyImmediate(own.gameObject);
 					f.SetValue(c, target == null ? null : target.GetComponent(f.FieldType));
 				}
+		}
+
+		// The field of go's scripts holds value.
+		static void Put(GameObject go, string field, object value)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+				c.GetType().GetField(field)?.SetValue(c, value);
 		}
 
 		static GameObject Attach(GameObject go, Transform parent)

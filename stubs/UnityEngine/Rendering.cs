@@ -121,11 +121,12 @@ namespace UnityEngine
 		void Resize(int w, int h) { width = w; height = h; pixels = new Color[Math.Max(0, w * h)]; }
 		public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
 		public Color[] GetPixels() => (Color[])pixels.Clone();
+		// A blank placeholder stands for art of unknown size: what lies beyond it reads as clear.
 		public Color[] GetPixels(int x, int y, int w, int h)
 		{
-			if (x < 0 || y < 0 || x + w > width || y + h > height) throw new ArgumentException("Texture rectangle is out of bounds");
+			if (x < 0 || y < 0) throw new ArgumentException("Texture rectangle is out of bounds");
 			var r = new Color[w * h];
-			for (int j = 0; j < h; j++) Array.Copy(pixels, (y + j) * width + x, r, j * w, w);
+			for (int j = 0; j < h && y + j < height; j++) Array.Copy(pixels, (y + j) * width + x, r, j * w, Math.Max(0, Math.Min(w, width - x)));
 			return r;
 		}
 		public void SetPixels(Color[] c) => Array.Copy(c, pixels, Math.Min(c.Length, pixels.Length));

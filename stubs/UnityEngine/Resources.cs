@@ -39,10 +39,11 @@ namespace UnityEngine
 				return file == null ? null : new TextAsset(File.ReadAllBytes(file));
 			}
 			var leaf = Path.GetFileNameWithoutExtension(path);
-			if (type == typeof(GameObject)) return PrefabTable.Template(leaf);
+			var prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? FindFile(folder, path, anyDepth) : null;
+			if (type == typeof(GameObject)) return PrefabTable.Template(leaf, prefab);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				var go = PrefabTable.Template(leaf);
+				var go = PrefabTable.Template(leaf, prefab);
 				return go.GetComponent(type) ?? (type.IsAbstract ? null : go.AddComponent(type));
 			}
 			return type.IsAbstract ? null : Blank(type);

@@ -35,8 +35,18 @@ namespace UnityEngine
 
 		public Transform Find(string n)
 		{
+			// A leading slash starts the path at the scene's root objects.
+			if (n.StartsWith("/"))
+			{
+				var path = n.Substring(1).Split('/', 2);
+				foreach (var g in EngineHost.LiveObjects())
+					if (g.transform.par == null && g.name == path[0])
+						return path.Length == 1 ? g.transform : g.transform.Find(path[1]);
+				return null;
+			}
 			var t = this;
-			foreach (var part in n.Split('/'))
+			// A trailing slash ends the path ("Start/Progress/" finds Progress).
+			foreach (var part in n.Split('/', System.StringSplitOptions.RemoveEmptyEntries))
 			{
 				Transform next = null;
 				foreach (var c in t.children) if (c.name == part) { next = c; break; }

@@ -3,13 +3,10 @@ public enum FRIEND_GRADE
 {
 	NONE = 0,
 
-	/// <summary>
-	/// Numbering runs opposite to the names: FIVE is 1, ONE is 5.
-	/// </summary>
-	FIVE = 1,
-	FOUR = 2,
+	FIVE = 5,
+	FOUR = 4,
 	THREE = 3,
-	TWO = 4,
-	ONE = 5,
+	TWO = 2,
+	ONE = 1,
 }
 }
