@@ -232,7 +232,7 @@ public class IntroManager : MonoBehaviour
             loginHash.Add("friendMids", SdkManager.instance.GetFriendMids());
 
             Logger.LogWarning(
-                string.Format("Token : {0}\nValrinor Id : {1}\nKakao mId : ", 
+                string.Format("Token : {0}\nValrinor Id : {1}\nKakao mId : {2}", 
                 "(hidden)",
                 SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID),
                 SdkManager.instance.GetUserID(SdkManager.UserIdType.KAKAO_GAME_ID)));
