@@ -65,5 +65,29 @@ namespace Zenletia.Tests
 			Assert.False(succeeded);
 			Assert.Equal(ApiErrorType.PAYMENT_ALREADY_CHARGED, error);
 		}
+
+		[Fact]
+		public void TimeoutShowsTheRetryPopupAndCallsNoCallback()
+		{
+			StartToWorld();
+			// A server that takes the connection and never answers.
+			TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			try
+			{
+				Constant.GAME_SERVER_HOST = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port;
+				TimeoutManager.instance.requestTimeoutForDev = 0.5f;
+				bool called = false;
+				ApiRequest.CheckService().Call(r => called = true, e => called = true);
+
+				Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is PopupLayer, 10));
+				RunFrames(10);
+				Assert.False(called);
+			}
+			finally
+			{
+				silent.Stop();
+			}
+		}
 	}
 }
