@@ -894,13 +894,13 @@ public class MoleGameManager : MonoBehaviour {
 		List<KeyValuePair<int, int>> randomPos = new List<KeyValuePair<int, int>> ();
 		for(int row = 0; row < MOLE_COUNT_ROW; row++){
 			for(int col = 0; col < MOLE_COUNT_COL; col++){
-				if(moleHoles[row][col].currentState == MoleHoleStateType.HIDE){
+				if(moleHoles[row][col].currentState == MoleHoleStateType.EMPTY){
 					randomPos.Add(new KeyValuePair<int, int> (row, col));
 				}
 			}
 		}
 
-		// When fewer hidden holes are free than requested, this tic spawns nothing at all rather
+		// When fewer empty holes are free than requested, this tic spawns nothing at all rather
 		// than a partial batch.
 		if(randomPos.Count < generateCount)
 			return;

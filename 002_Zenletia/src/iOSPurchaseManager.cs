@@ -16,10 +16,12 @@ public class iOSPurchaseManager : SingletonGameobject<iOSPurchaseManager>
 
 	void OnEnable()
 	{
+		IOSInAppPurchaseManager.OnTransactionComplete += onTransactionComplete;
 	}
 
 	void OnDisable()
 	{
+		IOSInAppPurchaseManager.OnTransactionComplete -= onTransactionComplete;
 	}
 
 	#endregion

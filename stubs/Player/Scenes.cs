@@ -50,13 +50,20 @@ namespace Player
 			{
 				GameObject menu = Root();
 				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
-				Set(Make("WorldInitializer", "Zenletia.World.WorldInitializer"), "menu", menu);
+				GameObject world = Make("WorldInitializer", "Zenletia.World.WorldInitializer");
+				Set(world, "menu", menu);
+				Field(world, "panelScrollView").AddComponent<UIPanel>();   // the map's scroll view clips with its panel
 				Make("HeartManager", "HeartManager");
+				// The coins, hearts and badges on the menu (no header over the map).
+				GameObject coins = Make("CoinManager", "CoinManager");
+				Put(coins, "menu", menu);
+				UnityEngine.Object.DestroyImmediate(Field(coins, "header"));
 			},
 			["Ingame"] = () =>
 			{
 				// The board's floor, which BlockManager finds under the SceneManager.
 				Child(Root().transform.parent.gameObject, "BlockGrid/Floor1");
+				Make("Main Camera", "UnityEngine.Camera");
 				Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator");
 			},
 			["Battle"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
@@ -107,8 +114,11 @@ namespace Player
 					Child(board, parts[0], parts.Skip(1).ToArray());
 				}
 				foreach (string star in new[] { "StarSprite2", "StarSprite3" })
-					foreach (string part in new[] { "", "/ItemIconSprite", "/BonusBoxSprite" })
-						Child(board, "StageInfo/StarGauge/" + star + part, "UISprite");
+				{
+					Child(board, "StageInfo/StarGauge/" + star, "UISprite");
+					Child(board, "StageInfo/StarGauge/" + star + "/ItemIconSprite", "UISprite", "TweenPosition");
+					Child(board, "StageInfo/StarGauge/" + star + "/BonusBoxSprite", "UISprite", "TweenRotation");
+				}
 			},
 			["Tutorial"] = () => { Root(); Make("TutorialUiRootCreator", "Zenletia.Tutorial.TutorialUiRootCreator"); },
 			["Notice"] = () => { Root(); },
@@ -150,7 +160,7 @@ namespace Player
 		// A scene's SceneManager, with its menu.
 		static GameObject Root()
 		{
-			return Menu(Make("SceneManager", "SceneManager", "UIPanel"));
+			return Menu(Make("SceneManager", "SceneManager", "UIPanel", "UIRoot"));
 		}
 
 		// The menu that the SceneManager's field holds, named and with the children Menu looks up by path.
@@ -166,6 +176,10 @@ namespace Player
 			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
 			// The top bar is a panel: the layers shown over the map re-sort it.
 			Field(menu, "top").AddComponent<UIPanel>();
+			// The shop's promotion badges sit in one grid, which the world's promotions re-lay.
+			GameObject badges = Child(menu, "Right/Events", "UIGrid");
+			foreach (string badge in new[] { "gemBonusEvent", "gemDiscountEvent", "coinBonusEvent", "coinDiscountEvent", "heartBonusEvent", "heartDiscountEvent" })
+				Attach(Field(menu, badge), badges.transform);
 			foreach (string effect in new[] { "heartEffect", "gemEffect", "coinEffect" })
 				if (Field(menu, effect) is GameObject go)
 				{

@@ -126,7 +126,9 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears scenes, time, queues and the Quit flag.</summary>
 		public static void Reset()
 		{
-			foreach (var go in LiveObjects()) if (go.transform.parent == null) DestroyNow(go);
+			// Again while OnDisable/OnDestroy made new objects (e.g. a singleton asked for once more).
+			while (LiveObjects().Any(g => g.transform.parent == null))
+				foreach (var go in LiveObjects()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); pendingDestroys.Clear();
 			Coroutines.all.Clear(); Invokes.list.Clear();
 			pendingScene = null; pendingSceneOp = null; deferred = null;

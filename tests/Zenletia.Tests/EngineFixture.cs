@@ -25,6 +25,8 @@ namespace Zenletia.Tests
 			Directory.CreateDirectory(dataPath);
 			EngineHost.PersistentDataPath = dataPath;
 			PlayerPrefs.DeleteAll();
+			// The SDK simulation keeps its answers across engine runs: each test starts from its presets.
+			Valrinor.SDK.Mock.NZMock.Initialize();
 		}
 
 		/// <summary>Runs frames until the condition holds; false when it didn't within the time given.</summary>

@@ -30,12 +30,17 @@ namespace Zenletia.Tests
 			listener.Start();
 			Task.Run(() =>
 			{
-				HttpListenerContext context = listener.GetContext();
-				using (var reader = new StreamReader(context.Request.InputStream))
-					received = context.Request.Url.AbsolutePath + " " + reader.ReadToEnd();
-				byte[] body = Encoding.UTF8.GetBytes("{\"code\":200,\"result\":{}}");
-				context.Response.OutputStream.Write(body, 0, body.Length);
-				context.Response.Close();
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try { context = listener.GetContext(); } catch (System.Exception) { return; }
+					using (var reader = new StreamReader(context.Request.InputStream))
+						if (context.Request.Url.AbsolutePath == "/api/game/save")
+							received = reader.ReadToEnd();
+					byte[] body = Encoding.UTF8.GetBytes("{\"code\":200,\"result\":{}}");
+					context.Response.OutputStream.Write(body, 0, body.Length);
+					context.Response.Close();
+				}
 			});
 			Constant.GAME_SERVER_HOST = "http://127.0.0.1:" + port;
 		}
@@ -60,7 +65,7 @@ namespace Zenletia.Tests
 			ListenForSave();
 			GameResultTemporaryStorage.RestoreResultData();
 			Assert.True(RunUntil(() => !PlayerPrefs.HasKey("RecentResult")));
-			Assert.Equal("/api/game/save " + Result, received);
+			Assert.Equal(Result, received);
 		}
 
 		[Fact]

@@ -223,11 +223,11 @@ namespace Zenletia.Support
             {
                 bool isWideLinePosition = true;
 
-                if (currentPhaseData.map[0][x] == 0 || currentPhaseData.map[0][x] == (int)BlockType.Obstacle)
+                if (currentPhaseData.map[0][x] == 0 || BlockRange.GetBlockTypeByNo(currentPhaseData.map[0][x]) == BlockType.Obstacle)
                 {
                     for (int y = 1; y < 13; ++y)
                     {
-                        if (currentPhaseData.map[y][x] != 0 && currentPhaseData.map[y][x] != (int)BlockType.Obstacle)
+                        if (currentPhaseData.map[y][x] != 0 && BlockRange.GetBlockTypeByNo(currentPhaseData.map[y][x]) != BlockType.Obstacle)
                         {
                             isWideLinePosition = false;
                             break;
@@ -354,7 +354,7 @@ namespace Zenletia.Support
 
             int obstacle = currentPhaseData.map[0][0];
 
-            if (obstacle == (int)BlockType.Obstacle)
+            if (BlockRange.GetBlockTypeByNo(obstacle) == BlockType.Obstacle)
             {
                 return true;
             }

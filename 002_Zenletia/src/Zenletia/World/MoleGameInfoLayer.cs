@@ -69,9 +69,9 @@ namespace Zenletia.World
 			{
 				for (int i = 0; i < moles.Count; i++)
 				{
-					if (moles[i].currentState == MoleHoleStateType.HIDE)
+					if (moles[i].currentState == MoleHoleStateType.EMPTY)
 					{
-						// Each second, every hidden hole gets a mole, with a 20% chance of the
+						// Each second, every empty hole gets a mole, with a 20% chance of the
 						// special kind.
 						moles[i].GenerateMole(Random.Range(0.0f, 1.0f) < 0.2f);
 					}

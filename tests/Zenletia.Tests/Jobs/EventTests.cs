@@ -1,0 +1,173 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Zenletia.Support;
+using Zenletia.World;
+using Xunit;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>The events: daily missions, attendance, the puzzle events and the event notices.</summary>
+	[Collection("engine")]
+	public class EventTests : GameTest
+	{
+		/// <summary>Has the game server answer from a copy of its folder, with these bodies replaced.</summary>
+		void Bodies(params string[] pathsAndBodies)
+		{
+			string folder = Path.Combine(dataPath, "server"), from = Player.Start.Server.Folder;
+			foreach (string file in from == folder ? new string[0] : Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(folder, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to, true);
+			}
+			for (int i = 0; i < pathsAndBodies.Length; i += 2)
+			{
+				string to = Path.Combine(folder, "api", pathsAndBodies[i] + ".json");
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.WriteAllText(to, pathsAndBodies[i + 1]);
+			}
+			Player.Start.Server.Folder = folder;
+		}
+
+		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
+		static string With(string path, string field, string json, string into = "result")
+		{
+			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
+			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
+		}
+
+		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button.</summary>
+		T OpenEvent<T>(int puzzleType, string puzzleEventResult) where T : WindowBase
+		{
+			StartGame();
+			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1700000000000, \"puzzleType\": "
+					+ puzzleType + ", \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}]}"),
+				"puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
+			RunFrames(30);
+			Object.FindObjectOfType<Menu>().SendMessage("OnEventProgress");
+			T layer = null;
+			Assert.True(RunUntil(() => (layer = SceneManager.instance.layerManagerHistories.OfType<T>().FirstOrDefault()) != null && !SceneManager.instance.onPlayAnim));
+			RunFrames(5);
+			return layer;
+		}
+
+		static string Label(Transform row, string path)
+		{
+			return row.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void DailyMissionsShowTheServersProgressAndAClaimCompletesTheMission()
+		{
+			StartToWorld();
+			Bodies("dailymission/list", "{\"code\":200,\"result\":{\"dailyMissionResetRemainSeconds\":3601,\"dailyMissions\":["
+					+ "{\"dailyMissionType\":1,\"progress\":2,\"maxProgress\":5,\"rewardExists\":false,\"rewardGoodsType\":1,\"rewardAmount\":100},"
+					+ "{\"dailyMissionType\":2,\"progress\":3,\"maxProgress\":3,\"rewardExists\":true,\"rewardGoodsType\":1,\"rewardAmount\":50},"
+					+ "{\"dailyMissionType\":99,\"progress\":1,\"maxProgress\":3,\"rewardExists\":true,\"rewardGoodsType\":3,\"rewardAmount\":5}]}}",
+				"dailymission/reward", "{\"code\":200,\"result\":{\"dailyMissionResetRemainSeconds\":3500,\"dailyMissions\":["
+					+ "{\"dailyMissionType\":1,\"progress\":2,\"maxProgress\":5,\"rewardExists\":false,\"rewardGoodsType\":1,\"rewardAmount\":100},"
+					+ "{\"dailyMissionType\":2,\"progress\":-1,\"maxProgress\":3,\"rewardExists\":false,\"rewardGoodsType\":1,\"rewardAmount\":50},"
+					+ "{\"dailyMissionType\":99,\"progress\":2,\"maxProgress\":3,\"rewardExists\":true,\"rewardGoodsType\":3,\"rewardAmount\":5}]}}");
+
+			// As the menu's daily mission button does.
+			SceneManager.instance.ShowLayer("DailyMissionLayer", SceneManager.HidePrevLayerType.ONE, null);
+			DailyMissionLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<DailyMissionLayer>()) != null
+				&& layer.GetComponentsInChildren<DailyMissionItem>().Length == 3));
+			Transform list = layer.transform.Find("DailyMissionList"), allClear = layer.transform.Find("AllClearMission");
+			// The template row is hidden; one clone per ordinary mission, in the server's order.
+			Transform[] rows = list.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
+			Assert.Equal(2, rows.Length);
+			Assert.Equal("2/[FFF900]5[-]", Label(rows[0], "ProgressSlider/ProgressLabel"));
+			Assert.True(rows[0].Find("Progress").gameObject.activeSelf);
+			Assert.True(rows[1].Find("Accept").gameObject.activeSelf);
+			Assert.Equal("x50", Label(rows[1], "Accept/RewardAcceptLabel"));
+			Assert.Equal("1/[FFF900]3[-]", Label(allClear, "ProgressSlider/ProgressLabel"));
+
+			// The accept button.
+			rows[1].SendMessage("OnClickAcceptReward");
+			Assert.True(RunUntil(() => rows[1].Find("Complete").gameObject.activeSelf));
+			Assert.False(rows[1].Find("Accept").gameObject.activeSelf);
+			Assert.Equal("3/[FFF900]3[-]", Label(rows[1], "ProgressSlider/ProgressLabel"));
+			Assert.Equal("2/[FFF900]3[-]", Label(allClear, "ProgressSlider/ProgressLabel"));
+		}
+
+		[Fact]
+		public void EventButtonShowsTheJigsawWithThePiecesCollected()
+		{
+			EventPuzzleLayer layer = OpenEvent<EventPuzzleLayer>((int)PuzzleType.JIGSAW,
+				"\"puzzleEventResult\": {\"gainPuzzles\": [0, 3, 5], \"gainRewardCount\": 0}");
+			Assert.Equal("3/12", layer.transform.Find("Reward/ProgressBar/SliderTop/Text").GetComponent<UILabel>().text);
+			Assert.True(layer.transform.Find("Reward/RewardInfo").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("Reward/RewardClear").gameObject.activeSelf);
+			// The menu remembers which event's icon was seen.
+			Assert.Equal("1700000000000:2", PlayerPrefs.GetString("eventIcon"));
+		}
+
+		[Fact]
+		public void EventThatHasEndedShowsTheAlertInsteadOfTheAlphabet()
+		{
+			// The server has no result for an event that is over.
+			EventAlphabetLayer layer = OpenEvent<EventAlphabetLayer>((int)PuzzleType.ALPHABET, "");
+			Zenletia.Common.PopupLayer alert = null;
+			Assert.True(RunUntil(() => (alert = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null));
+			Assert.Equal("Text.Event.Alert", alert.generalText.text);
+			Assert.False(layer.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void NewPlayersAttendanceStampsTodayAndShowsTomorrowsReward()
+		{
+			StartGame();
+			string day = "{{\"day\": {0}, \"reward\": {{\"friendId\": \"\", \"goodsList\": [{{\"goodsType\": 1, \"amount\": {1}}}]}}}}";
+			Bodies("login", With("login", "newUserLoginDays", "2", "user"),
+				"world/stages", With("world/stages", "newUserCumulativeLoginRewards", "{\"begin\": 0, \"end\": 0, \"newUserCumulativeLoginRewards\": ["
+					+ string.Join(",", string.Format(day, 1, 100), string.Format(day, 2, 200), string.Format(day, 3, 300)) + "]}"));
+			// The world opens the attendance on its own.
+			NewbieAttendanceRewardLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<NewbieAttendanceRewardLayer>()) != null && !SceneManager.instance.onPlayAnim, 60));
+			RunFrames(90);
+			Transform grid = layer.transform.Find("Body/ListPanel/Grid");
+			Assert.Equal("Text.Item.1.Name x200", Label(grid.Find("Reward1"), "Name"));
+			Assert.Equal(3, grid.childCount);
+			// Day 2 is today's: its name alone is in the focus colour.
+			Color[] colors = new[] { "Reward0", "Reward1", "Reward2" }.Select(r => grid.Find(r + "/Name").GetComponent<UILabel>().color).ToArray();
+			Assert.Equal(colors[0], colors[2]);
+			Assert.NotEqual(colors[0], colors[1]);
+			Assert.True(layer.transform.Find("SpineTop/Date/Today").gameObject.activeSelf);
+
+			layer.SendMessage("Accept");
+			RunFrames(30);
+			Assert.True(layer.transform.Find("SpineTop/Date/Tomorrow").gameObject.activeSelf);
+			Assert.True(layer.transform.Find("SpineTop/Button/Ok").gameObject.activeSelf);
+			Assert.Equal("Text.NewUserLoginEvent.Desc.Tomorrow", Label(layer.transform, "SpineTop/TipDesc"));
+		}
+
+		[Fact]
+		public void FullNoticesShowInTurnAndDontShowTodayIsKept()
+		{
+			StartGame();
+			string a = ServerUrl + "/files/notice_a.png", b = ServerUrl + "/files/notice_b.png";
+			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			Bodies("login", System.Text.RegularExpressions.Regex.Replace(login, "\"fullNotice\"\\s*:\\s*\\[\\]", "\"fullNotice\": [\"" + a + "\", \"" + b + "\"]"));
+			File.WriteAllBytes(Path.Combine(Player.Start.Server.Folder, "files", "notice_a.png"), new byte[] { 1 });
+			File.WriteAllBytes(Path.Combine(Player.Start.Server.Folder, "files", "notice_b.png"), new byte[] { 2 });
+			// The world opens the notices on its own, with the images the start downloaded.
+			Zenletia.Notice.EventNoticeFullLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<Zenletia.Notice.EventNoticeFullLayer>()) != null && !SceneManager.instance.onPlayAnim, 60));
+			UITexture picture = layer.transform.Find("NoticeTexture").GetComponent<UITexture>();
+			Assert.Same(SharedData.instance.noticeImage[a], picture.mainTexture);
+
+			layer.OnClickDontShowCheckbox();
+			Assert.Same(SharedData.instance.noticeImage[b], picture.mainTexture);
+			Assert.True(ZenleTiaUtils.IsDontShowNotice(a));
+			Assert.False(ZenleTiaUtils.IsDontShowNotice(b));
+			layer.Close();
+			Assert.Null(SharedData.instance.fullNotices);
+		}
+	}
+}

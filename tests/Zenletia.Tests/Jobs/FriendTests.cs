@@ -1,0 +1,155 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Valrinor.SDK.Mock;
+using Zenletia.Support;
+using Zenletia.World;
+using Xunit;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>The game friends: the SDK simulation's friend list, the server's stage ranking, the heart list.</summary>
+	[Collection("engine")]
+	public class FriendTests : GameTest
+	{
+		const string Friends = "{\"status\": 200, \"desc\": \"\", \"content\": {\"friendInfos\": ["
+			+ "{\"id\": 11, \"uuid\": \"u-mina\", \"playerId\": \"p-mina\", \"profileNickname\": \"Mina\", \"isAllowMsg\": true, \"talkOs\": \"android\"},"
+			+ "{\"id\": 12, \"uuid\": \"u-joon\", \"playerId\": \"p-joon\", \"profileNickname\": \"Joon\", \"isAllowMsg\": false, \"talkOs\": \"ios\"}]}}";
+
+		/// <summary>Starts the game with the SDK simulation answering the friend list, up to the World scene.</summary>
+		void StartWithFriends()
+		{
+			StartGame();
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRegisteredFriends", Friends);
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World"
+				&& UnityEngine.Object.FindObjectOfType<WorldInitializer>() != null, 60), "the start did not reach World");
+			RunFrames(30);
+		}
+
+		/// <summary>Has the game server answer from a copy of its folder, with these bodies replaced.</summary>
+		void Bodies(params string[] pathsAndBodies)
+		{
+			string folder = Path.Combine(dataPath, "server"), from = Player.Start.Server.Folder;
+			foreach (string file in from == folder ? new string[0] : Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(folder, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to, true);
+			}
+			for (int i = 0; i < pathsAndBodies.Length; i += 2)
+			{
+				string to = Path.Combine(folder, "api", pathsAndBodies[i] + ".json");
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.WriteAllText(to, pathsAndBodies[i + 1]);
+			}
+			Player.Start.Server.Folder = folder;
+		}
+
+
+		/// <summary>Opens the heart request list as the menu's heart button does, on this stage ranking; its rows.</summary>
+		GameFriendItem[] OpenHeartList(string ranking)
+		{
+			Bodies("social/stageLocationRank", "{\"code\":200,\"result\":{\"stageLocationRanking\":[" + ranking + "]}}");
+			SceneManager.instance.ShowLayer("GameFriend_Layer", SceneManager.HidePrevLayerType.NONE, GAMEFRIENDLAYER_TYPE.REQUEST_HEART);
+			GameFriendLayer layer = null;
+			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf));
+			RunFrames(5);
+			return layer.grid.GetComponentsInChildren<GameFriendItem>(true);
+		}
+
+		[Fact]
+		public void HeartListShowsTheRankedFriendsByTheirSdkNamesAndRequestsAHeart()
+		{
+			StartWithFriends();
+			// The login sends the SDK's friends, without the player.
+			Assert.Equal(new[] { "p-joon", "p-mina" }, SdkManager.instance.GetFriendMids().OrderBy(m => m).ToArray());
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendGameMessage", "{\"status\": 200, \"desc\": \"\", \"content\": {}}");
+
+			GameFriendItem[] rows = OpenHeartList("{\"score\":12,\"mine\":true,\"gameFriend\":{\"mid\":\"local-player\",\"activeStage\":12}},"
+				+ "{\"score\":30,\"gameFriend\":{\"mid\":\"p-mina\",\"activeStage\":30}}");
+			Assert.Equal("Mina", rows[0].nameForDisplay.text);
+			Assert.True(rows[0].requestHeartButton.activeSelf);
+			Assert.True(rows[1].inviteFriendObj.activeSelf);
+			Assert.False(rows[2].gameObject.activeSelf);
+
+			rows[0].SendMessage("RequestHeart");
+			RequestItemPopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = UnityEngine.Object.FindObjectOfType<RequestItemPopupLayer>()) != null
+				&& !SceneManager.instance.onPlayAnim));
+			confirm.Ok();
+			Assert.True(RunUntil(() => rows[0].requestHeartButtonDisabled.activeSelf));
+			Assert.False(rows[0].requestHeartButton.activeSelf);
+			// The friend may not be asked again today.
+			Assert.False(SdkManager.instance.CanSendMessageFriend("p-mina", SdkManager.LinkMessageType.HEART_REQUEST));
+		}
+
+		[Fact]
+		public void HeartListRanksByStageAndKeepsBlockedAndAlreadyAskedFriendsFromRequests()
+		{
+			StartWithFriends();
+			// Mina was asked for a heart earlier today; Joon blocks messages.
+			SdkManager.instance.SendMessageComplete("p-mina", SdkManager.LinkMessageType.HEART_REQUEST);
+
+			GameFriendItem[] rows = OpenHeartList("{\"score\":30,\"gameFriend\":{\"mid\":\"p-mina\",\"activeStage\":30}},"
+				+ "{\"score\":12,\"mine\":true,\"gameFriend\":{\"mid\":\"local-player\",\"activeStage\":12}},"
+				+ "{\"score\":40,\"gameFriend\":{\"mid\":\"p-joon\",\"activeStage\":40}},"
+				+ "{\"score\":30,\"gameFriend\":{\"mid\":\"p-ghost\",\"nickname\":\"Ahn\",\"activeStage\":30}}");
+			// Best stage first; a tie goes by name.
+			Assert.Equal(new[] { 1, 2, 2, 4 }, SdkManager.instance.GetLeaderboard("stage_location_rank").rankInfoes.Select(r => r.rank).ToArray());
+			Assert.Equal(new[] { "Joon", "Ahn", "Mina" }, rows.Select(r => r.nameForDisplay.text).ToArray());
+			Assert.True(rows[0].messageBlocked.activeSelf);
+			Assert.False(rows[0].requestHeartButton.activeSelf || rows[0].requestHeartButtonDisabled.activeSelf);
+			// The server's entry for a player who is not among the SDK's friends allows no request.
+			Assert.True(rows[1].requestHeartButtonDisabled.activeSelf);
+			Assert.True(rows[2].requestHeartButtonDisabled.activeSelf);
+			Assert.False(rows[2].requestHeartButton.activeSelf);
+		}
+
+		[Fact]
+		public void FailedSdkFriendListStillSignsInWithNoFriends()
+		{
+			StartGame();
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRegisteredFriends", "{\"status\": -501, \"desc\": \"not a talk user\", \"content\": {}}");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World", 60), "the start did not reach World");
+			Assert.Empty(SdkManager.instance.GetFriendMids());
+			Assert.NotNull(LineGameManager.instance.GetUser());
+		}
+
+		[Fact]
+		public void InviteListShowsTheSdksInvitableFriendsAndAnInviteMarksTheFriend()
+		{
+			StartGame();
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRecommendedInvitableFriends", "{\"status\": 200, \"desc\": \"\", \"content\": {\"friendInfos\": ["
+				+ "{\"id\": 21, \"uuid\": \"u-ara\", \"profileNickname\": \"Ara\", \"isAllowMsg\": true, \"talkOs\": \"android\"},"
+				+ "{\"id\": 22, \"uuid\": \"u-bo\", \"profileNickname\": \"Bo\", \"isAllowMsg\": true, \"talkOs\": \"windows\"}]}}");
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendRecommendedInviteMessage", "{\"status\": 200, \"desc\": \"\", \"content\": {}}");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && UnityEngine.Object.FindObjectOfType<WorldInitializer>() != null, 60));
+			RunFrames(30);
+
+			// As the invite entry of the heart list does.
+			SceneManager.instance.ShowLayer("LineFriendLayer", SceneManager.HidePrevLayerType.ONE, null);
+			LineFriendLayer layer = null;
+			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<LineFriendLayer>()) != null && !SceneManager.instance.onPlayAnim
+				&& layer.transform.Find("Body/FriendList").gameObject.activeSelf));
+			LineFriendItem[] rows = layer.GetComponentsInChildren<LineFriendItem>(true);
+			Assert.Equal("Ara", rows[0].nameForDisplay.text);
+			Assert.True(rows[0].inviteButton.activeSelf);
+			// A friend on a device the game doesn't run on can't be invited.
+			Assert.Equal("Bo", rows[1].nameForDisplay.text);
+			Assert.True(rows[1].disabledButton.activeSelf);
+			Assert.False(rows[1].inviteButton.activeSelf);
+
+			rows[0].SendMessage("Invite");
+			InviteFriendPopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = UnityEngine.Object.FindObjectOfType<InviteFriendPopupLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			confirm.SendMessage("Ok");
+			Assert.True(RunUntil(() => rows[0].inviteCompleteButton.activeSelf));
+			Assert.False(rows[0].inviteButton.activeSelf);
+			Assert.Contains("u-ara", SharedData.instance.kakaoInvited);
+			// Not again within 31 days.
+			Assert.False(SdkManager.instance.CanInviteFriend("u-ara"));
+		}
+	}
+}

@@ -1,0 +1,149 @@
+using System.Linq;
+using System.Reflection;
+using SA.iOS.StoreKit;
+using UnityEngine;
+using Xunit;
+using Zenletia.Common;
+using Zenletia.Model;
+using Zenletia.Support;
+using Zenletia.World;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	[Collection("engine")]
+	public class ShopTests : GameTest
+	{
+		ShopLayer shop;
+
+		// The world opens the stage to play next by itself after it starts; it is closed as a player would.
+		void StartToWorldAndCloseItsStage()
+		{
+			StartToWorld();
+			if (RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null && !SceneManager.instance.onPlayAnim, 5))
+				SceneManager.instance.HideLayer();
+			RunFrames(5);
+		}
+
+		// The shop as the world menu opens it on a tab, and the item the server's product list made for a product.
+		ShopItem OpenShopItem(ProductGroup group, string productId)
+		{
+			StartToWorldAndCloseItsStage();
+			shop = (ShopLayer)SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.NONE, group);
+			ShopItem item = null;
+			Assert.True(RunUntil(() => (item = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.name == productId)) != null, 10), "no shop item " + productId);
+			RunFrames(5);
+			return item;
+		}
+
+		// Presses OK on the popup on top (a purchase's confirmation, a shortfall notice).
+		void PressOk()
+		{
+			PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null, 5), "no popup");
+			RunFrames(5);
+			popup.SendMessage("Ok");
+			RunFrames(5);
+		}
+
+		[Fact]
+		public void CoinShopListsTheServersProductsAndBuysCoinsWithGems()
+		{
+			ShopItem item = OpenShopItem(ProductGroup.COIN, "CP001");
+			Assert.Equal("1200", item.amount.text);
+			Assert.Equal("6", item.price.text);
+
+			item.SendMessage("Buy");
+			PressOk();
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().totalCoin != 1000, 10), "no purchase answer");
+			User user = LineGameManager.instance.GetUser();
+			Assert.Equal(2200, user.totalCoin);
+			Assert.Equal(4, user.totalDiamond);
+		}
+
+		[Fact]
+		public void TooFewGemsBuyNothingAndTurnTheShopToGems()
+		{
+			ShopItem item = OpenShopItem(ProductGroup.COIN, "CP002");
+			item.SendMessage("Buy");
+			PressOk();
+			// 60 gems asked, 10 held: the shortfall notice instead of a purchase; its OK turns the shop to the gem tab.
+			PressOk();
+			RunFrames(10);
+			Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);
+			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
+			Assert.True(shop.transform.Find("Body/List/1").gameObject.activeSelf);
+			Assert.False(shop.transform.Find("Body/List/2").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheStoreDoesNotPaySoNoGemsAreGranted()
+		{
+			ShopItem item = OpenShopItem(ProductGroup.DIAMOND, "DP001");
+			Product product = (Product)typeof(ShopItem).GetField("product", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+			item.SendMessage("Buy");
+			PressOk();
+			// The purchase asks the server for a payment token and locks the screen until the store answers.
+			Assert.True(RunUntil(() => SceneManager.instance.IsProcessIAP, 10), "the purchase did not start");
+
+			// The store answers "not paid": the game's failure handling unlocks the screen and grants nothing.
+			iOSPurchaseManager.instance.BuyProduct(product);
+			RunFrames(5);
+			Assert.False(SceneManager.instance.IsProcessIAP);
+			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
+
+			// A "purchased" answer without a receipt fails the game's own check the same way.
+			IOSInAppPurchaseManager.NextResultForTests = new IOSStoreKitResult(product.iapProductId, InAppPurchaseState.Purchased);
+			CoinManager.instance.BuyProduct(product, null);
+			Assert.True(RunUntil(() => SceneManager.instance.IsProcessIAP, 10), "the second purchase did not start");
+			iOSPurchaseManager.instance.BuyProduct(product);
+			RunFrames(5);
+			Assert.False(SceneManager.instance.IsProcessIAP);
+			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
+		}
+
+		static string Text(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
+		// Buys a star shop item through its confirmation.
+		void BuyForStars(StarShopItem item)
+		{
+			item.SendMessage("OnBuy");
+			ItemBuyConfirmLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<ItemBuyConfirmLayer>()) != null, 5), "no confirmation");
+			RunFrames(5);
+			confirm.SendMessage("OnBuy");
+		}
+
+		[Fact]
+		public void StarShopSellsForStarsAndRefusesWhatTheyDoNotPay()
+		{
+			StartToWorldAndCloseItsStage();
+			var layer = SceneManager.instance.ShowLayer("StarShopLayer", SceneManager.HidePrevLayerType.ONE, null);
+			const string stars = "Top/SpineTop/StarCountBg/Count";
+			Assert.True(RunUntil(() => Text(layer, stars) != "", 10), "the star shop did not show");
+			RunFrames(5);
+			Assert.Equal("12", Text(layer, stars));
+			StarShopItem[] items = layer.GetComponentsInChildren<StarShopItem>().Where(i => Text(i, "Product/Button/Center/Price") != "").ToArray();
+			Assert.Equal(new[] { "300", "2" }, items.Select(i => Text(i, "Product/Item/AmountBg/Amount")));
+
+			// 5 of the 12 stars buy 300 coins; the server's answer sets the user and the count.
+			BuyForStars(items[0]);
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().star == 7, 10), "no star purchase answer");
+			RunFrames(5);
+			Assert.Equal(1300, LineGameManager.instance.GetUser().totalCoin);
+			Assert.Equal("7", Text(layer, stars));
+
+			// 40 stars are more than 7: the notice with the item's remaining count, and no request.
+			BuyForStars(items[1]);
+			StarShopFailLayer fail = null;
+			Assert.True(RunUntil(() => (fail = Object.FindObjectOfType<StarShopFailLayer>()) != null, 5), "no shortfall notice");
+			Assert.Equal("1", Text(fail, "Content/BuyCount/RemainCount"));
+			Assert.Equal("7", Text(fail, "Content/Desc/UseInfo/Count"));
+			Assert.Equal(7, LineGameManager.instance.GetUser().star);
+		}
+	}
+}
