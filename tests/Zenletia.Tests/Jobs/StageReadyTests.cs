@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using Zenletia.Common;
+using Zenletia.Model;
+using Zenletia.Support;
+using Zenletia.World;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>A stage tapped on the map: its info (stageDetail body), the ready window (items, bonus hearts, pet) and the start.</summary>
+	[Collection("engine")]
+	public class StageReadyTests : GameTest
+	{
+		GameServerStandIn server;
+
+		// A player who has played before (a new one at stage 1 gets stage 1's info opened by the map itself).
+		void StartToMap()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartToWorld();
+		}
+
+		// A tap on the stage's gate on the map.
+		StageInfoLayer OpenStageInfo(int stage)
+		{
+			Object.FindObjectsOfType<StageGate>().First(g => g.stageNum == stage).SendMessage("ShowStage");
+			StageInfoLayer info = null;
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null
+				&& info.transform.Find("Child").gameObject.activeSelf, 10), "no stage info");
+			RunFrames(5);
+			return info;
+		}
+
+		// The info window's start button.
+		StageReadyLayer OpenReady(StageInfoLayer info)
+		{
+			info.ShowReady();
+			StageReadyLayer ready = null;
+			Assert.True(RunUntil(() => (ready = Object.FindObjectOfType<StageReadyLayer>()) != null, 10), "no stage ready");
+			RunFrames(5);
+			return ready;
+		}
+
+		static Transform At(Transform root, string path) { return root.Find(path); }
+
+		static string Text(Transform root, string path) { return At(root, path).GetComponent<UILabel>().text; }
+
+		[Fact]
+		public void StageInfoShowsTheServersStageAndReadyStartsTheGame()
+		{
+			StartToMap();
+			StageInfoLayer info = OpenStageInfo(1);
+			Assert.Equal("1", Text(info.transform, "Child/Top/Stage/StageType/Normal/Title/StageNo"));
+			Assert.Equal("2 : 05", Text(info.transform, "Child/Top/Stage/Time/Text"));
+			Assert.True(At(info.transform, "Child/Top/Stage/StarGrade/Grade2").gameObject.activeSelf);
+			Assert.False(At(info.transform, "Child/Top/Stage/StarGrade/Grade3").gameObject.activeSelf);
+
+			StageReadyLayer ready = OpenReady(info);
+			Assert.Equal("2/5", Text(ready.child.transform, "Start/Progress/Text"));
+			Assert.Equal("pet_one", Text(ready.friendsInfoObj.transform, "FriendsInfo(Clone)/Name"));
+			Assert.True(At(ready.child.transform, "Top/BuyBoard/ItemList/Item1/Item").gameObject.activeSelf);
+			Assert.True(At(ready.child.transform, "Top/BuyBoard/ItemList/Item3/Empty").gameObject.activeSelf);
+
+			ready.SendMessage("StartGame");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "Ingame", 20), "no game");
+			Assert.Equal("local-game", SharedData.instance.gameKey);
+			Assert.Equal(1, SharedData.instance.stage);
+		}
+
+		[Fact]
+		public void ItemsOpenByStageAndAnEquippedOneIsHeldBack()
+		{
+			StartToMap();
+			User user = LineGameManager.instance.GetUser();
+			user.activeStage = 8;
+			user.ownItems = new[] { new OwnItems { itemType = ItemsType.EASY, amount = 3 } };
+			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
+
+			Transform hint = At(ready.child.transform, "Top/BuyBoard/ItemList/Item1");
+			Assert.True(At(hint, "Item/Buttons/Buy").gameObject.activeSelf);
+			Transform easy = At(ready.child.transform, "Top/EquipBoard/ItemList/Item1");
+			Assert.False(At(easy, "Item/Buttons/Buy").gameObject.activeSelf);
+			Assert.Equal("3", Text(easy, "Item/Amount/Count"));
+
+			easy.SendMessage("OnClickItem");
+			Assert.True(At(easy, "Item/Buttons/Equip/Selected").gameObject.activeSelf);
+			Assert.Equal("2", Text(easy, "Item/Amount/Count"));
+			Assert.Equal("1/3", Text(ready.child.transform, "Top/EquipBoard/Title/Count"));
+		}
+
+		[Fact]
+		public void WithoutHeartsTheStartOffersTheHeartShop()
+		{
+			StartToMap();
+			LineGameManager.instance.GetUser().totalHeart = 0;
+			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
+
+			ready.SendMessage("StartGame");
+			PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null, 10), "no popup");
+			RunFrames(150);
+			Assert.Equal("World", Application.loadedLevelName);
+			popup.SendMessage("Ok");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<ShopLayer>() != null, 10), "no shop");
+		}
+
+		// The game asks the test's own server for the stage, which answers the stageDetail body changed by (old, new).
+		void AnswerStageDetail(string old, string changed)
+		{
+			string folder = Path.Combine(dataPath, "server"), api = Path.Combine(folder, "api", "world");
+			Directory.CreateDirectory(api);
+			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "world", "stageDetail.json"));
+			Assert.Contains(old, body);
+			File.WriteAllText(Path.Combine(api, "stageDetail.json"), body.Replace(old, changed));
+			server = new GameServerStandIn { Folder = folder };
+			server.Start(0);
+			Constant.GAME_SERVER_HOST = server.Url;
+		}
+
+		[Fact]
+		public void AtTheDailyBonusLimitTheHeartGaugeIsHidden()
+		{
+			StartToMap();
+			AnswerStageDetail("\"bonusStageCount\": 0", "\"bonusStageCount\": 2");
+
+			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
+			Assert.False(At(ready.child.transform, "Start/Progress").gameObject.activeSelf);
+			Assert.Equal(new Vector3(0, 2, 0), At(ready.child.transform, "Start/Text").localPosition);
+		}
+
+		[Fact]
+		public void AMissionStageInPhasesGrowsTheInfoFrame()
+		{
+			StartToMap();
+			AnswerStageDetail("\"phaseCount\": 1", "\"stageDetailType\": 2, \"phaseCount\": 3");
+
+			StageInfoLayer info = OpenStageInfo(1);
+			Assert.Equal(495 + 50 + 50, At(info.transform, "Child/frame/body").GetComponent<UISprite>().height);
+			Assert.Equal("icon_flag_03", At(info.transform, "Child/Top/Stage/Extra/StageCount/Icon/Count").GetComponent<UISprite>().spriteName);
+			Assert.Equal("3연속 스테이지", Text(info.transform, "Child/Top/Stage/Extra/StageCount/Icon/Label"));
+			Assert.Equal("스튜 항아리를 연결하세요!", Text(info.transform, "Child/Top/Stage/Extra/Condition/Text"));
+			Assert.Equal(-100f, At(info.transform, "Child/Top/Stage/Time").localPosition.y);
+		}
+
+		public override void Dispose()
+		{
+			if (server != null)
+				server.Stop();
+			base.Dispose();
+		}
+	}
+}

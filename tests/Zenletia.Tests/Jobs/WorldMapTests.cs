@@ -1,0 +1,88 @@
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using Zenletia.Support;
+using Zenletia.World;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>The World scene's map: pages of stage gates from the layout data, filled from the world body (user, clear grades).</summary>
+	[Collection("engine")]
+	public class WorldMapTests : GameTest
+	{
+		GameServerStandIn server;
+
+		const string User = "\"user\":{\"mid\":\"local-user\",\"sessionKey\":\"local-session\",\"activeWorld\":1,\"activeStage\":4,\"totalHeart\":5,"
+			+ "\"tutorialStep\":4,\"termsAgreed\":true,\"activePet\":[{\"friendId\":\"A1\",\"level\":1}]}";
+
+		/// <summary>Back to the World scene (through Loading, as after a game) with the test's own world body.</summary>
+		void ReturnToWorld(string worldResult)
+		{
+			string folder = Path.Combine(dataPath, "server");
+			foreach (string file in Directory.GetFiles(Path.Combine(Player.Start.Server.Folder, "api"), "*.json", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(folder, Path.GetRelativePath(Player.Start.Server.Folder, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			File.WriteAllText(Path.Combine(folder, "api", "world", "stages.json"), "{\"code\":200,\"result\":{" + worldResult + "}}");
+			server = new GameServerStandIn { Folder = folder };
+			server.Start(0);
+			Constant.GAME_SERVER_HOST = server.Url;
+
+			WorldInitializer old = WorldInitializer.instance;
+			SceneManager.instance.GoToScene("World");
+			Assert.True(RunUntil(() => WorldInitializer.instance != null && WorldInitializer.instance != old, 30), "no world");
+			RunFrames(30);
+		}
+
+		static WorldItem Page(int positionOrder)
+		{
+			return Object.FindObjectsOfType<WorldItem>().First(w => w.worldInfo.positionOrder == positionOrder);
+		}
+
+		[Fact]
+		public void MapShowsTheStagesGradesAndThePlayersPlace()
+		{
+			StartToWorld();
+			ReturnToWorld(User + ",\"clearGrades\":[3,2,1]");
+
+			StageGate[] gates = Page(1).stageGates;
+			Assert.Equal(new[] { "1", "2", "3", "4", "5" }, gates.Select(g => g.gateNum.text));
+			Assert.Equal(new[] { "stage_icon_gold", "stage_icon_silver", "stage_icon_bronze", "world_stage_position_body" },
+				gates.Take(4).Select(g => g.stageGateSprite.spriteName));
+			Assert.True(gates[1].grades.transform.Find("child/2").gameObject.activeSelf);
+			Assert.False(gates[1].grades.transform.Find("child/3").gameObject.activeSelf);
+			Assert.Null(gates[3].grades);
+			Assert.True(gates[3].myProfile.activeSelf);
+			Assert.False(gates[4].stageGateSprite.enabled);
+			Assert.Equal(6, Page(2).stageGates[0].stageNum);
+			Assert.False(Page(2).cloudObj.activeSelf);
+			Assert.True(Page(3).cloudObj.activeSelf);
+		}
+
+		[Fact]
+		public void AClearedLastStageSendsThePlayerToTheWorldGate()
+		{
+			StartToWorld();
+			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
+
+			WorldItem page = Page(2);
+			Assert.False(page.stageGates[4].myProfile.activeSelf);
+			Assert.True(page.gate.boxCollider.enabled);
+			Assert.NotNull(page.gate.friendObj);
+			Assert.NotNull(page.gate.profileObj);
+		}
+
+		public override void Dispose()
+		{
+			if (server != null)
+				server.Stop();
+			base.Dispose();
+		}
+	}
+}
