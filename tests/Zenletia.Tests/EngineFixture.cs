@@ -45,6 +45,9 @@ namespace Zenletia.Tests
 
 		public virtual void Dispose()
 		{
+			// Requests still on their way finish in this test's game, not in the next one's.
+			System.Threading.Thread.Sleep(50);
+			BestHTTP.HTTPManager.OnUpdate();
 			EngineHost.Reset();
 			try { Directory.Delete(dataPath, true); } catch (IOException) { }
 		}

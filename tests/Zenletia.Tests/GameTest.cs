@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 
 namespace Zenletia.Tests
@@ -24,6 +25,25 @@ namespace Zenletia.Tests
 			RunFrames(30);
 		}
 
+		/// <summary>Has the game server answer from a copy of its folder, with these bodies replaced.</summary>
+		protected void Bodies(params string[] pathsAndBodies)
+		{
+			string folder = Path.Combine(dataPath, "server"), from = Player.Start.Server.Folder;
+			foreach (string file in from == folder ? new string[0] : Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(folder, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to, true);
+			}
+			for (int i = 0; i < pathsAndBodies.Length; i += 2)
+			{
+				string to = Path.Combine(folder, "api", pathsAndBodies[i] + ".json");
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.WriteAllText(to, pathsAndBodies[i + 1]);
+			}
+			Player.Start.Server.Folder = folder;
+		}
+
 		protected static void RunFrames(int frames)
 		{
 			for (int i = 0; i < frames; i++)
@@ -35,9 +55,9 @@ namespace Zenletia.Tests
 
 		public override void Dispose()
 		{
+			base.Dispose();
 			if (Player.Start.Server != null)
 				Player.Start.Server.Stop();
-			base.Dispose();
 		}
 	}
 }

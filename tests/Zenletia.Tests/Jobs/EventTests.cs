@@ -13,25 +13,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class EventTests : GameTest
 	{
-		/// <summary>Has the game server answer from a copy of its folder, with these bodies replaced.</summary>
-		void Bodies(params string[] pathsAndBodies)
-		{
-			string folder = Path.Combine(dataPath, "server"), from = Player.Start.Server.Folder;
-			foreach (string file in from == folder ? new string[0] : Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(folder, Path.GetRelativePath(from, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(file, to, true);
-			}
-			for (int i = 0; i < pathsAndBodies.Length; i += 2)
-			{
-				string to = Path.Combine(folder, "api", pathsAndBodies[i] + ".json");
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.WriteAllText(to, pathsAndBodies[i + 1]);
-			}
-			Player.Start.Server.Folder = folder;
-		}
-
 		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
 		static string With(string path, string field, string json, string into = "result")
 		{
