@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using I2.Loc;
 using Zenletia.Support;
@@ -272,7 +273,9 @@ public class LoadingSceneController : MonoBehaviour {
 
     void LoadCachedTipQueue()
     {
-        tipIdQueue = PrefsUtils.GetObject<Dictionary<TipCondition, List<string>>>(string.Format("TipQueue_{0}", SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID)));
+        // LitJson reads object keys as strings only: the saved queue is read by the conditions' names.
+        Dictionary<string, List<string>> cached = PrefsUtils.GetObject<Dictionary<string, List<string>>>(string.Format("TipQueue_{0}", SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID)));
+        tipIdQueue = cached == null ? null : cached.ToDictionary(p => (TipCondition)Enum.Parse(typeof(TipCondition), p.Key), p => p.Value);
         // With nothing cached for this user, a new queue is built and saved.
         if (tipIdQueue == null)
             RefreshTipQueue();

@@ -472,12 +472,10 @@ public class SdkManager : MonoBehaviour
         rankings.Sort(RankComparison);
 
         int sameRankCount = 0;
-        // Starts at zero, so a zero score in the first entry counts as a tie with nothing before
-        // it. sameRankCount becomes 1 and that entry's rank works out to 0 instead of 1.
         int beforeScore = 0;
         for (int i = 0; i < rankings.Count; i++)
         {
-            if (rankings[i].score != beforeScore)
+            if (i == 0 || rankings[i].score != beforeScore)
             {
                 sameRankCount = 0;
             }

@@ -48,7 +48,7 @@ namespace Player
 			},
 			["World"] = () =>
 			{
-				GameObject menu = Root();
+				GameObject menu = Root("UI Root");
 				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
 				GameObject world = Make("WorldInitializer", "Zenletia.World.WorldInitializer");
 				Set(world, "menu", menu);
@@ -157,10 +157,10 @@ namespace Player
 			return Attach(Make(names.Last(), scripts), at);
 		}
 
-		// A scene's SceneManager, with its menu.
-		static GameObject Root()
+		// A scene's SceneManager, with its menu (the world's is found as "UI Root", its menu as "UI Root/Menu").
+		static GameObject Root(string name = "SceneManager")
 		{
-			return Menu(Make("SceneManager", "SceneManager", "UIPanel", "UIRoot"));
+			return Menu(Make(name, "SceneManager", "UIPanel", "UIRoot"));
 		}
 
 		// The menu that the SceneManager's field holds, named and with the children Menu looks up by path.

@@ -31,7 +31,7 @@ namespace UnityEngine
 	{
 		Vector3[] positions = new Vector3[0];
 		public void SetVertexCount(int count) => Array.Resize(ref positions, count);
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public void SetPosition(int index, Vector3 position) { if (index >= positions.Length) Array.Resize(ref positions, index + 1); positions[index] = position; }
 	}
 
 	// the callers use a sprite-mask add-on's members (size, maskedObjects, updateMaskingComponents)

@@ -18,8 +18,12 @@ namespace Valrinor.SDK.Mock
         /// </summary>
         public const string PresetsResource = "Valrinor/ValrinorPresets";
 
+        /// <summary>
+        /// Sets the answers back to the presets alone.
+        /// </summary>
         public static void Initialize()
         {
+            TestEnv.Clear();
             var presets = Resources.Load<TextAsset>(PresetsResource);
             if (presets == null)
             {

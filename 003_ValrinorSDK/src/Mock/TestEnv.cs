@@ -26,6 +26,12 @@ namespace Valrinor.SDK.Mock
                 responses[uri] = response;
         }
 
+        internal static void Clear()
+        {
+            lock (responses)
+                responses.Clear();
+        }
+
         internal static bool TryGetResponse(string uri, out string response)
         {
             lock (responses)

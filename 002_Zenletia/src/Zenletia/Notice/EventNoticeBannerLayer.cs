@@ -123,8 +123,8 @@ namespace Zenletia.Notice
 
 				for (int i = 0; i < bannerNotices.Count; i++)
 				{
-					// A notice appears only if both of its images are cached. Its index matches
-					// its place in bannerNotices only while no earlier notice was skipped.
+					// A notice appears only if both of its images are cached. Its index is its
+					// place in the list of banners shown.
 					if (AlwaysOnMonoBehaviour<SharedData>.instance.noticeImage.ContainsKey(bannerNotices[i].titleTextureName) &&
 						AlwaysOnMonoBehaviour<SharedData>.instance.noticeImage.ContainsKey(bannerNotices[i].contentTextureName))
 					{
@@ -132,7 +132,7 @@ namespace Zenletia.Notice
 						EventNoticeBannerItem item = banner.GetComponent<EventNoticeBannerItem>();
 						item.Init
 						(
-							i,
+							bannerNoticeItemList.Count,
 							AlwaysOnMonoBehaviour<SharedData>.instance.noticeImage[bannerNotices[i].titleTextureName] as Texture2D,
 							AlwaysOnMonoBehaviour<SharedData>.instance.noticeImage[bannerNotices[i].contentTextureName] as Texture2D,
 							this

@@ -1,0 +1,162 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Valrinor.SDK.Mock;
+using Xunit;
+using Zenletia.Common;
+using Zenletia.Support;
+using Zenletia.World;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	/// <summary>The world's start popups for attendance, comebacks and the cheering gift, and the menu's friend power.</summary>
+	[Collection("engine")]
+	public class AttendanceTests : GameTest
+	{
+		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
+		static string With(string body, string field, string json, string into = "result")
+		{
+			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
+		}
+
+		static string Body(string path)
+		{
+			return File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
+		}
+
+		static string Reward(int day, int goodsType, int amount)
+		{
+			return "{\"day\": " + day + ", \"reward\": {\"goodsList\": [{\"goodsType\": " + goodsType + ", \"amount\": " + amount + "}]}}";
+		}
+
+		/// <summary>Starts the game with these fields in the world's answer (and the login's user), until the layer the world opens on its own.</summary>
+		T StartToPopup<T>(string[] world, string[] user = null) where T : WindowBase
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			string stages = Body("world/stages"), login = Body("login");
+			for (int i = 0; i < world.Length; i += 2) stages = With(stages, world[i], world[i + 1]);
+			for (int i = 0; user != null && i < user.Length; i += 2) login = With(login, user[i], user[i + 1], "user");
+			Bodies("world/stages", stages, "login", login);
+			return Shown<T>(60);
+		}
+
+		static T Shown<T>(double seconds = 10) where T : WindowBase
+		{
+			T layer = null;
+			Assert.True(RunUntil(() => (layer = SceneManager.instance.layerManagerHistories.OfType<T>().FirstOrDefault()) != null && !SceneManager.instance.onPlayAnim, seconds), "no " + typeof(T).Name);
+			RunFrames(5);
+			return layer;
+		}
+
+		static string Label(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
+		static bool Active(Component root, string path)
+		{
+			return root.transform.Find(path).gameObject.activeSelf;
+		}
+
+		[Fact]
+		public void MonthlyAttendanceShowsTheMonthsRewardsAndStampsToday()
+		{
+			// 28 days of coins, day 28 a pet coupon; the user's 3rd login this month.
+			string days = string.Join(",", Enumerable.Range(1, 27).Select(d => Reward(d, 1, d * 10))) + "," + Reward(28, 21, 1);
+			var layer = StartToPopup<CumulativeAttendanceRewardLayer>(new[] { "cumulativeLoginRewardInfo", "{\"cumulativeLoginRewards\": [" + days + "]}" },
+				new[] { "monthlyLoginDays", "3" });
+			Assert.Equal("x30", Label(layer, "Body/ItemObj/Item3/Amount"));
+			Assert.True(Active(layer, "Body/ItemObj/Item28") && !Active(layer, "Body/ItemObj/Item29") && !Active(layer, "Background/Day29"));
+			Assert.Equal("30", Label(layer, "Body/Button/Accept/Amount"));
+			// Past days stamped, today's stamp comes after a second; the close button waits for it.
+			Assert.True(Active(layer, "Body/ItemObj/Item2/Attend") && !Active(layer, "Body/ItemObj/Item3/Attend") && !Active(layer, "Body/ItemObj/Item4/Attend"));
+			Assert.False(layer.Closeable);
+			Assert.True(RunUntil(() => Active(layer, "Body/ItemObj/Item3/Attend"), 3), "no stamp");
+			Assert.True(layer.Closeable);
+			layer.CloseByButton();
+			RunFrames(10);
+			Assert.Null(SharedData.instance.cumulativeLoginEvent);
+			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
+		}
+
+		[Fact]
+		public void ALongMonthShowsAllItsDaysAndALoginCountPastTheEndStampsTheLastDay()
+		{
+			// 31 days, the 31st of a real reward; 40 logins counted.
+			string days = string.Join(",", Enumerable.Range(1, 31).Select(d => Reward(d, 2, d)));
+			var layer = StartToPopup<CumulativeAttendanceRewardLayer>(new[] { "cumulativeLoginRewardInfo", "{\"cumulativeLoginRewards\": [" + days + "]}" },
+				new[] { "monthlyLoginDays", "40" });
+			Assert.True(Active(layer, "Background/Day31") && Active(layer, "Body/ItemObj/Item31"));
+			Assert.Equal(new Vector3(-255f, -610f, 0f), layer.transform.Find("Body/Goal").localPosition);
+			Assert.Equal("31", Label(layer, "Body/Button/Accept/Amount"));
+			Assert.True(Active(layer, "Body/ItemObj/Item30/Attend") && !Active(layer, "Body/ItemObj/Item31/Attend"));
+		}
+
+		[Fact]
+		public void ComebackRewardsShowByDayThenTheRequestAsksTheFriendBack()
+		{
+			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRegisteredFriends", "{\"status\": 200, \"desc\": \"\", \"content\": {\"friendInfos\": ["
+				+ "{\"id\": 11, \"uuid\": \"u-mina\", \"playerId\": \"p-mina\", \"profileNickname\": \"Mina\", \"isAllowMsg\": true, \"talkOs\": \"android\"}]}}");
+			var layer = StartToPopup<ComebackRewardLayer>(new[] {
+					"userComeback", "[" + Reward(3, 2, 5) + "," + Reward(1, 1, 100) + "," + Reward(2, 10, 3) + "]",
+					"comebackRequest", "{\"mid\": \"p-mina\", \"reward\": {\"goodsType\": 2, \"amount\": 7}}" },
+				new[] { "comebackUserLoginDays", "2" });
+			// Sorted by day: day 1 received, day 2 today, day 3 still to come.
+			Assert.Equal(new[] { "Text.Item.1.Namex100", "Text.Item.10.Namex3", "Text.Item.2.Namex5" },
+				new[] { 1, 2, 3 }.Select(i => Label(layer, "DayReward" + i + "/RewardDescLabel")));
+			Assert.Equal(new[] { "returnfriend_img_01", "returnfriend_img_02", "returnfriend_img_01" },
+				new[] { 1, 2, 3 }.Select(i => layer.transform.Find("DayReward" + i + "/BgSprite").GetComponent<UISprite>().spriteName));
+			Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(i => Active(layer, "DayReward" + i + "/StampSprite")));
+
+			// Its close opens the next popup of the world's queue: the request to call a friend back.
+			layer.SendMessage("OnClose");
+			var request = Shown<ComebackRequestLayer>();
+			Assert.Null(SharedData.instance.comeBackRewards);
+			Assert.Equal("Mina", Label(request, "Body/User/NameLabel"));
+			Assert.Equal("7", Label(request, "Body/BgSprite/AmountLabel"));
+
+			Bodies("social/friends/comeback", "{\"code\":200,\"result\":{}}");
+			request.SendMessage("RequestComebackToFriend");
+			PopupLayer done = null;
+			Assert.True(RunUntil(() => (done = SceneManager.instance.layerManagerHistories.LastOrDefault() as PopupLayer) != null), "no answer");
+			RunFrames(5);
+			done.SendMessage("Ok");
+			RunFrames(10);
+			Assert.Null(SharedData.instance.comebackRequest);
+			Assert.DoesNotContain(request, SceneManager.instance.layerManagerHistories);
+		}
+
+		[Fact]
+		public void CheeringGiftHoldsBackOneHeartUntilItCloses()
+		{
+			var layer = StartToPopup<CheeringGiftLayer>(new[] { "masterHeartGift", "true" });
+			// The login's 5 hearts less the gift's while it shows; its close hands it over.
+			Assert.Equal(4, LineGameManager.instance.GetUser().totalHeart);
+			layer.Close();
+			RunFrames(10);
+			Assert.Equal(5, LineGameManager.instance.GetUser().totalHeart);
+			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
+		}
+
+		[Fact]
+		public void FriendPowerShowsTheServersGaugeAndScore()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			Bodies("world/stages", With(Body("world/stages"), "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1900000000000, "
+					+ "\"socialPowerRemainSeconds\": 86400, \"puzzleType\": 2, \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": []}"),
+				"puzzleEvent/socialPower", "{\"code\":200,\"result\":{\"mySocialPower\": 1234, \"socialPowerGage\": 75}}");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
+			RunFrames(30);
+			Object.FindObjectOfType<Menu>().SendMessage("OnEventReady");
+			var layer = Shown<CollectFriendPowerLayer>();
+			Assert.True(RunUntil(() => Label(layer, "gauge/percent") == "75%", 10), "no gauge");
+			Assert.Equal("기여한 파워 : [ffff00]1234[-]", Label(layer, "decos/my_power"));
+			Assert.Equal(0.06f + 0.88f * 0.75f, layer.transform.Find("gauge/fg").GetComponent<UISprite>().fillAmount, 3);
+			Assert.Equal(new[] { "t1" }, layer.transform.Find("main").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+		}
+	}
+}

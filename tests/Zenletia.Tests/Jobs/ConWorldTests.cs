@@ -1,0 +1,69 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Zenletia.Model;
+using Zenletia.Support;
+
+namespace Zenletia.Tests
+{
+	using Assert = Xunit.Assert;
+
+	[Collection("engine")]
+	public class ConWorldTests : IngameTest
+	{
+		/// <summary>Serves the stage map as a coin ("con world") stage: the whale jumps after this many cleared pairs;
+		/// the line moves on its own only every lineSpeed seconds.</summary>
+		void ServeCoinStage(int waterJetHeight, int lineSpeed)
+		{
+			ServeMap(
+				"............",
+				".o.o.o.o....",
+				"............",
+				".o.o.o.o....",
+				"............", "............", "............", "............", "............",
+				"............", "............", "............", "............");
+			string file = Path.Combine(dataPath, "server", "api", "world", "stageDetail.json");
+			File.WriteAllText(file, File.ReadAllText(file).Replace("\"stageNum\": 1,", "\"stageNum\": 20001, \"stageDetailType\": 5, "
+				+ "\"coinStageInfo\": {\"waterJetHeight\": " + waterJetHeight + ", \"waterJetReduceSec\": 5, \"lineSpeed\": " + lineSpeed + "},"));
+		}
+
+		static string Text(Component root, string path) => root.transform.Find(path).GetComponent<UILabel>().text;
+
+		[Fact]
+		public void TheWhaleTakesPouchesUpToTheStageLimit()
+		{
+			StartToWorld();
+			LineGameManager.instance.GetUser().activePet[0].friendId = null;
+			// A player back for another go: the con world's tutorial has been seen.
+			ZenleTiaUtils.SetTutorialShown(TutorialType.CONWORLD);
+			ServeCoinStage(1, 1000);
+			File.WriteAllText(Path.Combine(dataPath, "server", "api", "game", "save.json"),
+				"{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":3,\"normalPouchCoin\":10,\"friendRankings\":[]}}}");
+			// The con world's map (world/coin): its first stage has 2 of its 3 pouches.
+			SceneManager.instance.ShowLayer("ConWorldMainLayer", SceneManager.HidePrevLayerType.NONE, null);
+			Assert.True(RunUntil(() => Object.FindObjectOfType<ConWorldMapIcon>() != null && !SceneManager.instance.onPlayAnim, 10), "no con world map");
+			var map = Object.FindObjectOfType<ConWorldMainLayer>();
+			Assert.Equal("120", Text(map, "Top/TotalCoin/Amount"));
+			Assert.Equal("[FFD02EFF]2[-][D5CDCDFF]/3[-]", Text(map, "Map/MapIcons/0/MapIcon/Coin/Amount"));
+			// Its icon opens that stage.
+			map.transform.Find("Map/MapIcons/0/MapIcon").SendMessage("OnStage");
+			PlayFromStageInfo();
+			Assert.Equal(20001, SharedData.instance.stage);
+			var header = Object.FindObjectOfType<IngameConHeader>();
+			Assert.Equal("[ffff00]2[-]/3", Text(header, "PouchCounter/count"));
+			// Once the line has brought a pouch to the whale, a glow block's skill turns the water bombs on it into glowing pouches.
+			RunFrames(60);
+			ConworldController.instance.InvokeEffect(ConworldController.EffectType.MakePouchGlow);
+			// One cleared pair fills the whale's gauge of one: it jumps and takes the pouch on the line, the last one
+			// the stage gives, so the board is cleared and the stage saved.
+			MatchAPair();
+			Assert.True(RunUntil(() => ConworldController.instance.PouchTaken == 3, 10), "no pouch taken");
+			Assert.Equal("[ffff00]3[-]/3", Text(header, "PouchCounter/count"));
+			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>() != null, 10), "no result");
+			// The saved score is the stage's new pouch count, shown against the stage's limit.
+			Assert.Equal(3, SharedData.instance.conWorld.clearGrades[0]);
+			var result = Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>();
+			Assert.True(RunUntil(() => Text(result, "child/Top/Frame/Score/Text") == "3/3", 10), Text(result, "child/Top/Frame/Score/Text"));
+		}
+	}
+}
