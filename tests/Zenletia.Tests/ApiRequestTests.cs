@@ -1,7 +1,6 @@
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using GameServer;
 using Zenletia.Common;
 using Zenletia.Model;
 using Zenletia.Support;
@@ -15,24 +14,10 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class ApiRequestTests : GameTest
 	{
-		GameServerStandIn server;
-
-		/// <summary>Points the game at a server of the test's own that answers the service check with this body.</summary>
+		/// <summary>From now on the service check answers with this body.</summary>
 		void Answer(string body)
 		{
-			string folder = Path.Combine(dataPath, "server");
-			Directory.CreateDirectory(Path.Combine(folder, "api", "service"));
-			File.WriteAllText(Path.Combine(folder, "api", "service", "check.json"), body);
-			server = new GameServerStandIn { Folder = folder };
-			server.Start(0);
-			Constant.GAME_SERVER_HOST = server.Url;
-		}
-
-		public override void Dispose()
-		{
-			if (server != null)
-				server.Stop();
-			base.Dispose();
+			Bodies("service/check", body);
 		}
 
 		[Fact]

@@ -44,6 +44,14 @@ namespace Zenletia.Tests
 			Player.Start.Server.Folder = folder;
 		}
 
+		/// <summary>StartToWorld for a player who has played before: the world opens without its first-start walk to
+		/// stage 1's info.</summary>
+		protected void StartToSettledWorld()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartToWorld();
+		}
+
 		protected static void RunFrames(int frames)
 		{
 			for (int i = 0; i < frames; i++)

@@ -28,8 +28,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void LoadingBeforeAGameShowsTheEquippedPetAndTreasures()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			// The login's user: pet A1 at level 1, treasure T01 at level 2 in slot 1, slots 2 and 3 not bought.
 			Transform equipment = GoThroughLoading("Ingame").transform.Find("Equipment");
 			Assert.True(equipment.gameObject.activeSelf);
@@ -45,8 +44,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void TipsComeInTurnFromTheSavedQueueSkippingTheLeftOutOne()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			// The player's saved queue, as an earlier Loading left it; a newbie (stage 1) draws from its NEWBIE list.
 			string key = "TipQueue_" + SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID);
 			PlayerPrefs.SetString(key, "{\"NEWBIE\":[\"loading_n_8\",\"loading_f_2\",\"loading_n_3\"],\"VETERAN\":[\"loading_m_1\"],\"MASTER\":[\"loading_n_1\"],\"BOSS\":[\"loading_b_1\"]}");

@@ -105,34 +105,17 @@ namespace Zenletia.Tests
 		{
 			StartToWorld();
 			PostLayer layer = OpenPosts(() => SceneManager.instance.menu.SendMessage("ShowPost"));
-			// From here a server whose receive answers "no such post" (920) with the NONE action.
-			string folder = System.IO.Path.Combine(dataPath, "server");
-			foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(Player.Start.Server.Folder, "api"), "*.json", System.IO.SearchOption.AllDirectories))
-			{
-				string copy = System.IO.Path.Combine(folder, "api", System.IO.Path.GetRelativePath(System.IO.Path.Combine(Player.Start.Server.Folder, "api"), file));
-				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
-				System.IO.File.Copy(file, copy);
-			}
-			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "api", "post", "receive.json"), "{\"code\":920,\"msg\":\"gone\",\"errorAction\":\"NONE\"}");
-			var server = new GameServer.GameServerStandIn { Folder = folder };
-			server.Start();
-			try
-			{
-				Constant.GAME_SERVER_HOST = server.Url;
-				Rows(layer)[1].Receive();
-				Zenletia.Common.PopupLayer popup = null;
-				Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10));
-				Assert.Equal("gone", popup.generalText.text);
-				Close(popup);
-				Assert.Null(Object.FindObjectOfType<CommonRewardLayer>());
-				Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);
-				Assert.Equal("1", Text(layer, "Body/Tab/Friend/On/Text"));
-				Assert.Equal(new[] { "p1" }, Rows(layer).Select(r => r.post.postId).ToArray());
-			}
-			finally
-			{
-				server.Stop();
-			}
+			// From here the receive answers "no such post" (920) with the NONE action.
+			Bodies("post/receive", "{\"code\":920,\"msg\":\"gone\",\"errorAction\":\"NONE\"}");
+			Rows(layer)[1].Receive();
+			Zenletia.Common.PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10));
+			Assert.Equal("gone", popup.generalText.text);
+			Close(popup);
+			Assert.Null(Object.FindObjectOfType<CommonRewardLayer>());
+			Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);
+			Assert.Equal("1", Text(layer, "Body/Tab/Friend/On/Text"));
+			Assert.Equal(new[] { "p1" }, Rows(layer).Select(r => r.post.postId).ToArray());
 		}
 	}
 }

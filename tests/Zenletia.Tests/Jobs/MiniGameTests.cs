@@ -29,33 +29,12 @@ namespace Zenletia.Tests
 			RunFrames(5);
 		}
 
-		// Not the first start: the world opens without its first-start walk to stage 1's info.
-		void StartToSettledWorld()
+		// The stand-in answers with the usual bodies but the test's (path → result).
+		void Serve(params string[] pathsAndResults)
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
-		}
-
-		// A second server answering with the usual bodies but the test's (path → result).
-		GameServer.GameServerStandIn Serve(params string[] pathsAndResults)
-		{
-			string folder = Path.Combine(dataPath, "server"), usual = Path.Combine(Player.Start.Server.Folder, "api");
-			foreach (string file in Directory.GetFiles(usual, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, "api", Path.GetRelativePath(usual, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			for (int i = 0; i < pathsAndResults.Length; i += 2)
-			{
-				string file = Path.Combine(folder, "api", pathsAndResults[i] + ".json");
-				Directory.CreateDirectory(Path.GetDirectoryName(file));
-				File.WriteAllText(file, "{\"code\": 200, \"result\": " + pathsAndResults[i + 1] + "}");
-			}
-			var server = new GameServer.GameServerStandIn { Folder = folder };
-			server.Start();
-			Constant.GAME_SERVER_HOST = server.Url;
-			return server;
+			for (int i = 1; i < pathsAndResults.Length; i += 2)
+				pathsAndResults[i] = "{\"code\": 200, \"result\": " + pathsAndResults[i] + "}";
+			Bodies(pathsAndResults);
 		}
 
 		[Fact]
@@ -103,65 +82,51 @@ namespace Zenletia.Tests
 		public void BombsTakePointsAndStarsBackButNotBelowZero()
 		{
 			StartToSettledWorld();
-			var server = Serve("world/playMap", "{\"playMap\": {\"stageNum\": 30001, \"time\": 30, \"phaseCount\": 0, \"phases\": [], \"bonusStageInfo\": "
+			Serve("world/playMap", "{\"playMap\": {\"stageNum\": 30001, \"time\": 30, \"phaseCount\": 0, \"phases\": [], \"bonusStageInfo\": "
 				+ "{\"normalMoleScore\": 100, \"normalMoleRate\": 3, \"bombMoleRate\": 3, \"bombMoleDemage\": -150, \"star2RewardScore\": 200, \"star3RewardScore\": 600}}}",
 				"game/start", "{\"gameStartResult\": {\"gameKey\": \"k\"}}", "game/bonusSave", "{}");
-			try
+			EnterMoleGame();
+			MoleGameManager game = MoleGameManager.instance;
+			game.GameStart();
+			// A bomb first (the score stays 0), then two moles (200: the second star), then a bomb (50: the star is lost).
+			int step = 0;
+			int[] wanted = { 1, 0, 0, 1 };
+			int[] scores = new int[4];
+			Assert.True(RunUntil(() =>
 			{
-				EnterMoleGame();
-				MoleGameManager game = MoleGameManager.instance;
-				game.GameStart();
-				// A bomb first (the score stays 0), then two moles (200: the second star), then a bomb (50: the star is lost).
-				int step = 0;
-				int[] wanted = { 1, 0, 0, 1 };
-				int[] scores = new int[4];
-				Assert.True(RunUntil(() =>
-				{
-					foreach (MoleHole hole in game.GetComponentsInChildren<MoleHole>())
-						if (step < 4 && hole.currentState == MoleHoleStateType.EXPOSE && (hole.moleType >= MoleType.BOMB_NORMAL ? 1 : 0) == wanted[step])
-						{
-							hole.Touched();
-							scores[step++] = game.gameResult.score;
-						}
-					return step == 4;
-				}, 10), "not enough moles");
-				Assert.Equal(new[] { 0, 100, 200, 50 }, scores);
-				Assert.Equal(2, game.gameResult.bombMissCount);
-				Assert.Equal(300, game.gameResult.paneltyScore);
-				Assert.False(game.gameResult.star2reward);
-			}
-			finally
-			{
-				server.Stop();
-			}
+				foreach (MoleHole hole in game.GetComponentsInChildren<MoleHole>())
+					if (step < 4 && hole.currentState == MoleHoleStateType.EXPOSE && (hole.moleType >= MoleType.BOMB_NORMAL ? 1 : 0) == wanted[step])
+					{
+						hole.Touched();
+						scores[step++] = game.gameResult.score;
+					}
+				return step == 4;
+			}, 10), "not enough moles");
+			Assert.Equal(new[] { 0, 100, 200, 50 }, scores);
+			Assert.Equal(2, game.gameResult.bombMissCount);
+			Assert.Equal(300, game.gameResult.paneltyScore);
+			Assert.False(game.gameResult.star2reward);
 		}
 
 		[Fact]
 		public void WithoutStageDataTheBonusStageIsDismissed()
 		{
 			StartToSettledWorld();
-			var server = Serve("world/playMap", "{}", "game/dismissBunusStage", "{}");
-			try
-			{
-				bool cancelled = false;
-				SceneManager.instance.ShowLayer("MoleGameInfoLayer", SceneManager.HidePrevLayerType.NONE, new System.Action(() => cancelled = true));
-				RunFrames(5);
-				var info = Object.FindObjectOfType<MoleGameInfoLayer>();
-				info.SendMessage("GoToBonusStage");
-				info.transform.Find("Body/CoinSpine").GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "coin_insert", false);
-				Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 5), "no popup");
-				RunFrames(3);
-				Assert.Equal("NO STAGE DATA!", Object.FindObjectOfType<Zenletia.Common.PopupLayer>().generalText.text);
-				Object.FindObjectOfType<Zenletia.Common.PopupLayer>().SendMessage("Ok");
-				Assert.True(RunUntil(() => cancelled, 5), "the stage was not dismissed");
-				RunFrames(3);
-				Assert.Null(Object.FindObjectOfType<MoleGameInfoLayer>());
-				Assert.Equal("World", Application.loadedLevelName);
-			}
-			finally
-			{
-				server.Stop();
-			}
+			Serve("world/playMap", "{}", "game/dismissBunusStage", "{}");
+			bool cancelled = false;
+			SceneManager.instance.ShowLayer("MoleGameInfoLayer", SceneManager.HidePrevLayerType.NONE, new System.Action(() => cancelled = true));
+			RunFrames(5);
+			var info = Object.FindObjectOfType<MoleGameInfoLayer>();
+			info.SendMessage("GoToBonusStage");
+			info.transform.Find("Body/CoinSpine").GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "coin_insert", false);
+			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 5), "no popup");
+			RunFrames(3);
+			Assert.Equal("NO STAGE DATA!", Object.FindObjectOfType<Zenletia.Common.PopupLayer>().generalText.text);
+			Object.FindObjectOfType<Zenletia.Common.PopupLayer>().SendMessage("Ok");
+			Assert.True(RunUntil(() => cancelled, 5), "the stage was not dismissed");
+			RunFrames(3);
+			Assert.Null(Object.FindObjectOfType<MoleGameInfoLayer>());
+			Assert.Equal("World", Application.loadedLevelName);
 		}
 	}
 }

@@ -107,28 +107,16 @@ namespace Zenletia.Tests
 			RunFrames(5);
 
 			// A normal spin that the server answers without a pet closes the machine; the pets stay as they were.
-			string folder = System.IO.Path.Combine(dataPath, "server");
-			System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "api", "friend"));
-			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "api", "friend", "spin.json"), "{\"code\":200,\"result\":{\"newFriends\":[]}}");
-			var server = new GameServer.GameServerStandIn { Folder = folder };
-			server.Start(0);
-			try
-			{
-				Constant.GAME_SERVER_HOST = server.Url;
-				layer.SendMessage("NormalPetSpin");
-				FriendsMaxLayer confirm = null;
-				Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null, 5), "no spin confirmation");
-				RunFrames(5);
-				confirm.SendMessage("OnOk");
-				Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() != null, 5), "no machine");
-				Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() == null, 10), "the machine stayed open");
-				Assert.Equal(3, PetInspector.instance.GetUserPet("A2").level);
-				Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);
-			}
-			finally
-			{
-				server.Stop();
-			}
+			Bodies("friend/spin", "{\"code\":200,\"result\":{\"newFriends\":[]}}");
+			layer.SendMessage("NormalPetSpin");
+			FriendsMaxLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null, 5), "no spin confirmation");
+			RunFrames(5);
+			confirm.SendMessage("OnOk");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() != null, 5), "no machine");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() == null, 10), "the machine stayed open");
+			Assert.Equal(3, PetInspector.instance.GetUserPet("A2").level);
+			Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);
 		}
 	}
 }

@@ -31,21 +31,10 @@ namespace Zenletia.Tests
 			return QuestWorldManager.instance;
 		}
 
-		/// <summary>The quest answer the stand-in gives from now on (it reads its bodies from a copy).</summary>
+		/// <summary>The quest answer the stand-in gives from now on.</summary>
 		void AnswerQuest(string questWorld)
 		{
-			string folder = Path.Combine(dataPath, "server");
-			if (Player.Start.Server.Folder != folder)
-			{
-				foreach (string file in Directory.GetFiles(Player.Start.Server.Folder, "*", SearchOption.AllDirectories))
-				{
-					string copy = Path.Combine(folder, Path.GetRelativePath(Player.Start.Server.Folder, file));
-					Directory.CreateDirectory(Path.GetDirectoryName(copy));
-					File.Copy(file, copy);
-				}
-				Player.Start.Server.Folder = folder;
-			}
-			File.WriteAllText(Path.Combine(folder, "api", "world", "quest.json"), "{\"code\":200,\"result\":{\"questWorld\":" + questWorld + "}}");
+			Bodies("world/quest", "{\"code\":200,\"result\":{\"questWorld\":" + questWorld + "}}");
 		}
 
 		/// <summary>Back into the quest world, as the game goes there from a stage (its own GoToScene).</summary>

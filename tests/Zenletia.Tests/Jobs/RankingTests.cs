@@ -22,8 +22,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void RankingButtonShowsTheFriendsBestFirstWithSharedRanks()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			Bodies("social/stageLocationRank", "{\"code\":200,\"result\":{\"nextRewardRemainSec\": 90061, \"nextRewardTimestamp\": 1700000000000, \"stageLocationRanking\": ["
 				+ string.Join(",", Rank(500, "m1", "Ann"), Rank(900, "local-user", "Me"), Rank(300, "m3", "Bo"), Rank(300, "m4", "Cy"), Rank(100, "m5", "Di")) + "]}}");
 			Object.FindObjectOfType<Menu>().SendMessage("ShowRanking");

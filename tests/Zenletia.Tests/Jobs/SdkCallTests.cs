@@ -22,12 +22,6 @@ namespace Zenletia.Tests
 			return "{\"status\": " + status + ", \"desc\": \"" + desc + "\", \"content\": " + content + "}";
 		}
 
-		void StartToSettledWorld()
-		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
-		}
-
 		PopupLayer TopPopup()
 		{
 			return SceneManager.instance.GetToppestLayer() as PopupLayer;

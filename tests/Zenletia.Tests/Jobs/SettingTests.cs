@@ -13,13 +13,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class SettingTests : GameTest
 	{
-		// Not the first start: the world opens without its first-start walk to stage 1's info.
-		void StartToSettledWorld()
-		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
-		}
-
 		// The menu's setting button, as its UIButtonMessage calls it.
 		SettingLayer OpenSettings()
 		{
@@ -91,33 +84,16 @@ namespace Zenletia.Tests
 		public void ProfileToggleGoesBackWhenTheServerRefuses()
 		{
 			StartToSettledWorld();
-			// A second server with the usual bodies but a refusing user/config.
-			string folder = Path.Combine(dataPath, "server"), usual = Path.Combine(Player.Start.Server.Folder, "api");
-			foreach (string file in Directory.GetFiles(usual, "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, "api", Path.GetRelativePath(usual, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			File.WriteAllText(Path.Combine(folder, "api", "user", "config.json"), "{\"code\": 500, \"msg\": \"refused\", \"errorAction\": \"NONE\"}");
-			var refusing = new GameServer.GameServerStandIn { Folder = folder };
-			refusing.Start();
-			try
-			{
-				Constant.GAME_SERVER_HOST = refusing.Url;
-				SettingLayer layer = OpenSettings();
-				Confirm(); // the opening save's error
-				RunFrames(5);
-				Tap(layer, "03_shownick");
-				Confirm();
-				RunFrames(5);
-				Assert.False(IsOn(layer, "03_shownick"));
-				Assert.Equal("World", Application.loadedLevelName);
-			}
-			finally
-			{
-				refusing.Stop();
-			}
+			// The usual bodies but a refusing user/config.
+			Bodies("user/config", "{\"code\": 500, \"msg\": \"refused\", \"errorAction\": \"NONE\"}");
+			SettingLayer layer = OpenSettings();
+			Confirm(); // the opening save's error
+			RunFrames(5);
+			Tap(layer, "03_shownick");
+			Confirm();
+			RunFrames(5);
+			Assert.False(IsOn(layer, "03_shownick"));
+			Assert.Equal("World", Application.loadedLevelName);
 		}
 
 		[Fact]

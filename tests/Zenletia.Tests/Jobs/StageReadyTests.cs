@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using GameServer;
 using UnityEngine;
 using Xunit;
 using Zenletia.Common;
@@ -16,15 +15,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class StageReadyTests : GameTest
 	{
-		GameServerStandIn server;
-
-		// A player who has played before (a new one at stage 1 gets stage 1's info opened by the map itself).
-		void StartToMap()
-		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
-		}
-
 		// A tap on the stage's gate on the map.
 		StageInfoLayer OpenStageInfo(int stage)
 		{
@@ -53,7 +43,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void StageInfoShowsTheServersStageAndReadyStartsTheGame()
 		{
-			StartToMap();
+			StartToSettledWorld();
 			StageInfoLayer info = OpenStageInfo(1);
 			Assert.Equal("1", Text(info.transform, "Child/Top/Stage/StageType/Normal/Title/StageNo"));
 			Assert.Equal("2 : 05", Text(info.transform, "Child/Top/Stage/Time/Text"));
@@ -75,7 +65,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void ItemsOpenByStageAndAnEquippedOneIsHeldBack()
 		{
-			StartToMap();
+			StartToSettledWorld();
 			User user = LineGameManager.instance.GetUser();
 			user.activeStage = 8;
 			user.ownItems = new[] { new OwnItems { itemType = ItemsType.EASY, amount = 3 } };
@@ -96,7 +86,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void WithoutHeartsTheStartOffersTheHeartShop()
 		{
-			StartToMap();
+			StartToSettledWorld();
 			LineGameManager.instance.GetUser().totalHeart = 0;
 			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
 
@@ -109,23 +99,18 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => Object.FindObjectOfType<ShopLayer>() != null, 10), "no shop");
 		}
 
-		// The game asks the test's own server for the stage, which answers the stageDetail body changed by (old, new).
+		// The stand-in answers the game's ask for the stage with the stageDetail body changed by (old, new).
 		void AnswerStageDetail(string old, string changed)
 		{
-			string folder = Path.Combine(dataPath, "server"), api = Path.Combine(folder, "api", "world");
-			Directory.CreateDirectory(api);
 			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "world", "stageDetail.json"));
 			Assert.Contains(old, body);
-			File.WriteAllText(Path.Combine(api, "stageDetail.json"), body.Replace(old, changed));
-			server = new GameServerStandIn { Folder = folder };
-			server.Start(0);
-			Constant.GAME_SERVER_HOST = server.Url;
+			Bodies("world/stageDetail", body.Replace(old, changed));
 		}
 
 		[Fact]
 		public void AtTheDailyBonusLimitTheHeartGaugeIsHidden()
 		{
-			StartToMap();
+			StartToSettledWorld();
 			AnswerStageDetail("\"bonusStageCount\": 0", "\"bonusStageCount\": 2");
 
 			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
@@ -136,7 +121,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void AMissionStageInPhasesGrowsTheInfoFrame()
 		{
-			StartToMap();
+			StartToSettledWorld();
 			AnswerStageDetail("\"phaseCount\": 1", "\"stageDetailType\": 2, \"phaseCount\": 3");
 
 			StageInfoLayer info = OpenStageInfo(1);
@@ -145,13 +130,6 @@ namespace Zenletia.Tests
 			Assert.Equal("3연속 스테이지", Text(info.transform, "Child/Top/Stage/Extra/StageCount/Icon/Label"));
 			Assert.Equal("스튜 항아리를 연결하세요!", Text(info.transform, "Child/Top/Stage/Extra/Condition/Text"));
 			Assert.Equal(-100f, At(info.transform, "Child/Top/Stage/Time").localPosition.y);
-		}
-
-		public override void Dispose()
-		{
-			if (server != null)
-				server.Stop();
-			base.Dispose();
 		}
 	}
 }

@@ -13,21 +13,13 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class TutorialTests : GameTest
 	{
-		/// <summary>Starts with the login answer's user at this tutorialStep (the stand-in reads its bodies from a copy).</summary>
+		/// <summary>Starts with the login answer's user at this tutorialStep.</summary>
 		void StartToWorldAt(int tutorialStep, string tutorials = "null")
 		{
 			StartGame();
-			string folder = Path.Combine(dataPath, "server");
-			foreach (string file in Directory.GetFiles(Player.Start.Server.Folder, "*", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(Player.Start.Server.Folder, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			string login = Path.Combine(folder, "api", "login.json");
-			File.WriteAllText(login, File.ReadAllText(login).Replace("\"tutorialStep\": 4", "\"tutorialStep\": " + tutorialStep)
+			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			Bodies("login", login.Replace("\"tutorialStep\": 4", "\"tutorialStep\": " + tutorialStep)
 				.Replace("\"events\": []", "\"tutorials\": " + tutorials + ", \"events\": []"));
-			Player.Start.Server.Folder = folder;
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World"
 				&& Object.FindObjectOfType<Zenletia.World.WorldInitializer>() != null, 60), "the start did not reach World");
 			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim));

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using GameServer;
 using UnityEngine;
 using Xunit;
 using Zenletia.Support;
@@ -14,25 +13,13 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class WorldMapTests : GameTest
 	{
-		GameServerStandIn server;
-
 		const string User = "\"user\":{\"mid\":\"local-user\",\"sessionKey\":\"local-session\",\"activeWorld\":1,\"activeStage\":4,\"totalHeart\":5,"
 			+ "\"tutorialStep\":4,\"termsAgreed\":true,\"activePet\":[{\"friendId\":\"A1\",\"level\":1}]}";
 
 		/// <summary>Back to the World scene (through Loading, as after a game) with the test's own world body.</summary>
 		void ReturnToWorld(string worldResult)
 		{
-			string folder = Path.Combine(dataPath, "server");
-			foreach (string file in Directory.GetFiles(Path.Combine(Player.Start.Server.Folder, "api"), "*.json", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(folder, Path.GetRelativePath(Player.Start.Server.Folder, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			File.WriteAllText(Path.Combine(folder, "api", "world", "stages.json"), "{\"code\":200,\"result\":{" + worldResult + "}}");
-			server = new GameServerStandIn { Folder = folder };
-			server.Start(0);
-			Constant.GAME_SERVER_HOST = server.Url;
+			Bodies("world/stages", "{\"code\":200,\"result\":{" + worldResult + "}}");
 
 			WorldInitializer old = WorldInitializer.instance;
 			SceneManager.instance.GoToScene("World");
@@ -76,13 +63,6 @@ namespace Zenletia.Tests
 			Assert.True(page.gate.boxCollider.enabled);
 			Assert.NotNull(page.gate.friendObj);
 			Assert.NotNull(page.gate.profileObj);
-		}
-
-		public override void Dispose()
-		{
-			if (server != null)
-				server.Stop();
-			base.Dispose();
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using GameServer;
 using Zenletia.Common;
 using Zenletia.Support;
 using Xunit;
@@ -13,24 +12,13 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class ApiRequestRuleTests : GameTest
 	{
-		GameServerStandIn server;
-		string checkBody;
 		bool succeeded;
 		ApiErrorType? error;
 
-		/// <summary>From now on the service check answers with this body, from a server of the test's own.</summary>
+		/// <summary>From now on the service check answers with this body.</summary>
 		void Answer(string body)
 		{
-			if (server == null)
-			{
-				string folder = Path.Combine(dataPath, "server");
-				Directory.CreateDirectory(Path.Combine(folder, "api", "service"));
-				checkBody = Path.Combine(folder, "api", "service", "check.json");
-				server = new GameServerStandIn { Folder = folder };
-				server.Start(0);
-				Constant.GAME_SERVER_HOST = server.Url;
-			}
-			File.WriteAllText(checkBody, body);
+			Bodies("service/check", body);
 		}
 
 		void Check()
@@ -40,19 +28,10 @@ namespace Zenletia.Tests
 			ApiRequest.CheckService().Call(r => succeeded = true, e => error = e);
 		}
 
-		public override void Dispose()
-		{
-			if (server != null)
-				server.Stop();
-			base.Dispose();
-		}
-
 		[Fact]
 		public void Code914DropsTheKeptResultAndGoesBackToTheWorldItCameFrom()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			SharedData shared = SharedData.instance;
 			GameResultTemporaryStorage.SaveResultData("{\"stage\":3}");
 			Answer("{\"code\":914,\"msg\":\"no such game key\",\"result\":{}}");
@@ -77,9 +56,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void MaintenanceShowsTheBlockingPopupAndForceUpdateGoesToIntro()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			Answer("{\"code\":942,\"msg\":\"back at 9\",\"result\":{}}");
 			Check();
 			Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is UpdatePopupLayer), "no maintenance popup");
@@ -104,9 +81,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void GeneralErrorPopupNotifiesTheCallerOnlyForActionNone()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			Answer("{\"code\":910,\"msg\":\"not enough coins\",\"errorAction\":\"NONE\",\"result\":{}}");
 			Check();
 			Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is PopupLayer), "no popup");

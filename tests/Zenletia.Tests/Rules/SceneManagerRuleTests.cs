@@ -31,9 +31,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void HidePrevLayerTypeTakesOffOneTwoOrAllFromTheTop()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			int baseCount = SceneManager.instance.layerManagerHistories.Count;
 
 			WindowBase a = Show("StarShopFailLayer", SceneManager.HidePrevLayerType.NONE);

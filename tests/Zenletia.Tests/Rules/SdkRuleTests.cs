@@ -35,9 +35,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void ResumeRetriesOnNetworkFailureAndSignsOutOnAuthFailure()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			int layers = SceneManager.instance.layerManagerHistories.Count;
 
 			TestEnv.DefineResponse("Valrinor://Application.resume", Answer(200, "{}"));
@@ -71,9 +69,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void TalkProfileFillsTheNicknameAndNonTalkUsersAreMasked()
 		{
-			// A returning player: the world does not play its first-start show (which opens StageInfo_Layer).
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartToWorld();
+			StartToSettledWorld();
 			SdkManager sdk = SdkManager.instance;
 			int done = 0;
 			string failed = null;
