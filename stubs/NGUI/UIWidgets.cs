@@ -12,6 +12,18 @@ public abstract class UIRect : MonoBehaviour
 	public UIRect parent { get { return transform.parent != null ? transform.parent.GetComponentInParent<UIRect>() : null; } }
 
 	public abstract float alpha { get; set; }
+
+	public abstract Vector3[] localCorners { get; }
+
+	public Vector3[] worldCorners
+	{
+		get
+		{
+			Vector3[] c = localCorners;
+			for (int i = 0; i < 4; ++i) c[i] = transform.TransformPoint(c[i]);
+			return c;
+		}
+	}
 }
 
 public class UIWidget : UIRect
@@ -75,23 +87,13 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public Vector3[] localCorners
+	public override Vector3[] localCorners
 	{
 		get
 		{
 			Vector2 o = pivotOffset;
 			float x0 = -o.x * mWidth, y0 = -o.y * mHeight, x1 = x0 + mWidth, y1 = y0 + mHeight;
 			return new Vector3[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
-		}
-	}
-
-	public Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] c = localCorners;
-			for (int i = 0; i < 4; ++i) c[i] = transform.TransformPoint(c[i]);
-			return c;
 		}
 	}
 
@@ -215,7 +217,7 @@ public class UIPanel : UIRect
 		return new Vector2(Screen.width, Screen.height);
 	}
 
-	public Vector3[] localCorners
+	public override Vector3[] localCorners
 	{
 		get
 		{
@@ -224,16 +226,6 @@ public class UIPanel : UIRect
 			float cy = clipOffset.y + (mClipping != UIDrawCall.Clipping.None ? mClipRange.y : 0f);
 			float x0 = cx - size.x * 0.5f, y0 = cy - size.y * 0.5f, x1 = x0 + size.x, y1 = y0 + size.y;
 			return new Vector3[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
-		}
-	}
-
-	public Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] c = localCorners;
-			for (int i = 0; i < 4; ++i) c[i] = transform.TransformPoint(c[i]);
-			return c;
 		}
 	}
 }
