@@ -239,7 +239,8 @@ namespace Zenletia.Loading
 					Transform slotPet = small.Find(string.Format("PetBattle/slot{0}", i + 1));
 					if (slotPet)
 					{
-						SetPetInfo(slotPet, pets != null && pets.Length > i ? pets[i] : null);
+						// Battle slots show pets[1] to pets[3], so index 0 is never shown here.
+						SetPetInfo(slotPet, pets != null && pets.Length > i + 1 ? pets[i + 1] : null);
 					}
 				}
 			}
