@@ -195,7 +195,7 @@ public class TreasureInspector
 	
 
 	/// <summary>
-	/// NONE and MAGIC_MATCH treasures count as magic treasures; a new list is built on every read.
+	/// MAGIC_STAGE and MAGIC_MATCH treasures count as magic treasures; a new list is built on every read.
 	/// </summary>
 	public List<Treasure> magicTreasureList
 	{
