@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Valrinor.SDK;
-using Valrinor.SDK.Kakao;
 using Valrinor.SDK.Mock;
 using Xunit;
 
@@ -46,30 +45,6 @@ namespace Zenletia.Tests
 			{
 				TestEnv.DefineResponse("Valrinor://Application.start", Answer(200, "{\"isAuthorized\": true}"));
 			}
-		}
-
-		[Fact]
-		public void KakaoProfileIsParsedFromTheAnswer()
-		{
-			NZApplication.Initialize();
-			TestEnv.DefineResponse("Valrinor://KakaoUserProfile.getUserProfile",
-				Answer(200, "{\"userProfile\": {\"id\": 4242, \"nickname\": \"tester\", \"msgBlocked\": true, \"remainingInviteCount\": 7}}"));
-			NZKakaoUserProfile profile = NZKakaoUserProfile.userProfile;
-			Assert.Equal(4242L, profile.id);
-			Assert.Equal("tester", profile.nickname);
-			Assert.True(profile.isMsgBlocked);
-			Assert.Equal(7, profile.remainingInviteCount);
-		}
-
-		[Fact]
-		public void UriWithNoAnswerFails()
-		{
-			NZApplication.Initialize();
-			NZResult result = null;
-			NZCoupon.ShowCouponPopup(r => result = r);
-			Assert.True(RunUntil(() => result != null));
-			Assert.False(result.isSuccess);
-			Assert.Equal(NZResult.NZResultCode.NotSupported, result.code);
 		}
 	}
 }

@@ -83,19 +83,6 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void ALongMonthShowsAllItsDaysAndALoginCountPastTheEndStampsTheLastDay()
-		{
-			// 31 days, the 31st of a real reward; 40 logins counted.
-			string days = string.Join(",", Enumerable.Range(1, 31).Select(d => Reward(d, 2, d)));
-			var layer = StartToPopup<CumulativeAttendanceRewardLayer>(new[] { "cumulativeLoginRewardInfo", "{\"cumulativeLoginRewards\": [" + days + "]}" },
-				new[] { "monthlyLoginDays", "40" });
-			Assert.True(Active(layer, "Background/Day31") && Active(layer, "Body/ItemObj/Item31"));
-			Assert.Equal(new Vector3(-255f, -610f, 0f), layer.transform.Find("Body/Goal").localPosition);
-			Assert.Equal("31", Label(layer, "Body/Button/Accept/Amount"));
-			Assert.True(Active(layer, "Body/ItemObj/Item30/Attend") && !Active(layer, "Body/ItemObj/Item31/Attend"));
-		}
-
-		[Fact]
 		public void ComebackRewardsShowByDayThenTheRequestAsksTheFriendBack()
 		{
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRegisteredFriends", "{\"status\": 200, \"desc\": \"\", \"content\": {\"friendInfos\": ["

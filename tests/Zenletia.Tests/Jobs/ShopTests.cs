@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using SA.iOS.StoreKit;
 using UnityEngine;
 using Xunit;
@@ -81,7 +80,10 @@ namespace Zenletia.Tests
 		public void TheStoreDoesNotPaySoNoGemsAreGranted()
 		{
 			ShopItem item = OpenShopItem(ProductGroup.DIAMOND, "DP001");
-			Product product = (Product)typeof(ShopItem).GetField("product", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+			// The product as the shop took it: from the game's own shop request.
+			Product product = null;
+			ApiRequest.Shop("normal").Call(r => product = r.productsMap["DIAMOND"].First(p => p.productId == "DP001"), e => { });
+			Assert.True(RunUntil(() => product != null, 10), "no product");
 			item.SendMessage("Buy");
 			PressOk();
 			// The purchase asks the server for a payment token and locks the screen until the store answers.
