@@ -91,6 +91,7 @@ namespace UnityEngine
 					if (Callbacks.Call(b, "Start") is IEnumerator r) b.StartCoroutine(r);
 				}
 			CallAll("FixedUpdate");
+			Physics2D.Step(Time.deltaTime);
 			CallAll("Update");
 			Invokes.Run();
 			Coroutines.Run(false);

@@ -1,4 +1,7 @@
-// Stand-in for the Unity engine (host): 2D/3D physics components (keep values, simulate nothing).
+// Stand-in for the Unity engine (host): 2D/3D physics components; each frame 2D bodies fall and move, jointed ones hang, and 2D circles that meet are told so (no rotation, no bounce).
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
 	public enum ForceMode2D { Force = 0, Impulse = 1 }
@@ -15,7 +18,7 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float gravityScale { get; set; } = 1f;
 		public RigidbodyConstraints2D constraints { get; set; }
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
+		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.deltaTime); }
 		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
 	}
 
@@ -31,11 +34,15 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 	}
 
-	public class Collider2D : Behaviour { }
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger { get; set; }
+	}
 
 	public class CircleCollider2D : Collider2D
 	{
 		public float radius { get; set; } = 0.5f;
+		internal float worldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
 	}
 
 	public class Joint2D : Behaviour
@@ -82,7 +89,49 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-		// nothing is simulated, so a ray hits nothing
+		// rays are not cast: a ray hits nothing
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => default;
+
+		static HashSet<(CircleCollider2D, CircleCollider2D)> touching = new HashSet<(CircleCollider2D, CircleCollider2D)>();
+
+		/// <summary>The frame loop's physics step: each active dynamic body falls and moves (a body on an enabled joint
+		/// hangs still, where its anchor meets the connected body's); then circles that began to overlap are told so.</summary>
+		internal static void Step(float dt)
+		{
+			var live = EngineHost.LiveObjects().Where(g => g.activeInHierarchy).ToList();
+			foreach (var rb in live.SelectMany(g => g.comps.OfType<Rigidbody2D>()).Where(b => !b.isKinematic).ToList())
+			{
+				var j = rb.GetComponents<AnchoredJoint2D>().FirstOrDefault(x => x.enabled);
+				if (j != null)
+				{
+					rb.velocity = Vector2.zero;
+					if (j.connectedBody != null) rb.transform.position = j.connectedBody.transform.TransformPoint(j.connectedAnchor) - Vector3.Scale(rb.transform.lossyScale, j.anchor);
+					continue;
+				}
+				var v = rb.velocity + gravity * rb.gravityScale * dt;
+				rb.velocity = new Vector2((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0 ? 0f : v.x, (rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0 ? 0f : v.y);
+				rb.transform.position += (Vector3)(rb.velocity * dt);
+			}
+			var cs = live.SelectMany(g => g.comps.OfType<CircleCollider2D>()).Where(c => c.enabled).ToList();
+			var now = new HashSet<(CircleCollider2D, CircleCollider2D)>();
+			for (int i = 0; i < cs.Count; i++)
+				for (int k = i + 1; k < cs.Count; k++)
+					if ((cs[i].GetComponentInParent<Rigidbody2D>() != null || cs[k].GetComponentInParent<Rigidbody2D>() != null)
+						&& Vector2.Distance(cs[i].transform.position, cs[k].transform.position) < cs[i].worldRadius + cs[k].worldRadius)
+						now.Add((cs[i], cs[k]));
+			var began = now.Where(p => !touching.Contains(p)).ToList();
+			touching = now;
+			foreach (var (a, b) in began)
+				if (a.isTrigger || b.isTrigger)
+				{
+					a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+					b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+				}
+				else
+				{
+					a.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = b }, SendMessageOptions.DontRequireReceiver);
+					b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = a }, SendMessageOptions.DontRequireReceiver);
+				}
+		}
 	}
 }
