@@ -66,7 +66,7 @@ namespace Zenletia.Tests
 		{
 			NZApplication.Initialize();
 			NZResult result = null;
-			NZCoupon.ShowCouponPopup(r => result = r);
+			NZAuth.Unauthorize(r => result = r);
 			Assert.True(RunUntil(() => result != null));
 			Assert.False(result.isSuccess);
 			Assert.Equal(NZResult.NZResultCode.NotSupported, result.code);

@@ -46,7 +46,6 @@ namespace Zenletia.Tests
 			StartWithFriends();
 			// The login sends the SDK's friends, without the player.
 			Assert.Equal(new[] { "p-joon", "p-mina" }, SdkManager.instance.GetFriendMids().OrderBy(m => m).ToArray());
-			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendGameMessage", "{\"status\": 200, \"desc\": \"\", \"content\": {}}");
 
 			GameFriendItem[] rows = OpenHeartList("{\"score\":12,\"mine\":true,\"gameFriend\":{\"mid\":\"local-player\",\"activeStage\":12}},"
 				+ "{\"score\":30,\"gameFriend\":{\"mid\":\"p-mina\",\"activeStage\":30}}");

@@ -19,19 +19,41 @@ namespace Zenletia.Tests
 			return "{\"score\": " + score + ", \"gameFriend\": {\"mid\": \"" + mid + "\", \"nickname\": \"" + nickname + "\"}}";
 		}
 
+		/// <summary>The menu's ranking button; the rows.</summary>
+		StageRankingItem[] OpenRanking()
+		{
+			Object.FindObjectOfType<Menu>().SendMessage("ShowRanking");
+			StageRankingLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<StageRankingLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no ranking");
+			RunFrames(5);
+			return layer.rankListView.m_ItemTemplate.transform.parent.GetComponentsInChildren<StageRankingItem>()
+				.Where(r => r.gameObject != layer.rankListView.m_ItemTemplate).ToArray();
+		}
+
+		[Fact]
+		public void AHeartGoesToTheRankedFriendWithTheShippedAnswersAlone()
+		{
+			StartToSettledWorld();
+			StageRankingItem row = OpenRanking()[0];
+			Assert.True(row.sendButton.activeSelf);
+			row.SendMessage("SendHeart");
+			RequestItemPopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<RequestItemPopupLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			confirm.Ok();
+			Assert.True(RunUntil(() => row.doneButton.activeSelf));
+			Assert.False(SdkManager.instance.CanSendMessageFriend("local-friend", SdkManager.LinkMessageType.HEART_SEND));
+			// The SDK sent the game message: no error popup comes.
+			RunFrames(10);
+			Assert.Null(Object.FindObjectOfType<Zenletia.Common.PopupLayer>());
+		}
+
 		[Fact]
 		public void RankingButtonShowsTheFriendsBestFirstWithSharedRanks()
 		{
 			StartToSettledWorld();
 			Bodies("social/stageLocationRank", "{\"code\":200,\"result\":{\"nextRewardRemainSec\": 90061, \"nextRewardTimestamp\": 1700000000000, \"stageLocationRanking\": ["
 				+ string.Join(",", Rank(500, "m1", "Ann"), Rank(900, "local-user", "Me"), Rank(300, "m3", "Bo"), Rank(300, "m4", "Cy"), Rank(100, "m5", "Di")) + "]}}");
-			Object.FindObjectOfType<Menu>().SendMessage("ShowRanking");
-			StageRankingLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<StageRankingLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no ranking");
-			RunFrames(5);
-
-			StageRankingItem[] rows = layer.rankListView.m_ItemTemplate.transform.parent.GetComponentsInChildren<StageRankingItem>()
-				.Where(r => r.gameObject != layer.rankListView.m_ItemTemplate).ToArray();
+			StageRankingItem[] rows = OpenRanking();
 			Assert.Equal(6, rows.Length);
 			Assert.Equal(new[] { "900", "500", "300", "300", "100" }, rows.Take(5).Select(r => r.score.text));
 			// The first three places show medals (no number); the tie at 300 shares third, so the last is fifth.

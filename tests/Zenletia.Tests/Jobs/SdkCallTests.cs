@@ -49,16 +49,17 @@ namespace Zenletia.Tests
 		{
 			StartToSettledWorld();
 			int layers = SceneManager.instance.layerManagerHistories.Count;
-			// The presets define no coupon popup: the call fails, touch comes back, nothing opens.
+			// A coupon popup that fails: touch comes back, nothing opens.
+			TestEnv.DefineResponse("Valrinor://Coupon.showCouponPopup", Answer(500, "{}"));
 			SdkManager.instance.OpenCoupon();
 			RunFrames(20);
 			Assert.False(UICamera.ignoreAllEvents);
 			Assert.Equal(layers, SceneManager.instance.layerManagerHistories.Count);
 
-			// The ending promotion exists only when the answer holds one.
+			// The ending promotion exists only when the answer holds one (the presets' holds none).
 			var exists = new List<bool>();
 			SdkManager.instance.CheckEndingPromotion(exists.Add);
-			TestEnv.DefineResponse("Valrinor://Promotion.loadEndingPromotion", Answer(200, "{}"));
+			TestEnv.DefineResponse("Valrinor://Promotion.loadEndingPromotion", Answer(500, "{}"));
 			SdkManager.instance.CheckEndingPromotion(exists.Add);
 			TestEnv.DefineResponse("Valrinor://Promotion.loadEndingPromotion", Answer(200, "{\"promotion\": {\"id\": 7}}"));
 			SdkManager.instance.CheckEndingPromotion(exists.Add);
@@ -66,6 +67,8 @@ namespace Zenletia.Tests
 			Assert.Equal(new[] { false, false, true }, exists);
 
 			// The popups' close action runs even when the view can't be shown.
+			TestEnv.DefineResponse("Valrinor://PromotionUI.showEndingPromotionPopups", Answer(500, "{}"));
+			TestEnv.DefineResponse("Valrinor://Support.showNoticeView", Answer(500, "{}"));
 			int closed = 0;
 			SdkManager.instance.OpenPromotion(true, () => closed++);
 			SdkManager.instance.OpenNotice(() => closed++);

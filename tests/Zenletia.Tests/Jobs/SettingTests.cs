@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using Valrinor.SDK.Mock;
 using Xunit;
 using Zenletia.Common;
 using Zenletia.Support;
@@ -108,11 +107,6 @@ namespace Zenletia.Tests
 			// Signed in again; the withdrawal waits for the SDK's unregister, then the server's.
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 30));
 			RunFrames(30);
-			OpenSettings().SendMessage("OnClickQuit");
-			Confirm();
-			RunFrames(30);
-			Assert.NotNull(LineGameManager.instance.GetUser()); // the simulation defines no unregister: nothing happens
-			TestEnv.DefineResponse("Valrinor://Auth.requestUnregister", "{\"status\": 200, \"desc\": \"Success\", \"content\": {}}");
 			OpenSettings().SendMessage("OnClickQuit");
 			Confirm();
 			Assert.True(RunUntil(() => LineGameManager.instance.GetUser() == null, 5), "the withdrawal did not clear the user");
