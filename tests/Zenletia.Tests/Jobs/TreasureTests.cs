@@ -115,7 +115,7 @@ namespace Zenletia.Tests
 		}
 	
 		[Fact]
-		public void ALockedSlotOffersItsPriceOnlyInTurn()
+		public void ALockedSlotOffersItsPriceOnlyInTurnAndIsBought()
 		{
 			StartToWorld();
 			TreasureMainLayer main = Open<TreasureMainLayer>(() => SceneManager.instance.menu.SendMessage("ShowTreasureMain"));
@@ -134,6 +134,13 @@ namespace Zenletia.Tests
 			Assert.Equal("1000", Text(price, "LabelPriceBefore"));
 			Assert.Equal("750", Text(price, "LabelPriceAfter"));
 			Assert.Equal("25%", Text(price, "Sale/Rate"));
+
+			// OK buys it with the user's coins (its purchase method): the completion notice, then the slot opens.
+			offer.Confirm();
+			var done = Open<Zenletia.Common.PopupLayer>(() => { });
+			Assert.Equal("구매가 완료되었어요!", done.generalText.text);
+			done.SendMessage("Ok");
+			Assert.True(RunUntil(() => slots.Find("Slot_1/UnlockEffect").gameObject.activeSelf, 10), "the slot did not open");
 		}
 	
 		[Fact]
