@@ -1,4 +1,4 @@
-// Stand-in for Spine (spine-csharp): AnimationState and TrackEntry. Keeps the animation on each track and raises Start, Complete, End (and the events a WaitForSpineEvent asks for) as time passes; poses nothing.
+// Stand-in for Spine (spine-csharp): AnimationState and TrackEntry. Keeps the animation on each track and raises Start, the animation's events, Complete and End as time passes; poses nothing.
 using System.Collections.Generic;
 
 namespace Spine {
@@ -8,6 +8,7 @@ namespace Spine {
 		public float Time { get; set; }
 		public float TimeScale { get; set; }
 		internal float delay;
+		internal bool begun;
 		internal TrackEntry next;
 		internal System.Action done;
 
@@ -30,7 +31,6 @@ namespace Spine {
 
 		readonly AnimationStateData data;
 		readonly List<TrackEntry> tracks = new List<TrackEntry>();
-		readonly List<string> wantedEvents = new List<string>();
 
 		public AnimationState (AnimationStateData data) { this.data = data; }
 
@@ -73,17 +73,16 @@ namespace Spine {
 			Ended(trackIndex, current);
 		}
 
-		/// <summary>Raises a named event on the next Update (used by WaitForSpineEvent, as no animation data holds events).</summary>
-		internal void RaiseOnNextUpdate (string eventName) { wantedEvents.Add(eventName); }
-
 		public void Update (float delta) {
-			RaiseWantedEvents();
 			for (int i = 0; i < tracks.Count; i++) {
 				var entry = tracks[i];
 				if (entry == null) continue;
 				float lastTime = entry.Time;
 				entry.Time += delta * entry.TimeScale;
 				float duration = entry.Animation.Duration;
+				RaiseEvents(i, entry, entry.begun ? lastTime : -1f);
+				entry.begun = true;
+				if (GetCurrent(i) != entry) continue;
 				bool completed = entry.Loop ? (int)(entry.Time / duration) > (int)(lastTime / duration)
 					: lastTime < duration && entry.Time >= duration;
 				if (completed) {
@@ -104,14 +103,19 @@ namespace Spine {
 			}
 		}
 
-		void RaiseWantedEvents () {
-			if (wantedEvents.Count == 0) return;
-			int trackIndex = tracks.FindIndex(t => t != null);
-			if (trackIndex < 0) return;
-			var names = wantedEvents.ToArray();
-			wantedEvents.Clear();
-			foreach (var name in names)
-				if (Event != null) Event(this, trackIndex, new Event(tracks[trackIndex].Time, new EventData(name)));
+		// The events whose time the entry passed since "from" (again on each loop; a non-looping entry's only up to its end).
+		void RaiseEvents (int trackIndex, TrackEntry entry, float from) {
+			float duration = entry.Animation.Duration;
+			int loops = entry.Loop ? (int)(entry.Time / duration) : 0;
+			for (int n = from < 0 ? 0 : entry.Loop ? (int)(from / duration) : 0; n <= loops; n++)
+				foreach (var timeline in entry.Animation.Timelines)
+					if (timeline is EventTimeline)
+						foreach (var e in ((EventTimeline)timeline).Events) {
+							float at = n * duration + e.Time;
+							if (at <= from || at > entry.Time) continue;
+							if (Event != null) Event(this, trackIndex, e);
+							if (GetCurrent(trackIndex) != entry) return;
+						}
 		}
 
 		void SetCurrent (int trackIndex, TrackEntry entry) {

@@ -1,12 +1,13 @@
-// Stand-in for Spine (spine-unity): SkeletonDataAsset, SkeletonRenderer, SkeletonAnimation. Each component has its own Skeleton and AnimationState; the state advances in Update; nothing is drawn.
+// Stand-in for Spine (spine-unity): SkeletonDataAsset (a skeleton JSON, or none), SkeletonRenderer, SkeletonAnimation. Each component has its own Skeleton and AnimationState; it plays its AnimationName on Start; the state advances in Update; nothing is drawn.
 using UnityEngine;
 
 namespace Spine.Unity {
 	public class SkeletonDataAsset : ScriptableObject {
 		AnimationStateData stateData;
+		internal string skeletonFile;
 
 		public AnimationStateData GetAnimationStateData () {
-			return stateData ?? (stateData = new AnimationStateData(new SkeletonData()));
+			return stateData ?? (stateData = new AnimationStateData(skeletonFile == null ? new SkeletonData() : new SkeletonData(skeletonFile)));
 		}
 	}
 
@@ -32,10 +33,18 @@ namespace Spine.Unity {
 		}
 
 		public Skeleton Skeleton { get { return skeleton; } }
+
+		// The prefab's "skeleton=<file>.json": its SkeletonDataAsset.
+		void SetPrefabValue (string key, string file) {
+			if (key != "skeleton") throw new System.ArgumentException("SkeletonRenderer takes no " + key);
+			skeletonDataAsset = new SkeletonDataAsset { skeletonFile = file, name = System.IO.Path.GetFileNameWithoutExtension(file) };
+		}
 	}
 
 	public class SkeletonAnimation : SkeletonRenderer {
 		public float timeScale = 1f;
+		public bool loop;
+		public string AnimationName { get; set; }
 		AnimationState ownState;
 		SkeletonAnimation stateOwner;
 
@@ -47,6 +56,10 @@ namespace Spine.Unity {
 				}
 				return ownState;
 			}
+		}
+
+		public void Start () {
+			if (!string.IsNullOrEmpty(AnimationName)) state.SetAnimation(0, AnimationName, loop);
 		}
 
 		public void Update () {

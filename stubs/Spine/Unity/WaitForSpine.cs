@@ -26,7 +26,6 @@ namespace Spine.Unity {
 				if (unsubscribeAfterFiring) state.Event -= handler;
 			};
 			state.Event += handler;
-			state.RaiseOnNextUpdate(eventName);
 		}
 
 		public bool MoveNext () { return !done; }
