@@ -12,7 +12,7 @@ namespace Zenletia.Tests
 	public class MiniGameTests : GameTest
 	{
 		// The stage-ready layer's start in the bonus world opens the mole game's info layer; its start button goes on
-		// when the prefab's coin animation ends (the test plays it, as the prefab would).
+		// when the prefab's coin animation ends.
 		void EnterMoleGame()
 		{
 			PlayerPrefs.SetString("ShowedTutorials." + LineGameManager.instance.GetUser().mid, "[100004]"); // the bonus stage's tutorial seen
@@ -23,7 +23,6 @@ namespace Zenletia.Tests
 			RunFrames(5);
 			Assert.Equal("1,200", info.transform.Find("Top/BestScoreLabel").GetComponent<UILabel>().text);
 			info.SendMessage("GoToBonusStage");
-			info.transform.Find("Body/CoinSpine").GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "coin_insert", false);
 			Assert.True(RunUntil(() => Application.loadedLevelName == "MoleGame" && MoleGameManager.instance != null
 				&& MoleGameManager.instance.stageInfo != null, 10), "the mole game did not start");
 			RunFrames(5);
@@ -45,7 +44,6 @@ namespace Zenletia.Tests
 			MoleGameManager game = MoleGameManager.instance;
 			Assert.Equal(30001, SharedData.instance.stage);
 			Assert.Equal(100, game.stageInfo.normalMoleScore);
-			game.GameStart(); // what the ready-go calls on its spine's "block_open" event (the stand-in's spines raise no named events)
 
 			// Three moles hit, the rest left alone.
 			int hits = 0;
@@ -87,7 +85,6 @@ namespace Zenletia.Tests
 				"game/start", "{\"gameStartResult\": {\"gameKey\": \"k\"}}", "game/bonusSave", "{}");
 			EnterMoleGame();
 			MoleGameManager game = MoleGameManager.instance;
-			game.GameStart();
 			// A bomb first (the score stays 0), then two moles (200: the second star), then a bomb (50: the star is lost).
 			int step = 0;
 			int[] wanted = { 1, 0, 0, 1 };
@@ -118,7 +115,6 @@ namespace Zenletia.Tests
 			RunFrames(5);
 			var info = Object.FindObjectOfType<MoleGameInfoLayer>();
 			info.SendMessage("GoToBonusStage");
-			info.transform.Find("Body/CoinSpine").GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "coin_insert", false);
 			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 5), "no popup");
 			RunFrames(3);
 			Assert.Equal("NO STAGE DATA!", Object.FindObjectOfType<Zenletia.Common.PopupLayer>().generalText.text);

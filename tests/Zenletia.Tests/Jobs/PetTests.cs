@@ -89,9 +89,13 @@ namespace Zenletia.Tests
 			// The machine asks the server; the drawn pet (owned already) comes back a level higher, paid in coins.
 			Assert.True(RunUntil(() => PetInspector.instance.GetUserPet("A2").level == 4, 10), "the spin was not answered");
 			Assert.Equal(500, LineGameManager.instance.GetUser().totalCoin);
-			// The reward window is ready with the drawn pet.
-			var reward = (Component)Object.FindObjectOfType<RewardWindow>().CurrentInfo.rewardObjectInstance;
+			// The player presses the machine's table; the spin's loop ends and the reward window shows the drawn pet upgraded, then its buttons.
+			Object.FindObjectOfType<FriendsMachineLayer>().SendMessage("OnPressTable");
+			var window = Object.FindObjectOfType<RewardWindow>();
+			var reward = (Component)window.CurrentInfo.rewardObjectInstance;
+			Assert.True(RunUntil(() => Label(reward, "mainFriend/Level").text == "LV.4" && window.transform.Find("buttons/ok").gameObject.activeInHierarchy, 10), "no upgrade shown");
 			Assert.Equal("pet_two", Label(reward, "info/Name").text);
+			Assert.True(window.transform.Find("buttons/retry").gameObject.activeInHierarchy);
 		}
 
 		[Fact]
