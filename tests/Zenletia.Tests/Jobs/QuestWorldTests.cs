@@ -118,6 +118,10 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => box.transform.Find("spine").GetComponent<Spine.Unity.SkeletonAnimation>().skeleton.SkinName == "qw_box_silver"));
 			Assert.True(box.transform.Find("titles/3").gameObject.activeSelf && !box.transform.Find("titles/2").gameObject.activeSelf);
 			Assert.False(data.questWorldFirstCleared);
+			// A touch opens the box: its animation's reward event puts the box away for the reward.
+			Assert.True(RunUntil(() => window.transform.Find("touch").gameObject.activeInHierarchy));
+			window.SendMessage("OnClickBox");
+			Assert.True(RunUntil(() => !box.transform.Find("spine").gameObject.activeSelf, 5), "the box did not open");
 
 			// A coupon reward is no box: the coupon's own goods in the plain chest.
 			data.questWorldFirstCleared = true;
