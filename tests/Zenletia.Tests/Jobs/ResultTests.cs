@@ -30,6 +30,7 @@ namespace Zenletia.Tests
 			Assert.Equal("1", Text(layer, "child/Top/Frame/StageNum"));
 			Assert.True(RunUntil(() => layer.transform.Find("child/A/left").gameObject.activeSelf, 10));
 			Assert.True(layer.transform.Find("child/Top/StarGrade/Grade3").gameObject.activeSelf);
+			Assert.True(layer.transform.Find("child/Center/button").gameObject.activeInHierarchy);
 			// The answer came, so the result kept on the device is gone.
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
 			Assert.Equal(1, SharedData.instance.lastPlayedStage);
