@@ -44,7 +44,7 @@ namespace Spine {
 			return e.EnumerateObject().Select(p => p.Name == "time" && p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetSingle() : LastKey(p.Value)).DefaultIfEmpty(0).Max();
 		}
 
-		/// <summary>The animation of that name; made (with no timelines) the first time it is asked for, as the art holds none.</summary>
+		/// <summary>The animation of that name; one the skeleton (blank, or a placeholder) lacks is made with no timelines the first time it is asked for.</summary>
 		public Animation FindAnimation (string name) {
 			foreach (var a in Animations)
 				if (a.Name == name) return a;
