@@ -173,7 +173,10 @@ namespace Player
 				Child(menu, path);
 			Child(menu, "Bottom/Treasure/Icon", "UISpriteAnimation");
 			Child(menu, "specialShop/DiscountRate", "UILabel");
+			Child(menu, "Right/LimitedShop", "TweenScale");
 			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
+			Child(Field(menu, "questLevelLimit"), "Text", "UILabel");
+			Child(Field(menu, "bungBungTicket"), "NewSprite");
 			// The top bar is a panel: the layers shown over the map re-sort it.
 			Field(menu, "top").AddComponent<UIPanel>();
 			// The shop's promotion badges sit in one grid, which the world's promotions re-lay.

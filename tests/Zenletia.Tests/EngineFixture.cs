@@ -27,6 +27,8 @@ namespace Zenletia.Tests
 			PlayerPrefs.DeleteAll();
 			// The SDK simulation keeps its answers across engine runs: each test starts from its presets.
 			Valrinor.SDK.Mock.NZMock.Initialize();
+			// and the game's own once-per-login flags are as a new process has them.
+			Zenletia.World.WorldPopupLayer.ResetAutoDisplayedAtStart();
 		}
 
 		/// <summary>Runs frames until the condition holds; false when it didn't within the time given.</summary>

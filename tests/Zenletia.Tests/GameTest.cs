@@ -44,6 +44,13 @@ namespace Zenletia.Tests
 			Player.Start.Server.Folder = folder;
 		}
 
+		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
+		protected static string With(string path, string field, string json, string into = "result")
+		{
+			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
+			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
+		}
+
 		/// <summary>StartToWorld for a player who has played before: the world opens without its first-start walk to
 		/// stage 1's info.</summary>
 		protected void StartToSettledWorld()

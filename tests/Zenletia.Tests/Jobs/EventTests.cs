@@ -13,13 +13,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class EventTests : GameTest
 	{
-		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
-		static string With(string path, string field, string json, string into = "result")
-		{
-			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
-			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
-		}
-
 		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button.</summary>
 		T OpenEvent<T>(int puzzleType, string puzzleEventResult) where T : WindowBase
 		{

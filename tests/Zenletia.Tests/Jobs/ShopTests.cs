@@ -103,6 +103,34 @@ namespace Zenletia.Tests
 			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
 		}
 
+		[Fact]
+		public void TheWorldOpensItsLimitedSaleAndGemsBuyIt()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			Bodies("world/stages", With("world/stages", "limitedSales", "[{\"limitedSaleType\": 1, \"discountRate\": 40, \"remainSeconds\": 7322, \"product\": "
+					+ "{\"productId\": \"LP003\", \"purchaseMethod\": 2, \"productGroup\": 12, \"goodsType\": 1, \"salePrice\": 6, \"originalPrice\": 6, \"totalGoodsAmount\": 1200}}]"),
+				"shop/purchaseLimited", With("shop/purchase", "limitedSales", "[]"));
+			// The world opens the sale by itself after it starts, and the menu shows its button.
+			LimitedShopLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<LimitedShopLayer>()) != null && !SceneManager.instance.onPlayAnim, 60), "no limited sale");
+			Assert.True(SceneManager.instance.menu.transform.Find("Right/LimitedShop").gameObject.activeSelf);
+			// 6 gems, worked back from 40% off to 10; coins are named on two lines.
+			Assert.Equal(new[] { "6", "10", "40%", "Text.Item.1.Name", "1200" }, new[] { "BuyButton/Price/Sale/Text", "BuyButton/Price/Original/Text",
+				"Front/Percent/Text", "Item/Desc/MultiLine/Name", "Item/Desc/MultiLine/Amount/Amount" }.Select(p => Text(layer, p)));
+			Assert.StartsWith("02:02:", Text(layer, "Timer/Time"));
+			Assert.False(layer.transform.Find("Item/Gem").gameObject.activeSelf);
+
+			layer.SendMessage("BuyItem");
+			PressOk();
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().totalCoin != 1000, 10), "no purchase answer");
+			PressOk();
+			RunFrames(30);
+			Assert.Equal(2200, LineGameManager.instance.GetUser().totalCoin);
+			Assert.Equal(4, LineGameManager.instance.GetUser().totalDiamond);
+			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
+		}
+
 		static string Text(Component root, string path)
 		{
 			return root.transform.Find(path).GetComponent<UILabel>().text;

@@ -19,12 +19,6 @@ namespace Zenletia.Tests
 			+ " {\"limitedSaleType\": 1, \"discountRate\": 0, \"product\": {\"productId\": \"SP004\", \"purchaseMethod\": 1, \"productGroup\": 8, \"goodsType\": 2,"
 			+ " \"salePrice\": 3300, \"originalPrice\": 3300, \"originalPriceTwd\": 3300, \"salePriceTwd\": 3300, \"totalGoodsAmount\": 50, \"iapProductId\": \"gem_50\"}}]";
 
-		static string With(string path, string field, string json, string into = "result")
-		{
-			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
-			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
-		}
-
 		static string Sale(string productId, int goodsType)
 		{
 			return "{\"limitedSaleType\": 1, \"product\": {\"productId\": \"" + productId + "\", \"purchaseMethod\": 2, \"productGroup\": 8, \"goodsType\": "

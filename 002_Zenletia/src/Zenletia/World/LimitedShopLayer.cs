@@ -16,10 +16,6 @@ namespace Zenletia.World
 	/// </summary>
 	public class LimitedShopLayer : WorldPopupLayer
 	{
-		/// <summary>
-		/// This static flag is shared across instances. The code shown here never reads or writes
-		/// it.
-		/// </summary>
 		public static bool autoDisplayedAtStart = false;
 
 		private LimitedSale         limitedSale;

@@ -13,7 +13,7 @@ namespace Zenletia.World
          : WindowBase
     {
         /// <summary>
-        /// Each listed type is read for a private static field named autoDisplayedAtStart. Types
+        /// Each listed type is read for a static field named autoDisplayedAtStart. Types
         /// without that field are skipped.
         /// </summary>
         private static readonly List<Type> autoDisplayedAtStartLayers = new List<Type>()
@@ -29,7 +29,7 @@ namespace Zenletia.World
         {
             for (int i = 0; i < autoDisplayedAtStartLayers.Count; i++)
             {
-                FieldInfo f = autoDisplayedAtStartLayers[i].GetField("autoDisplayedAtStart", BindingFlags.Static | BindingFlags.NonPublic);
+                FieldInfo f = autoDisplayedAtStartLayers[i].GetField("autoDisplayedAtStart", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                 if (f != null)
                 {
                     f.SetValue(null, false);
