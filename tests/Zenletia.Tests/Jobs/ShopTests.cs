@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using SA.iOS.StoreKit;
@@ -129,6 +130,43 @@ namespace Zenletia.Tests
 			Assert.Equal(2200, LineGameManager.instance.GetUser().totalCoin);
 			Assert.Equal(4, LineGameManager.instance.GetUser().totalDiamond);
 			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
+		}
+
+		[Fact]
+		public void TheBungBungTicketOffersItsStageRewards()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			Bodies("levelItem/receive", "{\"code\":200,\"result\":{\"rewardResult\": {\"goodsList\": [{\"goodsType\": 2, \"amount\": 5}]}}}",
+				"login", login.Replace("\"maxClearedStage\": 0", "\"maxClearedStage\": 12"),
+				"world/stages", With("world/stages", "levelItemDisplay", "{\"newReward\": true, \"purchased\": true}"),
+				"levelItem", "{\"code\":200,\"result\":{\"levelItemEvent\": [{\"stage\": 10, \"rewardGoodsType\": 1, \"rewardAmount\": 300, \"receive\": true},"
+					+ " {\"stage\": 12, \"rewardGoodsType\": 2, \"rewardAmount\": 5}, {\"stage\": 20, \"rewardFriendId\": \"A2\"}],"
+					+ " \"products\": [{\"productId\": \"BT001\", \"purchaseMethod\": 1, \"productGroup\": 12, \"salePriceDollar\": 9.9, \"iapProductId\": \"bungbung\"}]}}");
+			Menu menu = null;
+			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && menu.bungBungTicket.activeSelf, 60), "no ticket on the menu");
+			Assert.True(menu.bungBungTicket.transform.Find("NewSprite").gameObject.activeSelf);
+
+			menu.OnClickBungBungTicket();
+			BungBungTicketLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<BungBungTicketLayer>()) != null && layer.achieveIAPEvents != null && !SceneManager.instance.onPlayAnim, 10), "no ticket offer");
+			Assert.False(menu.bungBungTicket.transform.Find("NewSprite").gameObject.activeSelf);
+			Assert.Equal("$9.90", Text(layer, "BuyButton/PriceLabel"));
+			Assert.False(layer.transform.Find("CompleteButton").gameObject.activeSelf);
+			// Stage 10's reward is taken, stage 12 (the highest cleared) can be, stage 20's friend not yet.
+			Transform[] rows = layer.achieveTargets.Select(t => t.transform).ToArray();
+			Assert.Equal(new[] { "RecieveComplete", "Recievable/RecieveButton", "Recievable/DisableButton" },
+				rows.Select(r => new[] { "RecieveComplete", "Recievable/RecieveButton", "Recievable/DisableButton" }.Single(p => r.Find(p).gameObject.activeInHierarchy)));
+			Assert.Equal(new[] { "10", "12", "20" }, rows.Select(r => Text(r, "TargetLabel")));
+			Assert.Equal("5", Text(rows[1], "Item/AmountLabel"));
+			Assert.True(rows[2].Find("Friends").gameObject.activeSelf && !rows[2].Find("Item").gameObject.activeSelf);
+
+			// Stage 12's button: the server's reward in the reward window, and the row taken.
+			rows[1].SendMessage("OnClickRecieve");
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null, 10), "no reward window");
+			Assert.True(rows[1].Find("RecieveComplete").gameObject.activeSelf);
 		}
 
 		static string Text(Component root, string path)
