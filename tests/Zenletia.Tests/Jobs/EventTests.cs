@@ -14,11 +14,11 @@ namespace Zenletia.Tests
 	public class EventTests : GameTest
 	{
 		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button.</summary>
-		T OpenEvent<T>(int puzzleType, string puzzleEventResult) where T : WindowBase
+		T OpenEvent<T>(int puzzleType, string puzzleEventResult, string rewards = "{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}") where T : WindowBase
 		{
 			StartGame();
 			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1700000000000, \"puzzleType\": "
-					+ puzzleType + ", \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}]}"),
+					+ puzzleType + ", \"rewardCount\": 1, \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"),
 				"puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
 			RunFrames(30);
@@ -80,6 +80,40 @@ namespace Zenletia.Tests
 			Assert.False(layer.transform.Find("Reward/RewardClear").gameObject.activeSelf);
 			// The menu remembers which event's icon was seen.
 			Assert.Equal("1700000000000:2", PlayerPrefs.GetString("eventIcon"));
+		}
+
+		static string Rewards(int first, int second)
+		{
+			return "{\"count\": " + first + ", \"reward\": {\"friendId\": \"A1\"}}, {\"count\": " + second + ", \"reward\": {\"goodsList\": [{\"goodsType\": 2, \"amount\": 5}]}}";
+		}
+
+		static bool[] Completed(Component layer)
+		{
+			return layer.GetComponentsInChildren<EventRewardGagueUnit>().Select(u => u.transform.Find("Reward/Complete").gameObject.activeSelf).ToArray();
+		}
+
+		[Fact]
+		public void RunningAlphabetEventShowsTheRewardsTakenAndTheLettersFound()
+		{
+			EventAlphabetLayer layer = OpenEvent<EventAlphabetLayer>((int)PuzzleType.ALPHABET,
+				"\"puzzleEventResult\": {\"gainPuzzles\": [0, 2, 2], \"gainRewardCount\": 1}", Rewards(1, 2));
+			// Of a 100 wide bar in two rewards' halves: the first half, and 2 of the 6 letters of the second (50 / 6 * 2).
+			Assert.Equal(66, layer.transform.Find("Reward/Info/ProgressBar/Bar").GetComponent<UISprite>().width);
+			Assert.Equal(new[] { true, false }, Completed(layer));
+			Assert.True(layer.transform.Find("Reward/Info/ProgressBar/SliderTop/Goal/Effect").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("Reward/Info/ProgressBar/SliderTop/Goal/Complete").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void SpecialEventShowsTheCountGainedAgainstItsRewards()
+		{
+			EventSpecialLayer layer = OpenEvent<EventSpecialLayer>((int)PuzzleType.SPECIAL_DAY,
+				"\"puzzleEventResult\": {\"gainVal\": 25, \"gainRewardCount\": 1}", Rewards(10, 40));
+			Assert.Equal("25/40", layer.transform.Find("Reward/ProgressBar/Text").GetComponent<UILabel>().text);
+			// 100 / 40 = 2 a count.
+			Assert.Equal(50, layer.transform.Find("Reward/ProgressBar/Bar").GetComponent<UISprite>().width);
+			Assert.Equal(new[] { true, false }, Completed(layer));
+			Assert.Equal(new[] { "10", "40" }, layer.GetComponentsInChildren<EventRewardGagueUnit>().Select(u => u.transform.Find("Count").GetComponent<UILabel>().text));
 		}
 
 		[Fact]
