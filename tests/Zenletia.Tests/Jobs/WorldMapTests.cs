@@ -53,6 +53,39 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void MyProfileOnTheMapShowsTheServersProfileAndMyCoupons()
+		{
+			StartGame();
+			Bodies("login", With("login", "ownItems", "[{\"itemType\": 13, \"amount\": 2}, {\"itemType\": 10, \"amount\": 3}]", "user"),
+				"social/friend/game/profile", "{\"code\":200,\"result\":{\"gameFriendProfile\":{\"mid\":\"local-user\",\"activeStage\":4,"
+					+ "\"adventureModeProfile\":{\"star\":30},\"activeUserFriends\":{\"friendId\":\"A1\",\"level\":1},\"activeTreasures\":[]}}}");
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			Assert.True(RunUntil(() => WorldInitializer.instance != null && Page(1).stageGates[0].myProfile != null, 60), "no profile on the map");
+			RunFrames(30);
+
+			// The player's picture on the map.
+			Page(1).stageGates[0].myProfile.SendMessage("ShowMyProfile");
+			WorldMapProfileLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<WorldMapProfileLayer>()) != null && Label(layer, "Profile/Stage/StageNum") != "" && !SceneManager.instance.onPlayAnim, 10), "no profile");
+			Assert.Equal(new[] { "Text.Title.MyProfile", "4", "30" }, new[] { "Frame/Title/Text", "Profile/Stage/StageNum", "Profile/Star/StarNum" }.Select(p => Label(layer, p)));
+			// The player's own treasures (T01 at level 2, two empty slots), each changeable.
+			Transform slots = layer.transform.Find("Info/TreasureInfo");
+			Assert.Equal("2", Label(slots, "Slot0/Equip/LevelObj/Level"));
+			Assert.True(slots.Find("Slot1/Empty").gameObject.activeSelf && slots.Find("Slot2/BtnChange").gameObject.activeSelf);
+
+			layer.SendMessage("ShowCouponInfoLayer");
+			CouponInfoLayer coupons = null;
+			Assert.True(RunUntil(() => (coupons = Object.FindObjectOfType<CouponInfoLayer>()) != null, 10), "no coupons");
+			// Premium spins, normal spins, 20 s and 10 s extenders, gacha coupons.
+			Assert.Equal(new[] { "2", "0", "0", "3", "0" }, Enumerable.Range(0, 5).Select(i => Label(coupons, "ScrollPanel/Grid/" + i + "/AmountLabel")));
+		}
+
+		static string Label(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
 		public void AClearedLastStageSendsThePlayerToTheWorldGate()
 		{
 			StartToWorld();
