@@ -194,6 +194,7 @@ public class UIWrapContent : MonoBehaviour
 	public int minIndex = 0;
 	public int maxIndex = 0;
 	public OnInitializeItem onInitializeItem;
+	bool firstTime;
 
 	bool Horizontal
 	{
@@ -216,11 +217,14 @@ public class UIWrapContent : MonoBehaviour
 			list[i].SetSiblingIndex(i);
 			list[i].localPosition = h ? new Vector3(i * itemSize, 0f, 0f) : new Vector3(0f, -i * itemSize, 0f);
 		}
+		firstTime = true;
 		WrapContent();
+		firstTime = false;
 	}
 
 	// Each child is moved by whole rounds of the item pool until it sits in the band around the
-	// panel's centre, and then told which item (realIndex = position / itemSize) it shows.
+	// panel's centre, and then told which item (realIndex = position / itemSize) it shows; one
+	// outside minIndex..maxIndex stays, told only on the first pass if it needed no move.
 	public void WrapContent()
 	{
 		int count = transform.childCount;
@@ -242,7 +246,7 @@ public class UIWrapContent : MonoBehaviour
 			while (v - center < -extents) v += round;
 			while (v - center > extents) v -= round;
 			int realIndex = Mathf.RoundToInt(v / itemSize);
-			if (minIndex != maxIndex && (realIndex < minIndex || realIndex > maxIndex)) continue;
+			if (minIndex != maxIndex && (realIndex < minIndex || realIndex > maxIndex) && (!firstTime || v != (h ? pos.x : pos.y))) continue;
 			if (h) pos.x = v; else pos.y = v;
 			t.localPosition = pos;
 			if (onInitializeItem != null) onInitializeItem(t.gameObject, i, realIndex);

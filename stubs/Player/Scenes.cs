@@ -49,6 +49,7 @@ namespace Player
 			["World"] = () =>
 			{
 				GameObject menu = Root("UI Root");
+				Field(menu.transform.parent.gameObject, "layerParent").name = "Layers";   // the layers' parent, found as "/UI Root/Layers"
 				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
 				GameObject world = Make("WorldInitializer", "Zenletia.World.WorldInitializer");
 				Set(world, "menu", menu);

@@ -53,6 +53,36 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void NavigatorListsTheWorldsWithTheirStarsAndScrollsToOne()
+		{
+			StartToWorld();
+			ReturnToWorld(User + ",\"clearGrades\":[3,2,1]");
+			WorldNavigator navigator = null;
+			Transform cloud = null;
+			Assert.True(RunUntil(() => (navigator = Object.FindObjectOfType<WorldNavigator>()) != null
+				&& (cloud = navigator.transform.Find("child/frames/cloud")).GetComponent<UIEventTrigger>() != null, 10), "no navigator");
+			Assert.Same(SceneManager.instance.layerParent.transform, navigator.transform.parent);
+
+			// The cloud pressed: the list slides in with the four worlds, the stars gathered in each.
+			cloud.SendMessage("OnPress", true);
+			Transform panel = navigator.transform.Find("child/basePanel");
+			WorldNavigatorItem[] items = null;
+			Assert.True(RunUntil(() => panel.gameObject.activeSelf
+				&& (items = panel.GetComponentsInChildren<WorldNavigatorItem>().Where(i => i.transform.Find("animatedRoot").gameObject.activeSelf).ToArray()).Length == 4, 10), "no worlds listed");
+			RunFrames(30);
+			items = items.OrderBy(i => Label(i, "animatedRoot/world_no")).ToArray();
+			Assert.Equal(new[] { "1", "2", "3", "4" }, items.Select(i => Label(i, "animatedRoot/world_no")));
+			Assert.Equal("6/45", Label(items[0], "animatedRoot/star_bar/star_label"));
+			Assert.Equal(new[] { "navi_back_now", "navi_back_off", "navi_back_off", "navi_back_off" }, items.Select(i => i.transform.Find("animatedRoot").GetComponent<UISprite>().spriteName));
+
+			// World 2 tapped: the map scrolls to its first page and the list slides out.
+			float y = WorldInitializer.instance.panelScrollView.transform.localPosition.y;
+			items[1].SendMessage("OnClickItem");
+			Assert.True(RunUntil(() => !panel.gameObject.activeSelf, 10), "the list stayed");
+			Assert.NotEqual(y, WorldInitializer.instance.panelScrollView.transform.localPosition.y);
+		}
+
+		[Fact]
 		public void MyProfileOnTheMapShowsTheServersProfileAndMyCoupons()
 		{
 			StartGame();
@@ -86,16 +116,36 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void AClearedLastStageSendsThePlayerToTheWorldGate()
+		public void AClearedLastStageSendsThePlayerToTheWorldGateWhichOpensForCoins()
 		{
 			StartToWorld();
-			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
+			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true,\"totalCoin\":1000") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
 
 			WorldItem page = Page(2);
 			Assert.False(page.stageGates[4].myProfile.activeSelf);
 			Assert.True(page.gate.boxCollider.enabled);
 			Assert.NotNull(page.gate.friendObj);
 			Assert.NotNull(page.gate.profileObj);
+
+			// The gate tapped: its ways to open, from the server's conditions; it opens for 500 of the 1000 coins.
+			Bodies("world/gateOpenCondition", "{\"code\":200,\"result\":{\"gateOpenCondition\":{\"worldNum\":2,\"remainTime\":3725,\"gatheredStar\":30,"
+					+ "\"conditions\":[{\"type\":1,\"amount\":500},{\"type\":3,\"amount\":30},{\"type\":7,\"amount\":5}]}}}",
+				"world/gateOpen", "{\"code\":200,\"result\":{" + User.Replace("\"activeWorld\":1,\"activeStage\":4", "\"activeWorld\":2,\"activeStage\":11,\"totalCoin\":500") + "}}");
+			page.gate.ShowWorldOpenPopup();
+			GateLayer gate = null;
+			Assert.True(RunUntil(() => (gate = Object.FindObjectOfType<GateLayer>()) != null && Label(gate, "Body/OpenCoin/Area/LabelCost") != "" && !SceneManager.instance.onPlayAnim, 10), "no gate layer");
+			Assert.Equal(new[] { "500", "30", "/30" }, new[] { "Body/OpenCoin/Area/LabelCost", "Body/OpenCond/Area/LabelCurrent", "Body/OpenCond/Area/LabelTotal" }.Select(p => Label(gate, p)));
+			Assert.StartsWith("01:02:0", Label(gate, "Body/OpenTime/Area/Timer"));
+			Assert.True(gate.transform.Find("Body/OpenCond/Button/Enable").gameObject.activeSelf && gate.transform.Find("Body/OpenCond/Area/Icon/Star").gameObject.activeSelf);
+			gate.SendMessage("OpenCoin");
+			Zenletia.Common.PopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null, 5), "no confirmation");
+			RunFrames(5);
+			confirm.SendMessage("Ok");
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().activeWorld == 2, 10), "the gate did not open");
+			RunFrames(10);
+			Assert.DoesNotContain(gate, SceneManager.instance.layerManagerHistories);
+			Assert.Equal(500, LineGameManager.instance.GetUser().totalCoin);
 		}
 	}
 }
