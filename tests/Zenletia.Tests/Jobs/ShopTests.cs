@@ -169,6 +169,37 @@ namespace Zenletia.Tests
 			Assert.True(rows[1].Find("RecieveComplete").gameObject.activeSelf);
 		}
 
+		[Fact]
+		public void ItemGachaFromTheMenuPullsFreeAndShowsItsReward()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			Bodies("gacha", "{\"code\":200,\"result\":{\"gachaEvent\":{\"free\":true,\"totalCount\":3,\"remainSeconds\":3600},"
+					+ "\"products\":[{\"productId\":\"GP001\",\"purchaseMethod\":3,\"salePrice\":500}]}}",
+				"gacha/useFreeGacha", "{\"code\":200,\"result\":{\"rewardGoods\":[{\"goodsType\":3,\"amount\":2}],\"gachaEvent\":{\"totalCount\":3,\"count\":1}}}");
+			Menu menu = null;
+			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && WorldInitializer.instance != null, 60), "no world");
+			RunFrames(30);
+
+			// The menu's button plays its click, then the machine shows the free pull's button.
+			menu.OnClickItemGacha();
+			ItemGachaLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ItemGachaLayer>()) != null && layer.transform.Find("GachaButton").gameObject.activeSelf, 10), "no gacha button");
+			Assert.True(layer.transform.Find("GachaButton/FreeButton").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("GachaButton/ConButton").gameObject.activeSelf);
+
+			layer.OnClickGachaButton();
+			PressOk();
+			// The capsule opens on the server's reward: two hammers.
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null && window.CurrentInfo != null, 10), "no reward window");
+			Goods reward = (Goods)window.CurrentInfo.reward;
+			Assert.Equal(GoodsType.HAMMER_ITEM, reward.goodsType);
+			Assert.Equal(2, reward.amount);
+			Assert.False(layer.transform.Find("GachaButton").gameObject.activeSelf);
+			Assert.False(SharedData.instance.itemGachaInfo.free);
+		}
+
 		static string Text(Component root, string path)
 		{
 			return root.transform.Find(path).GetComponent<UILabel>().text;
