@@ -53,6 +53,21 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void NewPlayersReturnToTheMapWalksToStageOneAndOpensItsInfo()
+		{
+			StartToWorld();
+			// No popups are left on the second entry: the opening walk plays once, to stage 1.
+			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":1"));
+			StageInfoLayer info = null;
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null, 10), "no stage info");
+			StageGate gate = Page(1).stageGates[0];
+			Assert.NotNull(gate.stageGateSprite.transform.Find("StageOpenEffect(Clone)/SpineEffect02"));
+			Assert.True(gate.stageGateSprite.enabled && gate.myProfile.activeSelf);
+			Assert.Equal(1, SharedData.instance.stage);
+			Assert.Equal("gameStart", PlayerPrefs.GetString("gameStart"));
+		}
+
+		[Fact]
 		public void NavigatorListsTheWorldsWithTheirStarsAndScrollsToOne()
 		{
 			StartToWorld();
