@@ -161,6 +161,9 @@ namespace Zenletia.Tests
 			RunFrames(10);
 			Assert.DoesNotContain(gate, SceneManager.instance.layerManagerHistories);
 			Assert.Equal(500, LineGameManager.instance.GetUser().totalCoin);
+			// The plane flies to the new world, whose first stage's info opens.
+			Assert.True(RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null, 20), "no walk into world 2");
+			Assert.Equal(11, SharedData.instance.stage);
 		}
 	}
 }
