@@ -49,6 +49,7 @@ namespace Player
 			["World"] = () =>
 			{
 				GameObject menu = Root("UI Root");
+				Field(menu.transform.parent.gameObject, "layerParent").name = "Layers";   // the layers' parent, found as "/UI Root/Layers"
 				Make("WorldUiRootCreator", "Zenletia.World.WorldUiRootCreator");
 				GameObject world = Make("WorldInitializer", "Zenletia.World.WorldInitializer");
 				Set(world, "menu", menu);
@@ -173,7 +174,12 @@ namespace Player
 				Child(menu, path);
 			Child(menu, "Bottom/Treasure/Icon", "UISpriteAnimation");
 			Child(menu, "specialShop/DiscountRate", "UILabel");
+			Child(menu, "Right/LimitedShop", "TweenScale");
 			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
+			Child(Field(menu, "questLevelLimit"), "Text", "UILabel");
+			Child(Field(menu, "bungBungTicket"), "NewSprite");
+			foreach (string path in new[] { "Event/ProgressSprite:UISprite", "Event/FreeSprite", "Event/TimeLabel:UILabel", "IconSprite" })
+				Child(Field(menu, "itemGacha"), path.Split(':')[0], path.Split(':').Skip(1).ToArray());
 			// The top bar is a panel: the layers shown over the map re-sort it.
 			Field(menu, "top").AddComponent<UIPanel>();
 			// The shop's promotion badges sit in one grid, which the world's promotions re-lay.

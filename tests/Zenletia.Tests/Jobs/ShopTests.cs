@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using SA.iOS.StoreKit;
 using UnityEngine;
@@ -103,6 +104,102 @@ namespace Zenletia.Tests
 			RunFrames(5);
 			Assert.False(SceneManager.instance.IsProcessIAP);
 			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
+		}
+
+		[Fact]
+		public void TheWorldOpensItsLimitedSaleAndGemsBuyIt()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			Bodies("world/stages", With("world/stages", "limitedSales", "[{\"limitedSaleType\": 1, \"discountRate\": 40, \"remainSeconds\": 7322, \"product\": "
+					+ "{\"productId\": \"LP003\", \"purchaseMethod\": 2, \"productGroup\": 12, \"goodsType\": 1, \"salePrice\": 6, \"originalPrice\": 6, \"totalGoodsAmount\": 1200}}]"),
+				"shop/purchaseLimited", With("shop/purchase", "limitedSales", "[]"));
+			// The world opens the sale by itself after it starts, and the menu shows its button.
+			LimitedShopLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<LimitedShopLayer>()) != null && !SceneManager.instance.onPlayAnim, 60), "no limited sale");
+			Assert.True(SceneManager.instance.menu.transform.Find("Right/LimitedShop").gameObject.activeSelf);
+			// 6 gems, worked back from 40% off to 10; coins are named on two lines.
+			Assert.Equal(new[] { "6", "10", "40%", "Text.Item.1.Name", "1200" }, new[] { "BuyButton/Price/Sale/Text", "BuyButton/Price/Original/Text",
+				"Front/Percent/Text", "Item/Desc/MultiLine/Name", "Item/Desc/MultiLine/Amount/Amount" }.Select(p => Text(layer, p)));
+			Assert.StartsWith("02:02:", Text(layer, "Timer/Time"));
+			Assert.False(layer.transform.Find("Item/Gem").gameObject.activeSelf);
+
+			layer.SendMessage("BuyItem");
+			PressOk();
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().totalCoin != 1000, 10), "no purchase answer");
+			PressOk();
+			RunFrames(30);
+			Assert.Equal(2200, LineGameManager.instance.GetUser().totalCoin);
+			Assert.Equal(4, LineGameManager.instance.GetUser().totalDiamond);
+			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
+		}
+
+		[Fact]
+		public void TheBungBungTicketOffersItsStageRewards()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			Bodies("levelItem/receive", "{\"code\":200,\"result\":{\"rewardResult\": {\"goodsList\": [{\"goodsType\": 2, \"amount\": 5}]}}}",
+				"login", login.Replace("\"maxClearedStage\": 0", "\"maxClearedStage\": 12"),
+				"world/stages", With("world/stages", "levelItemDisplay", "{\"newReward\": true, \"purchased\": true}"),
+				"levelItem", "{\"code\":200,\"result\":{\"levelItemEvent\": [{\"stage\": 10, \"rewardGoodsType\": 1, \"rewardAmount\": 300, \"receive\": true},"
+					+ " {\"stage\": 12, \"rewardGoodsType\": 2, \"rewardAmount\": 5}, {\"stage\": 20, \"rewardFriendId\": \"A2\"}],"
+					+ " \"products\": [{\"productId\": \"BT001\", \"purchaseMethod\": 1, \"productGroup\": 12, \"salePriceDollar\": 9.9, \"iapProductId\": \"bungbung\"}]}}");
+			Menu menu = null;
+			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && menu.bungBungTicket.activeSelf, 60), "no ticket on the menu");
+			Assert.True(menu.bungBungTicket.transform.Find("NewSprite").gameObject.activeSelf);
+
+			menu.OnClickBungBungTicket();
+			BungBungTicketLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<BungBungTicketLayer>()) != null && layer.achieveIAPEvents != null && !SceneManager.instance.onPlayAnim, 10), "no ticket offer");
+			Assert.False(menu.bungBungTicket.transform.Find("NewSprite").gameObject.activeSelf);
+			Assert.Equal("$9.90", Text(layer, "BuyButton/PriceLabel"));
+			Assert.False(layer.transform.Find("CompleteButton").gameObject.activeSelf);
+			// Stage 10's reward is taken, stage 12 (the highest cleared) can be, stage 20's friend not yet.
+			Transform[] rows = layer.achieveTargets.Select(t => t.transform).ToArray();
+			Assert.Equal(new[] { "RecieveComplete", "Recievable/RecieveButton", "Recievable/DisableButton" },
+				rows.Select(r => new[] { "RecieveComplete", "Recievable/RecieveButton", "Recievable/DisableButton" }.Single(p => r.Find(p).gameObject.activeInHierarchy)));
+			Assert.Equal(new[] { "10", "12", "20" }, rows.Select(r => Text(r, "TargetLabel")));
+			Assert.Equal("5", Text(rows[1], "Item/AmountLabel"));
+			Assert.True(rows[2].Find("Friends").gameObject.activeSelf && !rows[2].Find("Item").gameObject.activeSelf);
+
+			// Stage 12's button: the server's reward in the reward window, and the row taken.
+			rows[1].SendMessage("OnClickRecieve");
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null, 10), "no reward window");
+			Assert.True(rows[1].Find("RecieveComplete").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ItemGachaFromTheMenuPullsFreeAndShowsItsReward()
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			Bodies("gacha", "{\"code\":200,\"result\":{\"gachaEvent\":{\"free\":true,\"totalCount\":3,\"remainSeconds\":3600},"
+					+ "\"products\":[{\"productId\":\"GP001\",\"purchaseMethod\":3,\"salePrice\":500}]}}",
+				"gacha/useFreeGacha", "{\"code\":200,\"result\":{\"rewardGoods\":[{\"goodsType\":3,\"amount\":2}],\"gachaEvent\":{\"totalCount\":3,\"count\":1}}}");
+			Menu menu = null;
+			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && WorldInitializer.instance != null, 60), "no world");
+			RunFrames(30);
+
+			// The menu's button plays its click, then the machine shows the free pull's button.
+			menu.OnClickItemGacha();
+			ItemGachaLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ItemGachaLayer>()) != null && layer.transform.Find("GachaButton").gameObject.activeSelf, 10), "no gacha button");
+			Assert.True(layer.transform.Find("GachaButton/FreeButton").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("GachaButton/ConButton").gameObject.activeSelf);
+
+			layer.OnClickGachaButton();
+			PressOk();
+			// The capsule opens on the server's reward: two hammers.
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null && window.CurrentInfo != null, 10), "no reward window");
+			Goods reward = (Goods)window.CurrentInfo.reward;
+			Assert.Equal(GoodsType.HAMMER_ITEM, reward.goodsType);
+			Assert.Equal(2, reward.amount);
+			Assert.False(layer.transform.Find("GachaButton").gameObject.activeSelf);
+			Assert.False(SharedData.instance.itemGachaInfo.free);
 		}
 
 		static string Text(Component root, string path)

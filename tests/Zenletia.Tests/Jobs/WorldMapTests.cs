@@ -53,16 +53,117 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void AClearedLastStageSendsThePlayerToTheWorldGate()
+		public void NewPlayersReturnToTheMapWalksToStageOneAndOpensItsInfo()
 		{
 			StartToWorld();
-			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
+			// No popups are left on the second entry: the opening walk plays once, to stage 1.
+			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":1"));
+			StageInfoLayer info = null;
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null, 10), "no stage info");
+			StageGate gate = Page(1).stageGates[0];
+			Assert.NotNull(gate.stageGateSprite.transform.Find("StageOpenEffect(Clone)/SpineEffect02"));
+			Assert.True(gate.stageGateSprite.enabled && gate.myProfile.activeSelf);
+			Assert.Equal(1, SharedData.instance.stage);
+			Assert.Equal("gameStart", PlayerPrefs.GetString("gameStart"));
+		}
+
+		[Fact]
+		public void NavigatorListsTheWorldsWithTheirStarsAndScrollsToOne()
+		{
+			StartToWorld();
+			ReturnToWorld(User + ",\"clearGrades\":[3,2,1]");
+			WorldNavigator navigator = null;
+			Transform cloud = null;
+			Assert.True(RunUntil(() => (navigator = Object.FindObjectOfType<WorldNavigator>()) != null
+				&& (cloud = navigator.transform.Find("child/frames/cloud")).GetComponent<UIEventTrigger>() != null, 10), "no navigator");
+			Assert.Same(SceneManager.instance.layerParent.transform, navigator.transform.parent);
+
+			// The cloud pressed: the list slides in with the four worlds, the stars gathered in each.
+			cloud.SendMessage("OnPress", true);
+			Transform panel = navigator.transform.Find("child/basePanel");
+			WorldNavigatorItem[] items = null;
+			Assert.True(RunUntil(() => panel.gameObject.activeSelf
+				&& (items = panel.GetComponentsInChildren<WorldNavigatorItem>().Where(i => i.transform.Find("animatedRoot").gameObject.activeSelf).ToArray()).Length == 4, 10), "no worlds listed");
+			RunFrames(30);
+			items = items.OrderBy(i => Label(i, "animatedRoot/world_no")).ToArray();
+			Assert.Equal(new[] { "1", "2", "3", "4" }, items.Select(i => Label(i, "animatedRoot/world_no")));
+			Assert.Equal("6/45", Label(items[0], "animatedRoot/star_bar/star_label"));
+			Assert.Equal(new[] { "navi_back_now", "navi_back_off", "navi_back_off", "navi_back_off" }, items.Select(i => i.transform.Find("animatedRoot").GetComponent<UISprite>().spriteName));
+
+			// World 2 tapped: the map scrolls to its first page and the list slides out.
+			float y = WorldInitializer.instance.panelScrollView.transform.localPosition.y;
+			items[1].SendMessage("OnClickItem");
+			Assert.True(RunUntil(() => !panel.gameObject.activeSelf, 10), "the list stayed");
+			Assert.NotEqual(y, WorldInitializer.instance.panelScrollView.transform.localPosition.y);
+		}
+
+		[Fact]
+		public void MyProfileOnTheMapShowsTheServersProfileAndMyCoupons()
+		{
+			StartGame();
+			Bodies("login", With("login", "ownItems", "[{\"itemType\": 13, \"amount\": 2}, {\"itemType\": 10, \"amount\": 3}]", "user"),
+				"social/friend/game/profile", "{\"code\":200,\"result\":{\"gameFriendProfile\":{\"mid\":\"local-user\",\"activeStage\":4,"
+					+ "\"adventureModeProfile\":{\"star\":30},\"activeUserFriends\":{\"friendId\":\"A1\",\"level\":1},\"activeTreasures\":[]}}}");
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			Assert.True(RunUntil(() => WorldInitializer.instance != null && Page(1).stageGates[0].myProfile != null, 60), "no profile on the map");
+			RunFrames(30);
+
+			// The player's picture on the map.
+			Page(1).stageGates[0].myProfile.SendMessage("ShowMyProfile");
+			WorldMapProfileLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<WorldMapProfileLayer>()) != null && Label(layer, "Profile/Stage/StageNum") != "" && !SceneManager.instance.onPlayAnim, 10), "no profile");
+			Assert.Equal(new[] { "Text.Title.MyProfile", "4", "30" }, new[] { "Frame/Title/Text", "Profile/Stage/StageNum", "Profile/Star/StarNum" }.Select(p => Label(layer, p)));
+			// The player's own treasures (T01 at level 2, two empty slots), each changeable.
+			Transform slots = layer.transform.Find("Info/TreasureInfo");
+			Assert.Equal("2", Label(slots, "Slot0/Equip/LevelObj/Level"));
+			Assert.True(slots.Find("Slot1/Empty").gameObject.activeSelf && slots.Find("Slot2/BtnChange").gameObject.activeSelf);
+
+			layer.SendMessage("ShowCouponInfoLayer");
+			CouponInfoLayer coupons = null;
+			Assert.True(RunUntil(() => (coupons = Object.FindObjectOfType<CouponInfoLayer>()) != null, 10), "no coupons");
+			// Premium spins, normal spins, 20 s and 10 s extenders, gacha coupons.
+			Assert.Equal(new[] { "2", "0", "0", "3", "0" }, Enumerable.Range(0, 5).Select(i => Label(coupons, "ScrollPanel/Grid/" + i + "/AmountLabel")));
+		}
+
+		static string Label(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void AClearedLastStageSendsThePlayerToTheWorldGateWhichOpensForCoins()
+		{
+			StartToWorld();
+			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true,\"totalCoin\":1000") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
 
 			WorldItem page = Page(2);
 			Assert.False(page.stageGates[4].myProfile.activeSelf);
 			Assert.True(page.gate.boxCollider.enabled);
 			Assert.NotNull(page.gate.friendObj);
 			Assert.NotNull(page.gate.profileObj);
+
+			// The gate tapped: its ways to open, from the server's conditions; it opens for 500 of the 1000 coins.
+			Bodies("world/gateOpenCondition", "{\"code\":200,\"result\":{\"gateOpenCondition\":{\"worldNum\":2,\"remainTime\":3725,\"gatheredStar\":30,"
+					+ "\"conditions\":[{\"type\":1,\"amount\":500},{\"type\":3,\"amount\":30},{\"type\":7,\"amount\":5}]}}}",
+				"world/gateOpen", "{\"code\":200,\"result\":{" + User.Replace("\"activeWorld\":1,\"activeStage\":4", "\"activeWorld\":2,\"activeStage\":11,\"totalCoin\":500") + "}}");
+			page.gate.ShowWorldOpenPopup();
+			GateLayer gate = null;
+			Assert.True(RunUntil(() => (gate = Object.FindObjectOfType<GateLayer>()) != null && Label(gate, "Body/OpenCoin/Area/LabelCost") != "" && !SceneManager.instance.onPlayAnim, 10), "no gate layer");
+			Assert.Equal(new[] { "500", "30", "/30" }, new[] { "Body/OpenCoin/Area/LabelCost", "Body/OpenCond/Area/LabelCurrent", "Body/OpenCond/Area/LabelTotal" }.Select(p => Label(gate, p)));
+			Assert.StartsWith("01:02:0", Label(gate, "Body/OpenTime/Area/Timer"));
+			Assert.True(gate.transform.Find("Body/OpenCond/Button/Enable").gameObject.activeSelf && gate.transform.Find("Body/OpenCond/Area/Icon/Star").gameObject.activeSelf);
+			gate.SendMessage("OpenCoin");
+			Zenletia.Common.PopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null, 5), "no confirmation");
+			RunFrames(5);
+			confirm.SendMessage("Ok");
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().activeWorld == 2, 10), "the gate did not open");
+			RunFrames(10);
+			Assert.DoesNotContain(gate, SceneManager.instance.layerManagerHistories);
+			Assert.Equal(500, LineGameManager.instance.GetUser().totalCoin);
+			// The plane flies to the new world, whose first stage's info opens.
+			Assert.True(RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null, 20), "no walk into world 2");
+			Assert.Equal(11, SharedData.instance.stage);
 		}
 	}
 }
