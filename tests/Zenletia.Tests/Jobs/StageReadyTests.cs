@@ -131,5 +131,51 @@ namespace Zenletia.Tests
 			Assert.Equal("스튜 항아리를 연결하세요!", Text(info.transform, "Child/Top/Stage/Extra/Condition/Text"));
 			Assert.Equal(-100f, At(info.transform, "Child/Top/Stage/Time").localPosition.y);
 		}
+
+		[Fact]
+		public void AnItemIsBoughtWithCoinsOnTheReadyWindowAndRefusedWithTooFew()
+		{
+			StartToSettledWorld();
+			AnswerStageDetail("\"productId\": \"hint-3\"", "\"productId\": \"hint-3\", \"purchaseMethod\": 3, \"goodsType\": 4, \"salePrice\": 300, \"originalPrice\": 300, \"goodsPaidAmount\": 3, \"totalGoodsAmount\": 3");
+			Bodies("shop/purchase", "{\"code\":200,\"result\":{\"user\":{\"mid\":\"local-user\",\"activeStage\":8,\"totalCoin\":700,\"totalHeart\":5,\"ownItems\":[{\"itemType\":2,\"amount\":3}]},\"purchaseResults\":[{\"goodsType\":4,\"amount\":3}]}}");
+			User user = LineGameManager.instance.GetUser();
+			user.activeStage = 8;
+			StageReadyLayer ready = OpenReady(OpenStageInfo(1));
+			Transform hint = At(ready.child.transform, "Top/BuyBoard/ItemList/Item1");
+
+			// The item's buy window (ItemBuy_Layer) offers the stage's product; its button opens the confirmation.
+			hint.SendMessage("OnClickItem");
+			ItemBuyLayer buy = null;
+			Assert.True(RunUntil(() => (buy = Object.FindObjectOfType<ItemBuyLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no item buy window");
+			Assert.Equal("3", Text(buy.transform, "Button/Buy1/Info/Amount"));
+			Assert.Equal("300  ", Text(buy.transform, "Button/Buy1/Button/p/Price"));
+			Assert.False(At(buy.transform, "Button/Buy2").gameObject.activeSelf);
+			ItemBuyConfirmLayer BuyOne()
+			{
+				buy.SendMessage("OnBuy", At(buy.transform, "Button/Buy1/Button").gameObject);
+				ItemBuyConfirmLayer confirm = null;
+				Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<ItemBuyConfirmLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no confirmation");
+				confirm.SendMessage("OnBuy");
+				return confirm;
+			}
+
+			// 300 coins asked, 200 held: the shortfall notice, no purchase; its cancel closes the confirmation.
+			user.totalCoin = 200;
+			ItemBuyConfirmLayer refused = BuyOne();
+			PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no shortfall notice");
+			popup.SendMessage("Cancel");
+			Assert.True(RunUntil(() => refused == null && !SceneManager.instance.onPlayAnim, 10), "the confirmation stayed");
+			Assert.Equal("0", Text(hint, "Item/Amount/Count"));
+
+			// With enough: the purchase answer's coins and items; the windows close and the ready window counts the three.
+			user.totalCoin = 1000;
+			ItemBuyConfirmLayer bought = BuyOne();
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no purchase notice");
+			Assert.Equal(700, LineGameManager.instance.GetUser().totalCoin);
+			popup.SendMessage("Ok");
+			Assert.True(RunUntil(() => bought == null && buy == null, 10), "the buy windows did not close");
+			Assert.Equal("3", Text(hint, "Item/Amount/Count"));
+		}
 	}
 }
