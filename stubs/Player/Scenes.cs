@@ -65,6 +65,13 @@ namespace Player
 				Child(Root().transform.parent.gameObject, "BlockGrid/Floor1");
 				Make("Main Camera", "UnityEngine.Camera");
 				Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator");
+				// The purchases during play (no menu or header over the board).
+				GameObject coins = Make("CoinManager", "CoinManager");
+				foreach (string field in new[] { "menu", "header" })
+				{
+					UnityEngine.Object.DestroyImmediate(Field(coins, field));
+					Put(coins, field, null);
+				}
 			},
 			["Battle"] = () => { Root(); Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator"); },
 			["QuestWorld"] = () =>
