@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,7 +10,7 @@ namespace Zenletia.Tests
 	using Assert = Xunit.Assert;
 
 	[Collection("engine")]
-	public class TreasureTests : GameTest
+	public class TreasureTests : IngameTest
 	{
 		static T Open<T>(System.Action open) where T : WindowBase
 		{
@@ -154,6 +155,39 @@ namespace Zenletia.Tests
 			Assert.False(viewer.Find("Unlock").gameObject.activeSelf);
 			Assert.Equal("0/5", Text(viewer, "Guage/LabelCount"));
 			Assert.Equal("10 스테이지에서 열립니다", Text(viewer, "LabelCond"));
+		}
+
+		[Fact]
+		public void AClearThatWinsAPieceShowsItsBoxCouponAndLevelUpBeforeTheResult()
+		{
+			StartToWorld();
+			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":1234,\"clearGrade\":3,\"friendRankings\":[],"
+				+ "\"treasurePieceResult\":{\"treasureId\":\"T01\",\"boxType\":1,\"level\":3,\"nextLevel\":4,\"piece\":1,\"nextRemainPiece\":9,\"oldLevelMaxPiece\":10,\"gainPieceCount\":1,\"levelUpgrade\":true}}}}");
+			PlayStage(1);
+			MatchAPair();
+			MatchAPair();
+			// The gold box loops until touched, then opens on the piece's coupon.
+			RewardFrom_TreasureBox box = null;
+			Assert.True(RunUntil(() => (box = Object.FindObjectOfType<RewardFrom_TreasureBox>()) != null && box.gameObject.activeSelf, 15), "no treasure box");
+			Assert.Equal("gold", box.transform.Find("spine").GetComponent<Spine.Unity.SkeletonAnimation>().skeleton.SkinName);
+			RewardWindow window = Object.FindObjectOfType<RewardWindow>();
+			RunFrames(60);
+			Assert.Null(Object.FindObjectOfType<Reward_Coupon>());
+			window.SendMessage("OnClickBox");
+			Reward_Coupon coupon = null;
+			Assert.True(RunUntil(() => (coupon = Object.FindObjectOfType<Reward_Coupon>()) != null && window.transform.Find("buttons/ok").gameObject.activeInHierarchy, 10), "no coupon");
+			Assert.Equal(" x1", Text(coupon, "c/info/amount"));
+			Assert.False(coupon.transform.Find("c/desc").gameObject.activeSelf);
+			// Its level-up follows: level 3 of 4 shown, then the new level's 1 of 10 pieces.
+			RunFrames(30);
+			window.CloseByButton();
+			RewardFrom_TreasureUpgrade upgrade = null;
+			Assert.True(RunUntil(() => (upgrade = Object.FindObjectOfType<RewardFrom_TreasureUpgrade>()) != null && window.transform.Find("buttons/ok").gameObject.activeInHierarchy, 10), "no level-up");
+			Assert.Equal("Lv 3", Text(upgrade, "ui/currentLevel"));
+			Assert.Equal("1 / 10", Text(upgrade, "ui/gauge_fg/gauge_label"));
+			window.CloseByButton();
+			Assert.True(RunUntil(() => window == null && Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>() != null, 15), "no clear result");
+			Assert.Equal("T01", SharedData.instance.lastObtainedTreasureID);
 		}
 	}
 }
