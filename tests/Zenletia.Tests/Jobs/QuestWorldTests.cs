@@ -13,7 +13,7 @@ namespace Zenletia.Tests
 
 	/// <summary>The quest world: the World menu's quest button, FlyToQuestWorld, and the QuestWorld scene from the quest answer.</summary>
 	[Collection("engine")]
-	public class QuestWorldTests : GameTest
+	public class QuestWorldTests : IngameTest
 	{
 		/// <summary>From the World, the quest button (as its UIButtonMessage sends it) until the QuestWorld scene shows its answer.</summary>
 		QuestWorldManager FlyToQuestWorld(string questWorld = null)
@@ -88,7 +88,7 @@ namespace Zenletia.Tests
 			Assert.True(SharedData.instance.questWorldRemainSeconds < 3725);
 
 			// Every stage cleared: the last stage stays the active one, cleared, and the clear panel replaces the gift.
-			AnswerQuest("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":4,\"questMapId\":\"1\",\"minStageNum\":41,\"clearGrades\":[3,3,2,1,3],\"specialGifts\":[]}");
+			AnswerQuest("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":4,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[3,3,2,1,3],\"specialGifts\":[]}");
 			manager = Reenter(manager);
 			Assert.True(SharedData.instance.clearQuestWorld);
 			Assert.Equal(0, PlayerPrefs.GetInt("skipCutScene"));
@@ -144,6 +144,38 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => manager == null && Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 20), "no popup");
 			Object.FindObjectOfType<Zenletia.Common.PopupLayer>().SendMessage("Ok");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World", 20), "not back in the World");
+		}
+
+		[Fact]
+		public void TheLastStageIsPlayedFromItsGateAndItsFirstClearOpensTheBox()
+		{
+			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":5,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[3,3,2,1],\"specialGifts\":[]}");
+			File.WriteAllText(Path.Combine(dataPath, "server", "api", "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":1234,\"clearGrade\":3,\"friendRankings\":[],"
+				+ "\"questWorldFirstCleared\":true,\"questWorldClearRewardType\":5,\"questWorldClearGoodsType\":1,\"questWorldClearGoodsAmount\":300}}}");
+			// The open fifth gate: its stage info shows the quest's box and time left beside it.
+			manager.stages[4].SendMessage("ShowStage");
+			QuestWorldStageInfo quest = null;
+			Assert.True(RunUntil(() => (quest = Object.FindObjectOfType<QuestWorldStageInfo>()) != null, 10), "no quest stage info");
+			Assert.Equal(ZenleTiaUtils.GetBoxSpriteName(QuestRewardType.SILVER_BOX), quest.transform.Find("Content/Item/Top/RewardBox/BoxIcon").GetComponent<UISprite>().spriteName);
+			Assert.Equal("1일 1시간 남음", quest.transform.Find("Content/RemainTime").GetComponent<UILabel>().text);
+			PlayFromStageInfo();
+			Assert.Equal(10045, SharedData.instance.stage);
+			MatchAPair();
+			MatchAPair();
+			Zenletia.Game.ResultClearLayer result = null;
+			Assert.True(RunUntil(() => (result = Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>()) != null && !SceneManager.instance.onPlayAnim, 15), "no clear result");
+			// Back on the quest map, now cleared: the silver box opens on the 300 coins.
+			AnswerQuest("{\"available\":true,\"remainSeconds\":90000,\"rewardType\":5,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[3,3,2,1,3],\"specialGifts\":[]}");
+			result.CloseByButton();
+			RewardFrom_Box box = null;
+			Assert.True(RunUntil(() => Application.loadedLevelName == "QuestWorld" && (box = Object.FindObjectOfType<RewardFrom_Box>()) != null && box.gameObject.activeSelf, 20), "no quest box");
+			RewardWindow window = Object.FindObjectOfType<RewardWindow>();
+			RunFrames(30);
+			window.SendMessage("OnClickBox");
+			Reward_Item item = null;
+			Assert.True(RunUntil(() => (item = Object.FindObjectOfType<Reward_Item>()) != null && item.gameObject.activeSelf, 10), "the box did not open");
+			Assert.Equal(" x300", item.transform.Find("info/amount").GetComponent<UILabel>().text);
+			Assert.True(SharedData.instance.clearQuestWorld);
 		}
 	}
 }
