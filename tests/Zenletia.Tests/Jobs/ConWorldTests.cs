@@ -65,5 +65,32 @@ namespace Zenletia.Tests
 			var result = Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>();
 			Assert.True(RunUntil(() => Text(result, "child/Top/Frame/Score/Text") == "3/3", 10), Text(result, "child/Top/Frame/Score/Text"));
 		}
+
+		[Fact]
+		public void TheSlotMachineAfterTheLastStageSpinsForItsReward()
+		{
+			StartToWorld();
+			Bodies("world/coin", "{\"code\":200,\"result\":{\"coinWorld\":{\"available\":true,\"minStageNum\":20001,\"remainSeconds\":97200,\"rewardsCoinPouchList\":[3,5,7,9,11],\"clearGrades\":[3,5,7,9,11]},\"coinWorldTotalCoin\":500,\"coinWorldSlotMachineExtraBuyCount\":1}}",
+				"world/coinSlotMachine", "{\"code\":200,\"result\":{\"coinWorldSlotMachineReward\":[{\"goodsType\":1,\"amount\":100},{\"goodsType\":2,\"amount\":1}],\"coinWorldSlotMachineExtraBuyCount\":1}}",
+				"world/coinSlotMachineBuy", "{\"code\":200,\"result\":{\"rewardResult\":{\"goodsList\":[{\"goodsType\":1,\"amount\":100}]},\"coinWorldSlotMachineExtraBuyCount\":0}}");
+			SceneManager.instance.ShowLayer("ConWorldMainLayer", SceneManager.HidePrevLayerType.NONE, null);
+			Assert.True(RunUntil(() => Object.FindObjectOfType<ConWorldMapIcon>() != null && !SceneManager.instance.onPlayAnim, 10), "no con world map");
+			// The icon after the five stages opens the machine; its intro ends with the spins left.
+			Object.FindObjectOfType<ConWorldMainLayer>().transform.Find("Map/MapIcons/5/MapIcon").SendMessage("OnStage");
+			ConWorldSlotMachineLayer machine = null;
+			Assert.True(RunUntil(() => (machine = Object.FindObjectOfType<ConWorldSlotMachineLayer>()) != null && machine.transform.Find("CloseButton").gameObject.activeSelf, 10), "no slot machine");
+			Assert.Equal("1", Text(machine, "TalkBox/Tween/RemainCountLabel"));
+			// A spin: the answer's 100 coins stop on all three reels, then come in the reward window.
+			machine.OnClickSlotMachine();
+			Reward_Item reward = null;
+			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<Reward_Item>()) != null && reward.gameObject.activeSelf, 15), "no slot reward");
+			Assert.Equal(" x100", Text(reward, "info/amount"));
+			Assert.Equal(100, SharedData.instance.conWorldRewardCoin);
+			Assert.All(machine.GetComponentsInChildren<ConWorldSlotItem>(), i => Assert.Equal("icon_coin", i.transform.Find("ItemSprite").GetComponent<UISprite>().spriteName));
+			// No spin left: closing the reward closes the machine too.
+			RunFrames(30);
+			Object.FindObjectOfType<RewardWindow>().CloseByButton();
+			Assert.True(RunUntil(() => machine == null, 10), "the machine stayed");
+		}
 	}
 }
