@@ -39,7 +39,7 @@ namespace UnityEngine
 				return file == null ? null : new TextAsset(File.ReadAllBytes(file));
 			}
 			var leaf = Path.GetFileNameWithoutExtension(path);
-			var prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? FindFile(folder, path, anyDepth) : null;
+			var prefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) ? FindFile(folder, path, anyDepth, true) : null;
 			if (type == typeof(GameObject)) return PrefabTable.Template(leaf, prefab);
 			if (typeof(Component).IsAssignableFrom(type))
 			{
@@ -67,11 +67,12 @@ namespace UnityEngine
 
 		static string Norm(string p) => p.Replace('\\', '/').TrimStart('/').ToLowerInvariant();
 
-		internal static string FindFile(string folder, string path, bool anyDepth)
+		// A prefab's load takes X.prefab before a file of another kind named X beside it (a skeleton's X.json), other loads after.
+		internal static string FindFile(string folder, string path, bool anyDepth, bool prefab = false)
 		{
 			if (!Directory.Exists(folder)) return null;
 			string want = Norm(path), leaf = Norm(Path.GetFileNameWithoutExtension(path));
-			foreach (var f in Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories))
+			foreach (var f in Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f.EndsWith(".prefab") != prefab))
 			{
 				if (f.EndsWith(".meta")) continue;
 				var rel = Norm(Path.GetRelativePath(folder, f));
