@@ -170,7 +170,11 @@ namespace Zenletia.Tests
 			StartToWorld();
 			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":1234,\"clearGrade\":3,\"friendRankings\":[],"
 				+ "\"treasurePieceResult\":{\"treasureId\":\"T01\",\"boxType\":1,\"level\":3,\"nextLevel\":4,\"piece\":1,\"nextRemainPiece\":9,\"oldLevelMaxPiece\":10,\"gainPieceCount\":1,\"levelUpgrade\":true}}}}");
+			string start = Path.Combine(ServeCopy(), "game", "start.json");
+			File.WriteAllText(start, File.ReadAllText(start).Replace("\"gameKey\": \"local-game\"", "\"gameKey\": \"local-game\", \"treasureBoxType\": 1"));
 			PlayStage(1);
+			// The stage's gold treasure box: its appearance played before the ready-go, and one pair became the box.
+			Assert.Equal(2, Blocks().OfType<Block_Treasure>().Count());
 			MatchAPair();
 			MatchAPair();
 			// The gold box loops until touched, then opens on the piece's coupon.
