@@ -57,8 +57,8 @@ namespace Zenletia.Tests
 			QuestWorldManager manager = FlyToQuestWorld();
 
 			Assert.Equal("QuestWorld", Application.loadedLevelName);
-			// world/quest: map 1 from stage 41, two stages cleared, a silver box, 90061 s left.
-			Assert.Equal(40, SharedData.instance.questWorldMapNum);
+			// world/quest: map 1 from quest stage 10041, two stages cleared, a silver box, 90061 s left.
+			Assert.Equal(10040, SharedData.instance.questWorldMapNum);
 			Assert.Equal(QuestRewardType.SILVER_BOX, SharedData.instance.questWorldRewardType);
 			Assert.Equal("1일 1시간 남음", manager.leftTime.text);
 			Assert.Equal("quest_world_box_silver_mini", manager.rewardBox.spriteName);
@@ -75,7 +75,7 @@ namespace Zenletia.Tests
 		[Fact]
 		public void ClearsDecideTheOpenStageTheIntroAndTheClearedWorld()
 		{
-			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":3725,\"rewardType\":6,\"questMapId\":\"1\",\"minStageNum\":41,\"clearGrades\":[],\"specialGifts\":[]}");
+			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":3725,\"rewardType\":6,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[],\"specialGifts\":[]}");
 
 			// The first visit without clears: stage 1 open, the intro once, under a day left in hours and minutes.
 			Assert.Equal("1시간 2분 남음", manager.leftTime.text);
@@ -137,8 +137,8 @@ namespace Zenletia.Tests
 		[Fact]
 		public void FriendRewardShowsTheFriendAndAClosedQuestWorldSendsBackToTheWorld()
 		{
-			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":1,\"rewardFriendId\":\"f01\",\"questMapId\":\"1\",\"minStageNum\":81,\"clearGrades\":[1],\"specialGifts\":[]}");
-			Assert.Equal(80, SharedData.instance.questWorldMapNum);
+			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":1,\"rewardFriendId\":\"f01\",\"questMapId\":\"1\",\"minStageNum\":10081,\"clearGrades\":[1],\"specialGifts\":[]}");
+			Assert.Equal(10080, SharedData.instance.questWorldMapNum);
 			Assert.Equal("f01", SharedData.instance.questWorldClearFriendsId);
 			Assert.True(manager.rewardFriendObj.activeSelf && manager.comment.activeSelf);
 			Assert.False(manager.rewardItemObj.activeSelf || manager.rewardTreasureObj.activeSelf);
