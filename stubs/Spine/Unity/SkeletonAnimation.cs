@@ -11,6 +11,7 @@ namespace Spine.Unity {
 		}
 	}
 
+	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonRenderer : MonoBehaviour {
 		SkeletonDataAsset dataAsset;
 		Skeleton ownSkeleton;
