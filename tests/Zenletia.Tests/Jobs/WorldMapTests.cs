@@ -53,13 +53,25 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void NewPlayersReturnToTheMapWalksToStageOneAndOpensItsInfo()
+		public void NewPlayersFirstEntryWelcomesThemWithPetsToPickThenWalksToStageOne()
 		{
-			StartToWorld();
-			// No popups are left on the second entry: the opening walk plays once, to stage 1.
-			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":1"));
+			StartGame();
+			Bodies("world/stages", With("world/stages", "giveBasicFriend", "true"));
+			// The welcome comes after the promotion, the first entry's only other popup; the plane lands with the server's three pets.
+			WelcomeLayer welcome = null;
+			Assert.True(RunUntil(() => (welcome = Object.FindObjectOfType<WelcomeLayer>()) != null && welcome.transform.Find("con").gameObject.activeSelf, 60), "no welcome");
+			Transform pivots = welcome.transform.Find("friends");
+			Assert.Equal(new[] { "A1", "A2", "A3" }, pivots.GetComponentsInChildren<Friend>().Select(f => f.FriendCode).OrderBy(c => c));
+			// The plane idles in its loop (the skeleton's loop_start to loop_end) while the player chooses.
+			RunFrames(90);
+			Assert.InRange(welcome.transform.Find("spine2").GetComponent<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).Time, 1f, 2f);
+
+			// A pet picked and confirmed: the welcome closes and the opening walk plays once, to stage 1, whose info opens.
+			welcome.SendMessage("OnClickFriend", pivots.Find("1").gameObject);
+			Assert.True(welcome.transform.Find("confirm").gameObject.activeSelf && pivots.Find("1/spine").gameObject.activeSelf);
+			welcome.SendMessage("Ok");
 			StageInfoLayer info = null;
-			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null, 10), "no stage info");
+			Assert.True(RunUntil(() => welcome == null && (info = Object.FindObjectOfType<StageInfoLayer>()) != null, 20), "no stage info");
 			StageGate gate = Page(1).stageGates[0];
 			Assert.NotNull(gate.stageGateSprite.transform.Find("StageOpenEffect(Clone)/SpineEffect02"));
 			Assert.True(gate.stageGateSprite.enabled && gate.myProfile.activeSelf);
