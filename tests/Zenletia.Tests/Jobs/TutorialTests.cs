@@ -11,7 +11,7 @@ namespace Zenletia.Tests
 
 	/// <summary>The tutorials: the login answer's tutorialStep, SimpleTutorialLayer, the tutorial menu, and the steps saved.</summary>
 	[Collection("engine")]
-	public class TutorialTests : GameTest
+	public class TutorialTests : IngameTest
 	{
 		/// <summary>Starts with the login answer's user at this tutorialStep.</summary>
 		void StartToWorldAt(int tutorialStep, string tutorials = "null")
@@ -28,14 +28,16 @@ namespace Zenletia.Tests
 		static string ShownKey { get { return "ShowedTutorials." + LineGameManager.instance.GetUser().mid; } }
 
 		[Fact]
-		public void NewUsersFirstTutorialIsReportedToTheServerAndKeptInPrefs()
+		public void NewUsersFirstStageOpensItsTutorialWhichIsReportedAndKeptThenPlays()
 		{
 			StartToWorldAt(0);
 			Assert.True(ZenleTiaUtils.CheckTutorial(SharedData.instance.Tutorials[1]));
 			string key = ShownKey;
 
-			// Stage 1's tutorial, as the board opens it for a user who hasn't seen it.
-			SimpleTutorialLayer layer = SimpleTutorialLayer.ShowTutorial(false, SharedData.instance.Tutorials[1]);
+			// Stage 1 entered: its board opens the first tutorial for a user who hasn't seen it.
+			PlayStage(1, false);
+			SimpleTutorialLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<SimpleTutorialLayer>()) != null, 10), "no tutorial");
 			RunFrames(5);
 			Transform basic = layer.GetComponentInChildren<SimpleTutorial_Basic>(true).transform;
 			Assert.True(basic.Find("1").gameObject.activeSelf);
@@ -48,6 +50,8 @@ namespace Zenletia.Tests
 			// The completeTutorial answer's user (step 1) replaced the new user.
 			Assert.Equal(1, LineGameManager.instance.GetUser().tutorialStep);
 			Assert.False(ZenleTiaUtils.CheckTutorial(TutorialType.NORMAL));
+			// The closed tutorial lets the stage go on: its ready-go's "block_open" starts the play.
+			Assert.True(RunUntil(() => BoardController.instance.IsPlaying, 10), "not playing");
 		}
 
 		[Fact]
