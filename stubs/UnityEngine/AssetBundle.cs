@@ -21,8 +21,12 @@ namespace UnityEngine
 		}
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(LoadFromFile(path));
 
+		// A prefab described in another bundle is not in this one: null, as a real bundle answers for an asset it lacks.
 		public Object LoadAsset(string name, Type type)
-			=> type == typeof(AssetBundleManifest) ? new AssetBundleManifest() : Assets.Load(folder, name, type, true);
+			=> type == typeof(AssetBundleManifest) ? new AssetBundleManifest()
+				: (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && Assets.FindFile(folder, name, true, true) == null
+					&& Directory.EnumerateFiles(Path.GetDirectoryName(folder), Path.GetFileName(name) + ".prefab", SearchOption.AllDirectories).Any() ? null
+				: Assets.Load(folder, name, type, true);
 		public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
 		{

@@ -145,7 +145,7 @@ namespace Zenletia.Tests
 
 			AnswerQuest("{\"available\":false,\"remainSeconds\":0}");
 			SceneManager.instance.GoToScene("QuestWorld");
-			Assert.True(RunUntil(() => manager == null && Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 20), "no popup");
+			Assert.True(RunUntil(() => manager == null && Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null && !SceneManager.instance.onPlayAnim, 20), "no popup");
 			Object.FindObjectOfType<Zenletia.Common.PopupLayer>().SendMessage("Ok");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World", 20), "not back in the World");
 		}
