@@ -187,6 +187,8 @@ namespace Player
 			Child(Field(menu, "bungBungTicket"), "NewSprite");
 			foreach (string path in new[] { "Event/ProgressSprite:UISprite", "Event/FreeSprite", "Event/TimeLabel:UILabel", "IconSprite" })
 				Child(Field(menu, "itemGacha"), path.Split(':')[0], path.Split(':').Skip(1).ToArray());
+			// The jigsaw event's icon cycles its sprite.
+			Field(menu, "eventProgressIconPuzzle").AddComponent<UISprite>();
 			// The top bar is a panel: the layers shown over the map re-sort it.
 			Field(menu, "top").AddComponent<UIPanel>();
 			// The shop's promotion badges sit in one grid, which the world's promotions re-lay.
