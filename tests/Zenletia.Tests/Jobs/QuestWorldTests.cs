@@ -87,6 +87,21 @@ namespace Zenletia.Tests
 			RunFrames(60);
 			Assert.True(SharedData.instance.questWorldRemainSeconds < 3725);
 
+			// The first stage cleared on two stars (what its clear leaves for the way back): the map moves on to the second
+			// gate, now open, with the first gate's stars; the second stage's special gift shows in its stage info.
+			AnswerQuest("{\"available\":true,\"remainSeconds\":3000,\"rewardType\":6,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[2],\"specialGifts\":[{\"goodsType\":1,\"amount\":50,\"stageNum\":2}]}");
+			SharedData.instance.isOpenNextStage = true;
+			manager = Reenter(manager);
+			Transform stars = Gate(manager, 0).grades.transform;
+			Assert.True(RunUntil(() => stars.Find("child/3").localScale == Vector3.zero && stars.Find("child/2").localScale == Vector3.one, 10), "no stars");
+			Assert.Equal(STAGE_OPEN_TYPE.OPEN, Gate(manager, 1).GetOpenType());
+			RunFrames(60);
+			manager.stages[1].SendMessage("ShowStage");
+			StageInfoLayer info = null;
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no stage info");
+			Assert.Equal("50", info.transform.Find("Child/Top/Stage/StageType/Special/Reward/rewardIcon/amount").GetComponent<UILabel>().text);
+			info.CloseByButton();
+
 			// Every stage cleared: the last stage stays the active one, cleared, and the clear panel replaces the gift.
 			AnswerQuest("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":4,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[3,3,2,1,3],\"specialGifts\":[]}");
 			manager = Reenter(manager);
