@@ -64,6 +64,14 @@ namespace Zenletia.Tests
 			Assert.Equal(3, SharedData.instance.conWorld.clearGrades[0]);
 			var result = Object.FindObjectOfType<Zenletia.Game.ResultClearLayer>();
 			Assert.True(RunUntil(() => Text(result, "child/Top/Frame/Score/Text") == "3/3", 10), Text(result, "child/Top/Frame/Score/Text"));
+			// Back on the con world's map, the stage's 10 coins (already in the server's total of 120, so shown from 110) fly from
+			// its icon into the total; touch, held meanwhile, comes back.
+			Assert.Equal(10, SharedData.instance.conWorldRewardCoin);
+			result.CloseByButton();
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && (map = Object.FindObjectOfType<ConWorldMainLayer>()) != null
+				&& Text(map, "Top/TotalCoin/Amount") == "110", 20), "no con world map");
+			Assert.True(RunUntil(() => Text(map, "Top/TotalCoin/Amount") == "120" && SharedData.instance.conWorldRewardCoin == 0, 10), "no coins flew");
+			Assert.True(RunUntil(() => !UICamera.ignoreAllEvents, 10), "touch stayed off");
 		}
 
 		[Fact]
