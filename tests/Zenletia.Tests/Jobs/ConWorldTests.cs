@@ -75,6 +75,22 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void TheMapsTipShowsTheConWorldTutorialUntilOk()
+		{
+			StartToSettledWorld();
+			SceneManager.instance.ShowLayer("ConWorldMainLayer", SceneManager.HidePrevLayerType.NONE, null);
+			Assert.True(RunUntil(() => Object.FindObjectOfType<ConWorldMapIcon>() != null && !SceneManager.instance.onPlayAnim, 10), "no con world map");
+			Object.FindObjectOfType<ConWorldMainLayer>().SendMessage("OnTip");
+			SimpleTutorialLayer tutorial = Object.FindObjectOfType<SimpleTutorialLayer>();
+			RunFrames(5);
+			// Its one page shows with the ok button; ok closes it, and it is kept as seen.
+			Assert.True(tutorial != null && tutorial.transform.Find("buttons/bottom/ok").gameObject.activeSelf, "no tutorial page");
+			tutorial.OnClickOk();
+			Assert.True(RunUntil(() => tutorial == null, 5));
+			Assert.False(ZenleTiaUtils.CheckTutorial(TutorialType.CONWORLD));
+		}
+
+		[Fact]
 		public void TheSlotMachineAfterTheLastStageSpinsForItsReward()
 		{
 			StartToWorld();
