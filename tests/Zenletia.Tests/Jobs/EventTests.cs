@@ -176,6 +176,16 @@ namespace Zenletia.Tests
 			Assert.False(ZenleTiaUtils.IsDontShowNotice(b));
 			layer.Close();
 			Assert.Null(SharedData.instance.fullNotices);
+
+			// The settings' notice button asks the server for the list and shows all of it, the hidden one too, without the box.
+			Bodies("notice/list", "{\"code\":200,\"result\":{\"bannerNotice\":[],\"fullNotice\":[\"" + a + "\"],\"fullNoticeUrl\":[]}}");
+			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim && SceneManager.instance.GetToppestLayer() == null));
+			SceneManager.instance.menu.SendMessage("ShowSetting");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.World.SettingLayer>() != null && !SceneManager.instance.onPlayAnim));
+			Object.FindObjectOfType<Zenletia.World.SettingLayer>().SendMessage("ShowEventNoticeBanner");
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<Zenletia.Notice.EventNoticeFullLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no notices");
+			Assert.Same(SharedData.instance.noticeImage[a], layer.transform.Find("NoticeTexture").GetComponent<UITexture>().mainTexture);
+			Assert.False(layer.transform.Find("DontShow").gameObject.activeSelf);
 		}
 	}
 }
