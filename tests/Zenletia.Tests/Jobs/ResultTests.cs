@@ -71,5 +71,56 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World", 20), "not back to the world");
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
 		}
+
+		[Fact]
+		public void BuyingMoreTimeOnTheTimeOverOfferPlaysOnWithItsTenSeconds()
+		{
+			StartToWorld();
+			PlayStage(1);
+			IngameTimeManager.instance.MakeTimeZero();
+			TimeOverLayer offer = null;
+			Assert.True(RunUntil(() => (offer = Object.FindObjectOfType<TimeOverLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no time-over offer");
+			// The offer's first item: the server grants it (game/extend10), and its notice's confirm plays on.
+			offer.SendMessage("SelectItem1");
+			Zenletia.Common.PopupLayer notice = null;
+			Assert.True(RunUntil(() => (notice = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no notice");
+			notice.SendMessage("Ok");
+			Assert.True(RunUntil(() => BoardController.instance.IsPlaying, 10), "the board did not play on");
+			Assert.Equal(10, IngameTimeManager.instance.RemainTime);
+			Assert.Equal(4, Blocks().Count);
+		}
+
+		[Fact]
+		public void TheSecondFailOfAStageRecommendsAnItemAndItsBuyWindow()
+		{
+			StartToWorld();
+			LineGameManager.instance.GetUser().activeStage = 9;
+			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":false,\"score\":0,\"specialSales\":[]}}}");
+			PlayStage(1);
+			ResultFailLayer Fail()
+			{
+				IngameTimeManager.instance.MakeTimeZero();
+				Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null && !SceneManager.instance.onPlayAnim, 10), "no time-over offer");
+				Object.FindObjectOfType<TimeOverLayer>().SendMessage("CloseWindow");
+				ResultFailLayer layer = null;
+				Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ResultFailLayer>()) != null, 15), "no fail result");
+				RunFrames(60);
+				return layer;
+			}
+			// The first fail recommends nothing; its retry plays the stage again.
+			var recommander = Fail().GetComponentInChildren<FailRecommander>(true);
+			Assert.False(recommander.gameObject.activeSelf);
+			Object.FindObjectOfType<ResultFailLayer>().SendMessage("Retry");
+			PlayFromStageInfo();
+			// The second recommends the first of its turn, the hint, and its button opens the stage's hint products.
+			recommander = Fail().GetComponentInChildren<FailRecommander>(true);
+			Assert.True(recommander.gameObject.activeSelf);
+			Assert.Equal("힌트", Text(recommander, "TitleLabel"));
+			recommander.SendMessage("OnClickBuy");
+			Zenletia.World.ItemBuyLayer buy = null;
+			Assert.True(RunUntil(() => (buy = Object.FindObjectOfType<Zenletia.World.ItemBuyLayer>()) != null, 10), "no buy window");
+			Assert.True(buy.transform.Find("Button/Buy1").gameObject.activeSelf);
+			Assert.False(buy.transform.Find("Button/Buy2").gameObject.activeSelf);
+		}
 	}
 }
