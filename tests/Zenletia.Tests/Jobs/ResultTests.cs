@@ -122,5 +122,31 @@ namespace Zenletia.Tests
 			Assert.True(buy.transform.Find("Button/Buy1").gameObject.activeSelf);
 			Assert.False(buy.transform.Find("Button/Buy2").gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void ACatchUpIsSharedWithTheFriendForItsReward()
+		{
+			StartToWorld();
+			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":1234,\"clearGrade\":3,"
+				+ "\"companionShareRewardCoin\":5,\"catchupTarget\":{\"mid\":\"local-friend\",\"nickname\":\"Friend\"}}}}");
+			PlayStage(1);
+			MatchAPair();
+			MatchAPair();
+			ResultClearLayer clear = null;
+			Assert.True(RunUntil(() => (clear = Object.FindObjectOfType<ResultClearLayer>()) != null && !SceneManager.instance.onPlayAnim, 15), "no clear result");
+			clear.SendMessage("OnClickButton");
+			// After the clear, the catch-up with the friend overtaken; its share asks, sends the link and notices the answer's reward.
+			ResultStageCatchupLayer catchup = null;
+			Assert.True(RunUntil(() => (catchup = Object.FindObjectOfType<ResultStageCatchupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no catch-up");
+			Assert.Equal("5", Text(catchup, "BottomButton/ShareButton/AmountLabel"));
+			catchup.OnClickShare();
+			Zenletia.Common.PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no question");
+			popup.SendMessage("Ok");
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && popup.generalText.text.Contains("5 콘을 받았어요") && !SceneManager.instance.onPlayAnim, 10), "no reward notice");
+			popup.SendMessage("Ok");
+			// Not a first clear: on to the stage's info for another try.
+			Assert.True(RunUntil(() => catchup == null && Object.FindObjectOfType<Zenletia.World.StageInfoLayer>() != null, 10), "no stage info");
+		}
 	}
 }
