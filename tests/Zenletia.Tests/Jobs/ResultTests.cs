@@ -71,5 +71,82 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World", 20), "not back to the world");
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
 		}
+
+		[Fact]
+		public void BuyingMoreTimeOnTheTimeOverOfferPlaysOnWithItsTenSeconds()
+		{
+			StartToWorld();
+			PlayStage(1);
+			IngameTimeManager.instance.MakeTimeZero();
+			TimeOverLayer offer = null;
+			Assert.True(RunUntil(() => (offer = Object.FindObjectOfType<TimeOverLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no time-over offer");
+			// The offer's first item: the server grants it (game/extend10), and its notice's confirm plays on.
+			offer.SendMessage("SelectItem1");
+			Zenletia.Common.PopupLayer notice = null;
+			Assert.True(RunUntil(() => (notice = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no notice");
+			notice.SendMessage("Ok");
+			Assert.True(RunUntil(() => BoardController.instance.IsPlaying, 10), "the board did not play on");
+			Assert.Equal(10, IngameTimeManager.instance.RemainTime);
+			Assert.Equal(4, Blocks().Count);
+		}
+
+		[Fact]
+		public void TheSecondFailOfAStageRecommendsAnItemAndItsBuyWindow()
+		{
+			StartToWorld();
+			LineGameManager.instance.GetUser().activeStage = 9;
+			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":false,\"score\":0,\"specialSales\":[]}}}");
+			PlayStage(1);
+			ResultFailLayer Fail()
+			{
+				IngameTimeManager.instance.MakeTimeZero();
+				Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null && !SceneManager.instance.onPlayAnim, 10), "no time-over offer");
+				Object.FindObjectOfType<TimeOverLayer>().SendMessage("CloseWindow");
+				ResultFailLayer layer = null;
+				Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ResultFailLayer>()) != null, 15), "no fail result");
+				RunFrames(60);
+				return layer;
+			}
+			// The first fail recommends nothing; its retry plays the stage again.
+			var recommander = Fail().GetComponentInChildren<FailRecommander>(true);
+			Assert.False(recommander.gameObject.activeSelf);
+			Object.FindObjectOfType<ResultFailLayer>().SendMessage("Retry");
+			PlayFromStageInfo();
+			// The second recommends the first of its turn, the hint, and its button opens the stage's hint products.
+			recommander = Fail().GetComponentInChildren<FailRecommander>(true);
+			Assert.True(recommander.gameObject.activeSelf);
+			Assert.Equal("힌트", Text(recommander, "TitleLabel"));
+			recommander.SendMessage("OnClickBuy");
+			Zenletia.World.ItemBuyLayer buy = null;
+			Assert.True(RunUntil(() => (buy = Object.FindObjectOfType<Zenletia.World.ItemBuyLayer>()) != null, 10), "no buy window");
+			Assert.True(buy.transform.Find("Button/Buy1").gameObject.activeSelf);
+			Assert.False(buy.transform.Find("Button/Buy2").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ACatchUpIsSharedWithTheFriendForItsReward()
+		{
+			StartToWorld();
+			File.WriteAllText(Path.Combine(ServeCopy(), "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":true,\"score\":1234,\"clearGrade\":3,"
+				+ "\"companionShareRewardCoin\":5,\"catchupTarget\":{\"mid\":\"local-friend\",\"nickname\":\"Friend\"}}}}");
+			PlayStage(1);
+			MatchAPair();
+			MatchAPair();
+			ResultClearLayer clear = null;
+			Assert.True(RunUntil(() => (clear = Object.FindObjectOfType<ResultClearLayer>()) != null && !SceneManager.instance.onPlayAnim, 15), "no clear result");
+			clear.SendMessage("OnClickButton");
+			// After the clear, the catch-up with the friend overtaken; its share asks, sends the link and notices the answer's reward.
+			ResultStageCatchupLayer catchup = null;
+			Assert.True(RunUntil(() => (catchup = Object.FindObjectOfType<ResultStageCatchupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no catch-up");
+			Assert.Equal("5", Text(catchup, "BottomButton/ShareButton/AmountLabel"));
+			catchup.OnClickShare();
+			Zenletia.Common.PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 10), "no question");
+			popup.SendMessage("Ok");
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && popup.generalText.text.Contains("5 콘을 받았어요") && !SceneManager.instance.onPlayAnim, 10), "no reward notice");
+			popup.SendMessage("Ok");
+			// Not a first clear: on to the stage's info for another try.
+			Assert.True(RunUntil(() => catchup == null && Object.FindObjectOfType<Zenletia.World.StageInfoLayer>() != null, 10), "no stage info");
+		}
 	}
 }
