@@ -187,6 +187,11 @@ namespace Player
 			Child(Field(menu, "bungBungTicket"), "NewSprite");
 			foreach (string path in new[] { "Event/ProgressSprite:UISprite", "Event/FreeSprite", "Event/TimeLabel:UILabel", "IconSprite" })
 				Child(Field(menu, "itemGacha"), path.Split(':')[0], path.Split(':').Skip(1).ToArray());
+			// The star shop's and the star event's icons play their shine.
+			Child(Field(menu, "starShop"), "Icon/Star", "UISpriteAnimation");
+			Child(Field(menu, "starShop"), "Icon/Twinkle", "TweenScale", "TweenRotation360", "TweenAlpha");
+			Child(Field(menu, "starEvent"), "Icon/Light", "TweenAlpha");
+			Child(Field(menu, "starEvent"), "Icon/particle", "UnityEngine.ParticleSystem");
 			// The jigsaw event's icon cycles its sprite.
 			Field(menu, "eventProgressIconPuzzle").AddComponent<UISprite>();
 			// The top bar is a panel: the layers shown over the map re-sort it.
