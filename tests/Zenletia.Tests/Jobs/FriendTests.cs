@@ -88,6 +88,31 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void GiftListSendsAGiftToTheFriendsTheServerAllows()
+		{
+			StartWithFriends();
+			Bodies("social/stageLocationRank", "{\"code\":200,\"result\":{\"stageLocationRanking\":["
+				+ "{\"score\":30,\"gameFriend\":{\"mid\":\"p-mina\",\"activeStage\":30,\"enableItemSend\":true}},"
+				+ "{\"score\":20,\"gameFriend\":{\"mid\":\"p-ghost\",\"nickname\":\"Ahn\",\"activeStage\":20}}]}}");
+			// The menu's heart button opens the list for gifts.
+			WorldInitializer.instance.menu.SendMessage("ShowHeart");
+			GameFriendLayer layer = null;
+			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf));
+			RunFrames(5);
+			GameFriendItem[] rows = layer.grid.GetComponentsInChildren<GameFriendItem>(true);
+			Assert.Equal(new[] { "Mina", "Ahn" }, rows.Take(2).Select(r => r.nameForDisplay.text));
+			Assert.True(rows[0].sendItemButton.activeSelf && rows[1].sendItemButtonDisabled.activeSelf);
+
+			rows[0].SendMessage("SendItem");
+			RequestItemPopupLayer confirm = null;
+			Assert.True(RunUntil(() => (confirm = UnityEngine.Object.FindObjectOfType<RequestItemPopupLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			confirm.Ok();
+			Assert.True(RunUntil(() => rows[0].sendItemButtonDisabled.activeSelf));
+			Assert.False(rows[0].sendItemButton.activeSelf);
+			Assert.False(SdkManager.instance.CanSendMessageFriend("p-mina", SdkManager.LinkMessageType.ITEM_SEND));
+		}
+
+		[Fact]
 		public void FailedSdkFriendListStillSignsInWithNoFriends()
 		{
 			StartGame();
