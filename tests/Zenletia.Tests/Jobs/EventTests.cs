@@ -9,7 +9,7 @@ namespace Zenletia.Tests
 {
 	using Assert = Xunit.Assert;
 
-	/// <summary>The events: daily missions, attendance, the puzzle events and the event notices.</summary>
+	/// <summary>The events: daily missions, attendance, the puzzle events, the star event and the event notices.</summary>
 	[Collection("engine")]
 	public class EventTests : GameTest
 	{
@@ -176,6 +176,36 @@ namespace Zenletia.Tests
 			Assert.False(ZenleTiaUtils.IsDontShowNotice(b));
 			layer.Close();
 			Assert.Null(SharedData.instance.fullNotices);
+		}
+
+		[Fact]
+		public void StarEventOffersTheGiftStagesReachedAndATapOpensThatStageWithItsGift()
+		{
+			StartGame();
+			Bodies("world/stages", With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}],"
+				+ "\"stageSpecialEventGiftsRemainTime\":5000"));
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
+			RunFrames(30);
+			Menu menu = Object.FindObjectOfType<Menu>();
+			Assert.True(menu.starEvent.activeSelf);
+
+			menu.SendMessage("ShowStarEvent");
+			StarCollectionLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<StarCollectionLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			// Only stage 1 is reached (the player is on it); the time left is in hours and minutes.
+			StarCollectionItem[] items = layer.stageItems.Where(i => i.gameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { "1" }, items.Select(i => i.eventNumLabel.text));
+			Assert.EndsWith("1" + I2.Loc.ScriptLocalization.Get("Text.Common.Hour") + " 23" + I2.Loc.ScriptLocalization.Get("Text.Common.Min"), layer.eventRemainTime.text);
+
+			items[0].SendMessage("Challenge");
+			StageInfoLayer info = null;
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<StageInfoLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			RunFrames(30);
+			Assert.Equal(1, SharedData.instance.stage);
+			Transform reward = info.transform.Find("Child/Top/Stage/StageType/Special/Reward");
+			Assert.True(reward.gameObject.activeSelf);
+			Assert.Equal("10", reward.Find("rewardIcon/amount").GetComponent<UILabel>().text);
 		}
 	}
 }
