@@ -177,7 +177,7 @@ namespace Player
 			GameObject menu = Field(sceneManager, "menu");
 			if (menu == null) return null;
 			menu.name = "Menu";
-			foreach (string path in new[] { "Bottom/Post/New", "Bottom/Treasure/New", "Bottom/Treasure/LightTop", "Bottom/Treasure/LightBottom", "Bottom/Setting/New" })
+			foreach (string path in new[] { "Bottom/Post/New", "Bottom/ValrinorEvent", "Bottom/Treasure/New", "Bottom/Treasure/LightTop", "Bottom/Treasure/LightBottom", "Bottom/Setting/New" })
 				Child(menu, path);
 			Child(menu, "Bottom/Treasure/Icon", "UISpriteAnimation");
 			Child(menu, "specialShop/DiscountRate", "UILabel");
