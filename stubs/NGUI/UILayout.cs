@@ -194,7 +194,6 @@ public class UIWrapContent : MonoBehaviour
 	public int minIndex = 0;
 	public int maxIndex = 0;
 	public OnInitializeItem onInitializeItem;
-	bool firstTime;
 
 	bool Horizontal
 	{
@@ -217,15 +216,15 @@ public class UIWrapContent : MonoBehaviour
 			list[i].SetSiblingIndex(i);
 			list[i].localPosition = h ? new Vector3(i * itemSize, 0f, 0f) : new Vector3(0f, -i * itemSize, 0f);
 		}
-		firstTime = true;
-		WrapContent();
-		firstTime = false;
+		Wrap(true);
 	}
 
 	// Each child is moved by whole rounds of the item pool until it sits in the band around the
 	// panel's centre, and then told which item (realIndex = position / itemSize) it shows; one
 	// outside minIndex..maxIndex stays, told only on the first pass if it needed no move.
-	public void WrapContent()
+	public void WrapContent() { Wrap(false); }
+
+	void Wrap(bool firstTime)
 	{
 		int count = transform.childCount;
 		if (count == 0) return;

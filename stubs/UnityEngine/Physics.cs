@@ -113,10 +113,11 @@ namespace UnityEngine
 				rb.transform.position += (Vector3)(rb.velocity * dt);
 			}
 			var cs = live.SelectMany(g => g.comps.OfType<CircleCollider2D>()).Where(c => c.enabled).ToList();
+			var bodied = cs.Select(c => c.GetComponentInParent<Rigidbody2D>() != null).ToList();
 			var now = new HashSet<(CircleCollider2D, CircleCollider2D)>();
 			for (int i = 0; i < cs.Count; i++)
 				for (int k = i + 1; k < cs.Count; k++)
-					if ((cs[i].GetComponentInParent<Rigidbody2D>() != null || cs[k].GetComponentInParent<Rigidbody2D>() != null)
+					if ((bodied[i] || bodied[k])
 						&& Vector2.Distance(cs[i].transform.position, cs[k].transform.position) < cs[i].worldRadius + cs[k].worldRadius)
 						now.Add((cs[i], cs[k]));
 			var began = now.Where(p => !touching.Contains(p)).ToList();
