@@ -15,6 +15,8 @@ namespace BestHTTP
 
         static readonly ConcurrentQueue<Action> mainThreadQueue = new ConcurrentQueue<Action>();
         static HttpClient client;
+        /// <summary>Counts the app's quits: a request's main-thread work runs only in the run it was sent in.</summary>
+        internal static int Run { get; private set; }
 
         /// <summary>Made on the first Send, with the connection limit set by then.</summary>
         internal static HttpClient Client
@@ -45,6 +47,13 @@ namespace BestHTTP
         {
             EngineHost.OnFrame -= OnUpdate;
             EngineHost.OnFrame += OnUpdate;
+            Application.quitting -= OnQuit;
+            Application.quitting += OnQuit;
+        }
+
+        static void OnQuit()
+        {
+            Run++;
         }
 
         /// <summary>Runs the callbacks of the requests' finished work, once a frame, on the main thread.</summary>

@@ -22,6 +22,7 @@ namespace BestHTTP
         readonly OnRequestFinishedDelegate callback;
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         CancellationTokenSource cancellation;
+        int run;
 
         public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, true, false, null) { }
 
@@ -76,6 +77,7 @@ namespace BestHTTP
             }
             message.Options.Set(OptionKey, this);
 
+            run = HTTPManager.Run;
             HttpClient client = HTTPManager.Client;
             CancellationTokenSource cts = cancellation = new CancellationTokenSource(Timeout);
             Task.Run(() => Process(client, message, cts));
@@ -114,13 +116,13 @@ namespace BestHTTP
                 response = null;
                 error = ex;
             }
-            HTTPManager.RunOnMainThread(() => Finish(response, error, cts));
+            Post(() => Finish(response, error, cts));
         }
 
         /// <summary>Hands the body on in fragments of StreamFragmentSize (the last may be shorter).</summary>
         async Task ReadFragments(Stream body, HTTPResponse response, int length, CancellationToken token)
         {
-            HTTPManager.RunOnMainThread(() => Response = response);
+            Post(() => Response = response);
             byte[] fragment = new byte[StreamFragmentSize];
             int filled = 0;
             int downloaded = 0;
@@ -138,7 +140,7 @@ namespace BestHTTP
             }
             if (filled > 0)
                 Deliver(fragment, filled, downloaded, length);
-            HTTPManager.RunOnMainThread(() =>
+            Post(() =>
             {
                 response.IsStreamingFinished = true;
                 if (State == HTTPRequestStates.Processing && OnProgress != null)
@@ -148,7 +150,7 @@ namespace BestHTTP
 
         void Deliver(byte[] fragment, int count, int downloaded, int length)
         {
-            HTTPManager.RunOnMainThread(() =>
+            Post(() =>
             {
                 if (State != HTTPRequestStates.Processing)
                     return;
@@ -157,6 +159,13 @@ namespace BestHTTP
                 if (OnProgress != null)
                     OnProgress(this, downloaded, length);
             });
+        }
+
+        /// <summary>Queues work for the main thread; dropped when the app quit after the request was sent.</summary>
+        void Post(Action action)
+        {
+            int sentIn = run;
+            HTTPManager.RunOnMainThread(() => { if (sentIn == HTTPManager.Run) action(); });
         }
 
         void Finish(HTTPResponse response, Exception error, CancellationTokenSource cts)

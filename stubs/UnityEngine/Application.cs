@@ -36,6 +36,8 @@ namespace UnityEngine
 			return op;
 		}
 		public static void Quit() => EngineHost.Quit();
+		public static event System.Action quitting;
+		internal static void RaiseQuitting() => quitting?.Invoke();
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 
 		public static string dataPath => EngineHost.AssetsRoot;

@@ -121,6 +121,7 @@ namespace UnityEngine
 			if (QuitRequested) return;
 			QuitRequested = true;
 			foreach (var b in behaviours.ToArray()) if (!b.destroyed) Callbacks.Call(b, "OnApplicationQuit");
+			Application.RaiseQuitting();
 			PlayerPrefs.Save();
 		}
 

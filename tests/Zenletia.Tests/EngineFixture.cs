@@ -47,9 +47,8 @@ namespace Zenletia.Tests
 
 		public virtual void Dispose()
 		{
-			// Requests still on their way finish in this test's game, not in the next one's.
-			System.Threading.Thread.Sleep(50);
-			BestHTTP.HTTPManager.OnUpdate();
+			// The app quits: what the SDK and the requests still have on their way ends with this test's game.
+			Application.Quit();
 			EngineHost.Reset();
 			try { Directory.Delete(dataPath, true); } catch (IOException) { }
 		}

@@ -25,11 +25,15 @@ namespace Valrinor.Base
         public void QueueOnMainThread(Action action)
         {
             lock (this.actions)
-                this.actions.Enqueue(action);
+                if (!this.disabled) this.actions.Enqueue(action);
         }
 
+        /// <summary>
+        /// A new SDK object (the app started again) takes actions again.
+        /// </summary>
         public IEnumerator MainThreadActionCoroutine()
         {
+            this.disabled = false;
             while (!this.disabled)
             {
                 while (this.RunQueuedAction()) { }
@@ -61,7 +65,7 @@ namespace Valrinor.Base
         }
 
         /// <summary>
-        /// Stops the coroutine and drops what is still queued.
+        /// Stops the coroutine and drops what is still queued, and what comes until it starts again.
         /// </summary>
         public void OnDisable()
         {

@@ -74,7 +74,7 @@ namespace Zenletia.Tests
 			// Past days stamped, today's stamp comes after a second; the close button waits for it.
 			Assert.True(Active(layer, "Body/ItemObj/Item2/Attend") && !Active(layer, "Body/ItemObj/Item3/Attend") && !Active(layer, "Body/ItemObj/Item4/Attend"));
 			Assert.False(layer.Closeable);
-			Assert.True(RunUntil(() => Active(layer, "Body/ItemObj/Item3/Attend"), 3), "no stamp");
+			Assert.True(RunUntil(() => Active(layer, "Body/ItemObj/Item3/Attend")), "no stamp");
 			Assert.True(layer.Closeable);
 			layer.CloseByButton();
 			RunFrames(10);

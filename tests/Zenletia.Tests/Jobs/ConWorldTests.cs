@@ -86,7 +86,7 @@ namespace Zenletia.Tests
 			// Its one page shows with the ok button; ok closes it, and it is kept as seen.
 			Assert.True(tutorial != null && tutorial.transform.Find("buttons/bottom/ok").gameObject.activeSelf, "no tutorial page");
 			tutorial.OnClickOk();
-			Assert.True(RunUntil(() => tutorial == null, 5));
+			Assert.True(RunUntil(() => tutorial == null));
 			Assert.False(ZenleTiaUtils.CheckTutorial(TutorialType.CONWORLD));
 		}
 

@@ -35,7 +35,8 @@ namespace Zenletia.Tests
 			Bodies("social/stageLocationRank", "{\"code\":200,\"result\":{\"stageLocationRanking\":[" + ranking + "]}}");
 			SceneManager.instance.ShowLayer("GameFriend_Layer", SceneManager.HidePrevLayerType.NONE, GAMEFRIENDLAYER_TYPE.REQUEST_HEART);
 			GameFriendLayer layer = null;
-			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf));
+			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf
+				&& !SceneManager.instance.onPlayAnim));
 			RunFrames(5);
 			return layer.grid.GetComponentsInChildren<GameFriendItem>(true);
 		}
@@ -97,7 +98,8 @@ namespace Zenletia.Tests
 			// The menu's heart button opens the list for gifts.
 			WorldInitializer.instance.menu.SendMessage("ShowHeart");
 			GameFriendLayer layer = null;
-			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf));
+			Assert.True(RunUntil(() => (layer = UnityEngine.Object.FindObjectOfType<GameFriendLayer>()) != null && layer.listObj.activeSelf
+				&& !SceneManager.instance.onPlayAnim));
 			RunFrames(5);
 			GameFriendItem[] rows = layer.grid.GetComponentsInChildren<GameFriendItem>(true);
 			Assert.Equal(new[] { "Mina", "Ahn" }, rows.Take(2).Select(r => r.nameForDisplay.text));

@@ -115,11 +115,11 @@ namespace Zenletia.Tests
 			RunFrames(5);
 			var info = Object.FindObjectOfType<MoleGameInfoLayer>();
 			info.SendMessage("GoToBonusStage");
-			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null, 5), "no popup");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<Zenletia.Common.PopupLayer>() != null), "no popup");
 			RunFrames(3);
 			Assert.Equal("NO STAGE DATA!", Object.FindObjectOfType<Zenletia.Common.PopupLayer>().generalText.text);
 			Object.FindObjectOfType<Zenletia.Common.PopupLayer>().SendMessage("Ok");
-			Assert.True(RunUntil(() => cancelled, 5), "the stage was not dismissed");
+			Assert.True(RunUntil(() => cancelled), "the stage was not dismissed");
 			RunFrames(3);
 			Assert.Null(Object.FindObjectOfType<MoleGameInfoLayer>());
 			Assert.Equal("World", Application.loadedLevelName);

@@ -58,7 +58,7 @@ namespace Zenletia.Tests
 			// A pet's card shows its level.
 			Item(layer, "A2").SendMessage("OnClick");
 			PetInfoLayer info = null;
-			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<PetInfoLayer>()) != null, 5), "no pet card");
+			Assert.True(RunUntil(() => (info = Object.FindObjectOfType<PetInfoLayer>()) != null), "no pet card");
 			RunFrames(5);
 			Assert.Equal("3", Label(info, "Info/FriendIcon/SpineTop/LevelObj/Level").text);
 			SceneManager.instance.HideLayer();
@@ -67,11 +67,11 @@ namespace Zenletia.Tests
 			// Change: the selector lists the owned pets; picking one sends it to the server.
 			layer.SendMessage("OnEquipChange");
 			PetSelectorLayer selector = null;
-			Assert.True(RunUntil(() => (selector = Object.FindObjectOfType<PetSelectorLayer>()) != null, 5));
+			Assert.True(RunUntil(() => (selector = Object.FindObjectOfType<PetSelectorLayer>()) != null));
 			RunFrames(5);
 			Assert.Equal(2, selector.GetComponentsInChildren<GridItemPet>().Count(i => i.transform.Find("NotEmpty").gameObject.activeSelf));
 			Item(selector, "A2").SendMessage("OnClick");
-			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().GetEquipPet().friendId == "A2", 5), "the change was not answered");
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().GetEquipPet().friendId == "A2"), "the change was not answered");
 			RunFrames(5);
 			Assert.Equal("3", Label(layer, EquippedLevel).text);
 		}
@@ -82,7 +82,7 @@ namespace Zenletia.Tests
 			PetShopLayer layer = OpenPetShop();
 			layer.SendMessage("NormalPetSpin");
 			FriendsMaxLayer confirm = null;
-			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null, 5), "no spin confirmation");
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null), "no spin confirmation");
 			RunFrames(5);
 			confirm.SendMessage("OnOk");
 
@@ -114,10 +114,10 @@ namespace Zenletia.Tests
 			Bodies("friend/spin", "{\"code\":200,\"result\":{\"newFriends\":[]}}");
 			layer.SendMessage("NormalPetSpin");
 			FriendsMaxLayer confirm = null;
-			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null, 5), "no spin confirmation");
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null), "no spin confirmation");
 			RunFrames(5);
 			confirm.SendMessage("OnOk");
-			Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() != null, 5), "no machine");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() != null), "no machine");
 			Assert.True(RunUntil(() => Object.FindObjectOfType<FriendsMachineLayer>() == null, 10), "the machine stayed open");
 			Assert.Equal(3, PetInspector.instance.GetUserPet("A2").level);
 			Assert.Equal(1000, LineGameManager.instance.GetUser().totalCoin);

@@ -136,7 +136,7 @@ namespace Zenletia.Tests
 			// A touch opens the box: its animation's reward event puts the box away for the reward.
 			Assert.True(RunUntil(() => window.transform.Find("touch").gameObject.activeInHierarchy));
 			window.SendMessage("OnClickBox");
-			Assert.True(RunUntil(() => !box.transform.Find("spine").gameObject.activeSelf, 5), "the box did not open");
+			Assert.True(RunUntil(() => !box.transform.Find("spine").gameObject.activeSelf), "the box did not open");
 
 			// A coupon reward is no box: the coupon's own goods in the plain chest.
 			data.questWorldFirstCleared = true;

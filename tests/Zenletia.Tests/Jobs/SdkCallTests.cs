@@ -34,10 +34,10 @@ namespace Zenletia.Tests
 			TestEnv.DefineResponse("Valrinor://Coupon.showCouponPopup", Answer(200, "{}"));
 			WorldInitializer.instance.menu.SendMessage("ShowSetting");
 			SettingLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<SettingLayer>()) != null && !SceneManager.instance.onPlayAnim, 5));
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<SettingLayer>()) != null && !SceneManager.instance.onPlayAnim));
 
 			layer.SendMessage("ShowCoupon");
-			Assert.True(RunUntil(() => TopPopup() != null, 5), "no coupon popup");
+			Assert.True(RunUntil(() => TopPopup() != null), "no coupon popup");
 			// The server is told of the new post meanwhile (no error popup comes over it).
 			RunFrames(60);
 			Assert.Equal("쿠폰이 사용되었습니다.\n우편함을 확인해 주세요.", TopPopup().generalText.text);
@@ -63,7 +63,7 @@ namespace Zenletia.Tests
 			SdkManager.instance.CheckEndingPromotion(exists.Add);
 			TestEnv.DefineResponse("Valrinor://Promotion.loadEndingPromotion", Answer(200, "{\"promotion\": {\"id\": 7}}"));
 			SdkManager.instance.CheckEndingPromotion(exists.Add);
-			Assert.True(RunUntil(() => exists.Count == 3, 5));
+			Assert.True(RunUntil(() => exists.Count == 3));
 			Assert.Equal(new[] { false, false, true }, exists);
 
 			// The popups' close action runs even when the view can't be shown.
@@ -72,7 +72,7 @@ namespace Zenletia.Tests
 			int closed = 0;
 			SdkManager.instance.OpenPromotion(true, () => closed++);
 			SdkManager.instance.OpenNotice(() => closed++);
-			Assert.True(RunUntil(() => closed == 2, 5));
+			Assert.True(RunUntil(() => closed == 2));
 		}
 
 		[Fact]
@@ -87,7 +87,7 @@ namespace Zenletia.Tests
 			int loaded = 0;
 			sdk.LoadGameFriend(() => loaded++, null);
 			sdk.LoadInvitableFriend(() => loaded++, null);
-			Assert.True(RunUntil(() => loaded == 2, 5));
+			Assert.True(RunUntil(() => loaded == 2));
 
 			var errors = new List<string>();
 			var meta = new Dictionary<string, string>();
@@ -96,7 +96,7 @@ namespace Zenletia.Tests
 			{
 				TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendRecommendedInviteMessage", Answer(int.Parse(code), "{}", "why"));
 				sdk.SendLinkMessage(SdkManager.LinkMessageType.INVITE, "u-ara", meta, null, (s, m) => errors.Add(s + ":" + m));
-				Assert.True(RunUntil(() => errors.Count == (code == "-530" ? 1 : code == "-531" ? 2 : 3), 5));
+				Assert.True(RunUntil(() => errors.Count == (code == "-530" ? 1 : code == "-531" ? 2 : 3)));
 			}
 			Assert.Equal(new[] { "-530:초대메시지 수신을 차단한 유저입니다.", "-531:동일 친구에게 31일 이후에\n메시지 발송이 가능합니다.", "-999:-999\nwhy" }, errors);
 
@@ -107,12 +107,12 @@ namespace Zenletia.Tests
 			// A gift's game message that Kakao won't deliver: a popup says so; the error follows when it is closed.
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendGameMessage", Answer(-530, "{}", "blocked"));
 			sdk.SendLinkMessage(SdkManager.LinkMessageType.HEART_SEND, "p-mina", meta, null, (s, m) => errors.Add(s + ":" + m));
-			Assert.True(RunUntil(() => TopPopup() != null, 5), "no popup");
+			Assert.True(RunUntil(() => TopPopup() != null), "no popup");
 			RunFrames(10);
 			Assert.Equal("카카오톡으로는\n메시지가 발송되지 않지만\n게임으로는 발송됩니다.", TopPopup().generalText.text);
 			Assert.Equal(4, errors.Count);
 			TopPopup().SendMessage("Ok");
-			Assert.True(RunUntil(() => errors.Count == 5, 5));
+			Assert.True(RunUntil(() => errors.Count == 5));
 			Assert.Equal("-530:blocked", errors.Last());
 		}
 
@@ -173,9 +173,9 @@ namespace Zenletia.Tests
 			TestEnv.DefineResponse("Valrinor://Auth.logout", Answer(500, "{}", "down"));
 			WorldInitializer.instance.menu.SendMessage("ShowSetting");
 			SettingLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<SettingLayer>()) != null && !SceneManager.instance.onPlayAnim, 5));
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<SettingLayer>()) != null && !SceneManager.instance.onPlayAnim));
 			layer.SendMessage("OnClickLogout");
-			Assert.True(RunUntil(() => TopPopup() != null, 5));
+			Assert.True(RunUntil(() => TopPopup() != null));
 			RunFrames(3);
 			TopPopup().SendMessage("Ok");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "Intro", 10), "no way back to Intro");

@@ -16,7 +16,7 @@ namespace Zenletia.Tests
 		SettingLayer OpenSettings()
 		{
 			WorldInitializer.instance.menu.SendMessage("ShowSetting");
-			Assert.True(RunUntil(() => Object.FindObjectOfType<SettingLayer>() != null, 5), "no SettingLayer");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<SettingLayer>() != null), "no SettingLayer");
 			RunFrames(5);
 			return Object.FindObjectOfType<SettingLayer>();
 		}
@@ -41,7 +41,7 @@ namespace Zenletia.Tests
 		// The confirm popup's OK button.
 		void Confirm()
 		{
-			Assert.True(RunUntil(() => Object.FindObjectOfType<PopupLayer>() != null, 5), "no popup");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<PopupLayer>() != null), "no popup");
 			RunFrames(3);
 			Object.FindObjectOfType<PopupLayer>().SendMessage("Ok");
 		}
@@ -61,7 +61,7 @@ namespace Zenletia.Tests
 			Tap(layer, "02_bgm");
 			Tap(layer, "04_push");
 			Tap(layer, "03_shownick");
-			Assert.True(RunUntil(() => IsOn(layer, "03_shownick"), 5), "the profile setting was not saved");
+			Assert.True(RunUntil(() => IsOn(layer, "03_shownick")), "the profile setting was not saved");
 			Assert.False(IsOn(layer, "01_sfx") || IsOn(layer, "02_bgm") || IsOn(layer, "04_push"));
 			Assert.Equal("False", PlayerPrefs.GetString("soundEffectEnable"));
 			Assert.Equal("False", PlayerPrefs.GetString("bgmEnable"));
@@ -101,7 +101,7 @@ namespace Zenletia.Tests
 			StartToSettledWorld();
 			OpenSettings().SendMessage("OnClickLogout");
 			Confirm();
-			Assert.True(RunUntil(() => LineGameManager.instance.GetUser() == null, 5), "the user was not cleared");
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser() == null), "the user was not cleared");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "Intro", 10), "logout did not go to Intro");
 
 			// Signed in again; the withdrawal waits for the SDK's unregister, then the server's.
@@ -109,7 +109,7 @@ namespace Zenletia.Tests
 			RunFrames(30);
 			OpenSettings().SendMessage("OnClickQuit");
 			Confirm();
-			Assert.True(RunUntil(() => LineGameManager.instance.GetUser() == null, 5), "the withdrawal did not clear the user");
+			Assert.True(RunUntil(() => LineGameManager.instance.GetUser() == null), "the withdrawal did not clear the user");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "Intro", 10), "the withdrawal did not go to Intro");
 		}
 	}

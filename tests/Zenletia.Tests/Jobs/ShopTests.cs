@@ -41,7 +41,7 @@ namespace Zenletia.Tests
 		void PressOk()
 		{
 			PopupLayer popup = null;
-			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null, 5), "no popup");
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<PopupLayer>()) != null), "no popup");
 			RunFrames(5);
 			popup.SendMessage("Ok");
 			RunFrames(5);
@@ -128,10 +128,9 @@ namespace Zenletia.Tests
 			PressOk();
 			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().totalCoin != 1000, 10), "no purchase answer");
 			PressOk();
-			RunFrames(30);
+			Assert.True(RunUntil(() => !SceneManager.instance.layerManagerHistories.Contains(layer)), "the sale stayed open");
 			Assert.Equal(2200, LineGameManager.instance.GetUser().totalCoin);
 			Assert.Equal(4, LineGameManager.instance.GetUser().totalDiamond);
-			Assert.DoesNotContain(layer, SceneManager.instance.layerManagerHistories);
 		}
 
 		[Fact]
@@ -212,7 +211,7 @@ namespace Zenletia.Tests
 		{
 			item.SendMessage("OnBuy");
 			ItemBuyConfirmLayer confirm = null;
-			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<ItemBuyConfirmLayer>()) != null, 5), "no confirmation");
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<ItemBuyConfirmLayer>()) != null), "no confirmation");
 			RunFrames(5);
 			confirm.SendMessage("OnBuy");
 		}
@@ -239,7 +238,7 @@ namespace Zenletia.Tests
 			// 40 stars are more than 7: the notice with the item's remaining count, and no request.
 			BuyForStars(items[1]);
 			StarShopFailLayer fail = null;
-			Assert.True(RunUntil(() => (fail = Object.FindObjectOfType<StarShopFailLayer>()) != null, 5), "no shortfall notice");
+			Assert.True(RunUntil(() => (fail = Object.FindObjectOfType<StarShopFailLayer>()) != null), "no shortfall notice");
 			Assert.Equal("1", Text(fail, "Content/BuyCount/RemainCount"));
 			Assert.Equal("7", Text(fail, "Content/Desc/UseInfo/Count"));
 			Assert.Equal(7, LineGameManager.instance.GetUser().star);

@@ -46,7 +46,7 @@ namespace Zenletia.Tests
 		void Confirm()
 		{
 			PopupLayer popup = null;
-			Assert.True(RunUntil(() => (popup = SceneManager.instance.layerManagerHistories.LastOrDefault() as PopupLayer) != null, 5), "no popup");
+			Assert.True(RunUntil(() => (popup = SceneManager.instance.layerManagerHistories.LastOrDefault() as PopupLayer) != null), "no popup");
 			RunFrames(5);
 			popup.SendMessage("Ok");
 		}

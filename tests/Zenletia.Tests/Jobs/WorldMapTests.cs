@@ -166,7 +166,7 @@ namespace Zenletia.Tests
 			Assert.True(gate.transform.Find("Body/OpenCond/Button/Enable").gameObject.activeSelf && gate.transform.Find("Body/OpenCond/Area/Icon/Star").gameObject.activeSelf);
 			gate.SendMessage("OpenCoin");
 			Zenletia.Common.PopupLayer confirm = null;
-			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null, 5), "no confirmation");
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null), "no confirmation");
 			RunFrames(5);
 			confirm.SendMessage("Ok");
 			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().activeWorld == 2, 10), "the gate did not open");

@@ -28,24 +28,21 @@ namespace Zenletia.Tests
 			ApiRequest.CheckService().Call(r => succeeded = true, e => error = e);
 		}
 
-		[Fact]
-		public void Code914DropsTheKeptResultAndGoesBackToTheWorldItCameFrom()
+		[Theory]
+		[InlineData(true, "Battle")]
+		[InlineData(false, "World")]
+		public void Code914DropsTheKeptResultAndGoesBackToTheWorldItCameFrom(bool matchMode, string world)
 		{
 			StartToSettledWorld();
 			SharedData shared = SharedData.instance;
 			GameResultTemporaryStorage.SaveResultData("{\"stage\":3}");
 			Answer("{\"code\":914,\"msg\":\"no such game key\",\"result\":{}}");
 
-			shared.matchMode = true;
+			shared.matchMode = matchMode;
 			Check();
 			Assert.True(RunUntil(() => shared.nextSceneName != null), "no scene change");
-			Assert.Equal("Battle", shared.nextSceneName);
+			Assert.Equal(world, shared.nextSceneName);
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
-
-			shared.matchMode = false;
-			Check();
-			Assert.True(RunUntil(() => shared.nextSceneName != "Battle"), "no scene change");
-			Assert.Equal("World", shared.nextSceneName);
 
 			// No popup, and neither callback.
 			Assert.False(succeeded);
@@ -90,7 +87,7 @@ namespace Zenletia.Tests
 			Assert.Null(error);
 			RunFrames(5);
 			popup.SendMessage("Ok");
-			Assert.True(RunUntil(() => error != null, 2), "the caller was not told");
+			Assert.True(RunUntil(() => error != null), "the caller was not told");
 			Assert.Equal(ApiErrorType.LACK_OF_COIN, error);
 			Assert.Null(SharedData.instance.nextSceneName);
 
@@ -100,7 +97,7 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is PopupLayer), "no popup");
 			RunFrames(5);
 			SceneManager.instance.GetToppestLayer().SendMessage("Ok");
-			Assert.True(RunUntil(() => SharedData.instance.nextSceneName != null, 2), "no scene change");
+			Assert.True(RunUntil(() => SharedData.instance.nextSceneName != null), "no scene change");
 			Assert.Equal("World", SharedData.instance.nextSceneName);
 			Assert.Null(error);
 			Assert.False(succeeded);

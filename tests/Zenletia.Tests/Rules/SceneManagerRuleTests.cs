@@ -18,7 +18,7 @@ namespace Zenletia.Tests
 			WindowBase layer = SceneManager.instance.ShowLayer(name, hide, param);
 			Assert.NotNull(layer);
 			// The layer's show animation clears onPlayAnim; until then a second request is dropped.
-			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim, 5), name + " kept onPlayAnim");
+			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim), name + " kept onPlayAnim");
 			RunFrames(2);
 			return layer;
 		}

@@ -20,7 +20,7 @@ namespace Zenletia.Tests
 
 		PopupLayer WaitPopup()
 		{
-			Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is PopupLayer, 5), "no popup");
+			Assert.True(RunUntil(() => SceneManager.instance.GetToppestLayer() is PopupLayer), "no popup");
 			RunFrames(5);
 			return (PopupLayer)SceneManager.instance.GetToppestLayer();
 		}
@@ -77,21 +77,21 @@ namespace Zenletia.Tests
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestTalkProfile",
 				Answer(200, "{\"talkProfile\": {\"nickname\": \"mina\", \"thumbnailUrl\": \"http://img/t.png\", \"profileImageUrl\": \"http://img/p.png\"}}"));
 			sdk.UpdateUserProfile(() => done++, (s, m) => failed = s);
-			Assert.True(RunUntil(() => done == 1, 5));
+			Assert.True(RunUntil(() => done == 1));
 			Assert.Equal("mina", sdk.GetUserNickname());
 			Assert.Equal("http://img/t.png", sdk.GetUserProfileImgUrl());
 
 			// Not a KakaoTalk user: still done, with a masked name and no picture.
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestTalkProfile", Answer(-501, "{}"));
 			sdk.UpdateUserProfile(() => done++, (s, m) => failed = s);
-			Assert.True(RunUntil(() => done == 2, 5));
+			Assert.True(RunUntil(() => done == 2));
 			Assert.Equal("****", sdk.GetUserNickname());
 			Assert.Equal(string.Empty, sdk.GetUserProfileImgUrl());
 
 			// Any other failure goes to the error callback with the code.
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestTalkProfile", Answer(500, "{}"));
 			sdk.UpdateUserProfile(() => done++, (s, m) => failed = s + " " + m);
-			Assert.True(RunUntil(() => failed != null, 5));
+			Assert.True(RunUntil(() => failed != null));
 			Assert.Equal("500 d500", failed);
 			Assert.Equal(2, done);
 		}
