@@ -47,7 +47,12 @@ namespace Zenletia.Tests
 		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
 		protected static string With(string path, string field, string json, string into = "result")
 		{
-			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
+			return Into(File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json")), field, json, into);
+		}
+
+		/// <summary>This body with this field added to its object "result" (or another).</summary>
+		protected static string Into(string body, string field, string json, string into = "result")
+		{
 			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
 		}
 

@@ -15,12 +15,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class AttendanceTests : GameTest
 	{
-		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
-		static string With(string body, string field, string json, string into = "result")
-		{
-			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
-		}
-
 		static string Body(string path)
 		{
 			return File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
@@ -37,8 +31,8 @@ namespace Zenletia.Tests
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
 			string stages = Body("world/stages"), login = Body("login");
-			for (int i = 0; i < world.Length; i += 2) stages = With(stages, world[i], world[i + 1]);
-			for (int i = 0; user != null && i < user.Length; i += 2) login = With(login, user[i], user[i + 1], "user");
+			for (int i = 0; i < world.Length; i += 2) stages = Into(stages, world[i], world[i + 1]);
+			for (int i = 0; user != null && i < user.Length; i += 2) login = Into(login, user[i], user[i + 1], "user");
 			Bodies("world/stages", stages, "login", login);
 			return Shown<T>(60);
 		}
@@ -133,7 +127,7 @@ namespace Zenletia.Tests
 		{
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
-			Bodies("world/stages", With(Body("world/stages"), "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1900000000000, "
+			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1900000000000, "
 					+ "\"socialPowerRemainSeconds\": 86400, \"puzzleType\": 2, \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": []}"),
 				"puzzleEvent/socialPower", "{\"code\":200,\"result\":{\"mySocialPower\": 1234, \"socialPowerGage\": 75}}");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
