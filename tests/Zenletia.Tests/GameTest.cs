@@ -64,6 +64,12 @@ namespace Zenletia.Tests
 			StartToWorld();
 		}
 
+		/// <summary>The text of the UILabel at this path under root.</summary>
+		protected static string Text(Component root, string path)
+		{
+			return root.transform.Find(path).GetComponent<UILabel>().text;
+		}
+
 		protected static void RunFrames(int frames)
 		{
 			for (int i = 0; i < frames; i++)

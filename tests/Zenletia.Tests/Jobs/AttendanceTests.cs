@@ -45,11 +45,6 @@ namespace Zenletia.Tests
 			return layer;
 		}
 
-		static string Label(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<UILabel>().text;
-		}
-
 		static bool Active(Component root, string path)
 		{
 			return root.transform.Find(path).gameObject.activeSelf;
@@ -62,9 +57,9 @@ namespace Zenletia.Tests
 			string days = string.Join(",", Enumerable.Range(1, 27).Select(d => Reward(d, 1, d * 10))) + "," + Reward(28, 21, 1);
 			var layer = StartToPopup<CumulativeAttendanceRewardLayer>(new[] { "cumulativeLoginRewardInfo", "{\"cumulativeLoginRewards\": [" + days + "]}" },
 				new[] { "monthlyLoginDays", "3" });
-			Assert.Equal("x30", Label(layer, "Body/ItemObj/Item3/Amount"));
+			Assert.Equal("x30", Text(layer, "Body/ItemObj/Item3/Amount"));
 			Assert.True(Active(layer, "Body/ItemObj/Item28") && !Active(layer, "Body/ItemObj/Item29") && !Active(layer, "Background/Day29"));
-			Assert.Equal("30", Label(layer, "Body/Button/Accept/Amount"));
+			Assert.Equal("30", Text(layer, "Body/Button/Accept/Amount"));
 			// Past days stamped, today's stamp comes after a second; the close button waits for it.
 			Assert.True(Active(layer, "Body/ItemObj/Item2/Attend") && !Active(layer, "Body/ItemObj/Item3/Attend") && !Active(layer, "Body/ItemObj/Item4/Attend"));
 			Assert.False(layer.Closeable);
@@ -87,7 +82,7 @@ namespace Zenletia.Tests
 				new[] { "comebackUserLoginDays", "2" });
 			// Sorted by day: day 1 received, day 2 today, day 3 still to come.
 			Assert.Equal(new[] { "Text.Item.1.Namex100", "Text.Item.10.Namex3", "Text.Item.2.Namex5" },
-				new[] { 1, 2, 3 }.Select(i => Label(layer, "DayReward" + i + "/RewardDescLabel")));
+				new[] { 1, 2, 3 }.Select(i => Text(layer, "DayReward" + i + "/RewardDescLabel")));
 			Assert.Equal(new[] { "returnfriend_img_01", "returnfriend_img_02", "returnfriend_img_01" },
 				new[] { 1, 2, 3 }.Select(i => layer.transform.Find("DayReward" + i + "/BgSprite").GetComponent<UISprite>().spriteName));
 			Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(i => Active(layer, "DayReward" + i + "/StampSprite")));
@@ -96,8 +91,8 @@ namespace Zenletia.Tests
 			layer.SendMessage("OnClose");
 			var request = Shown<ComebackRequestLayer>();
 			Assert.Null(SharedData.instance.comeBackRewards);
-			Assert.Equal("Mina", Label(request, "Body/User/NameLabel"));
-			Assert.Equal("7", Label(request, "Body/BgSprite/AmountLabel"));
+			Assert.Equal("Mina", Text(request, "Body/User/NameLabel"));
+			Assert.Equal("7", Text(request, "Body/BgSprite/AmountLabel"));
 
 			Bodies("social/friends/comeback", "{\"code\":200,\"result\":{}}");
 			request.SendMessage("RequestComebackToFriend");
@@ -134,8 +129,8 @@ namespace Zenletia.Tests
 			RunFrames(30);
 			Object.FindObjectOfType<Menu>().SendMessage("OnEventReady");
 			var layer = Shown<CollectFriendPowerLayer>();
-			Assert.True(RunUntil(() => Label(layer, "gauge/percent") == "75%", 10), "no gauge");
-			Assert.Equal("기여한 파워 : [ffff00]1234[-]", Label(layer, "decos/my_power"));
+			Assert.True(RunUntil(() => Text(layer, "gauge/percent") == "75%", 10), "no gauge");
+			Assert.Equal("기여한 파워 : [ffff00]1234[-]", Text(layer, "decos/my_power"));
 			Assert.Equal(0.06f + 0.88f * 0.75f, layer.transform.Find("gauge/fg").GetComponent<UISprite>().fillAmount, 3);
 			Assert.Equal(new[] { "t1" }, layer.transform.Find("main").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 		}

@@ -27,8 +27,6 @@ namespace Zenletia.Tests
 				+ "\"coinStageInfo\": {\"waterJetHeight\": " + waterJetHeight + ", \"waterJetReduceSec\": 5, \"lineSpeed\": " + lineSpeed + "},"));
 		}
 
-		static string Text(Component root, string path) => root.transform.Find(path).GetComponent<UILabel>().text;
-
 		[Fact]
 		public void TheWhaleTakesPouchesUpToTheStageLimit()
 		{

@@ -29,11 +29,6 @@ namespace Zenletia.Tests
 			return layer;
 		}
 
-		static string Label(Transform row, string path)
-		{
-			return row.Find(path).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void DailyMissionsShowTheServersProgressAndAClaimCompletesTheMission()
 		{
@@ -56,18 +51,18 @@ namespace Zenletia.Tests
 			// The template row is hidden; one clone per ordinary mission, in the server's order.
 			Transform[] rows = list.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
 			Assert.Equal(2, rows.Length);
-			Assert.Equal("2/[FFF900]5[-]", Label(rows[0], "ProgressSlider/ProgressLabel"));
+			Assert.Equal("2/[FFF900]5[-]", Text(rows[0], "ProgressSlider/ProgressLabel"));
 			Assert.True(rows[0].Find("Progress").gameObject.activeSelf);
 			Assert.True(rows[1].Find("Accept").gameObject.activeSelf);
-			Assert.Equal("x50", Label(rows[1], "Accept/RewardAcceptLabel"));
-			Assert.Equal("1/[FFF900]3[-]", Label(allClear, "ProgressSlider/ProgressLabel"));
+			Assert.Equal("x50", Text(rows[1], "Accept/RewardAcceptLabel"));
+			Assert.Equal("1/[FFF900]3[-]", Text(allClear, "ProgressSlider/ProgressLabel"));
 
 			// The accept button.
 			rows[1].SendMessage("OnClickAcceptReward");
 			Assert.True(RunUntil(() => rows[1].Find("Complete").gameObject.activeSelf));
 			Assert.False(rows[1].Find("Accept").gameObject.activeSelf);
-			Assert.Equal("3/[FFF900]3[-]", Label(rows[1], "ProgressSlider/ProgressLabel"));
-			Assert.Equal("2/[FFF900]3[-]", Label(allClear, "ProgressSlider/ProgressLabel"));
+			Assert.Equal("3/[FFF900]3[-]", Text(rows[1], "ProgressSlider/ProgressLabel"));
+			Assert.Equal("2/[FFF900]3[-]", Text(allClear, "ProgressSlider/ProgressLabel"));
 		}
 
 		[Fact]
@@ -140,7 +135,7 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<NewbieAttendanceRewardLayer>()) != null && !SceneManager.instance.onPlayAnim, 60));
 			RunFrames(90);
 			Transform grid = layer.transform.Find("Body/ListPanel/Grid");
-			Assert.Equal("Text.Item.1.Name x200", Label(grid.Find("Reward1"), "Name"));
+			Assert.Equal("Text.Item.1.Name x200", Text(grid.Find("Reward1"), "Name"));
 			Assert.Equal(3, grid.childCount);
 			// Day 2 is today's: its name alone is in the focus colour.
 			Color[] colors = new[] { "Reward0", "Reward1", "Reward2" }.Select(r => grid.Find(r + "/Name").GetComponent<UILabel>().color).ToArray();
@@ -152,7 +147,7 @@ namespace Zenletia.Tests
 			RunFrames(30);
 			Assert.True(layer.transform.Find("SpineTop/Date/Tomorrow").gameObject.activeSelf);
 			Assert.True(layer.transform.Find("SpineTop/Button/Ok").gameObject.activeSelf);
-			Assert.Equal("Text.NewUserLoginEvent.Desc.Tomorrow", Label(layer.transform, "SpineTop/TipDesc"));
+			Assert.Equal("Text.NewUserLoginEvent.Desc.Tomorrow", Text(layer.transform, "SpineTop/TipDesc"));
 		}
 
 		[Fact]

@@ -20,11 +20,6 @@ namespace Zenletia.Tests
 			return loading;
 		}
 
-		static string Label(Transform root, string path)
-		{
-			return root.Find(path).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void LoadingBeforeAGameShowsTheEquippedPetAndTreasures()
 		{
@@ -32,10 +27,10 @@ namespace Zenletia.Tests
 			// The login's user: pet A1 at level 1, treasure T01 at level 2 in slot 1, slots 2 and 3 not bought.
 			Transform equipment = GoThroughLoading("Ingame").transform.Find("Equipment");
 			Assert.True(equipment.gameObject.activeSelf);
-			Assert.Equal("Text.Pet.A1.Name", Label(equipment, "Friends/p/NameLabel"));
-			Assert.Equal("LV.1", Label(equipment, "Friends/LevelLabel"));
+			Assert.Equal("Text.Pet.A1.Name", Text(equipment, "Friends/p/NameLabel"));
+			Assert.Equal("LV.1", Text(equipment, "Friends/LevelLabel"));
 			Assert.True(equipment.Find("Treasure/TreasureSlot1/Equiped").gameObject.activeSelf);
-			Assert.Equal("2", Label(equipment, "Treasure/TreasureSlot1/Equiped/LevelLabel"));
+			Assert.Equal("2", Text(equipment, "Treasure/TreasureSlot1/Equiped/LevelLabel"));
 			Assert.False(equipment.Find("Treasure/TreasureSlot2/Equiped").gameObject.activeSelf);
 			Assert.True(equipment.Find("Treasure/TreasureSlot2/EquipImpossibleBgSprite").gameObject.activeSelf);
 			Assert.False(equipment.Find("Treasure/TreasureSlot2/EquipPossibleBgSprite").gameObject.activeSelf);
@@ -49,7 +44,7 @@ namespace Zenletia.Tests
 			string key = "TipQueue_" + SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID);
 			PlayerPrefs.SetString(key, "{\"NEWBIE\":[\"loading_n_8\",\"loading_f_2\",\"loading_n_3\"],\"VETERAN\":[\"loading_m_1\"],\"MASTER\":[\"loading_n_1\"],\"BOSS\":[\"loading_b_1\"]}");
 			LoadingSceneController loading = GoThroughLoading("World");
-			Assert.Equal("Text.Loading.Tip.loading_f_2", Label(loading.tip.transform, "DescLabel"));
+			Assert.Equal("Text.Loading.Tip.loading_f_2", Text(loading.tip.transform, "DescLabel"));
 			Assert.Equal(new[] { "loading_n_3" }, LitJson.JsonMapper.ToObject<Dictionary<string, List<string>>>(PlayerPrefs.GetString(key))["NEWBIE"]);
 		}
 	}

@@ -29,11 +29,6 @@ namespace Zenletia.Tests
 			RunFrames(2);
 		}
 
-		static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<UILabel>().text;
-		}
-
 		static PostItem[] Rows(PostLayer layer)
 		{
 			return layer.GetComponentsInChildren<PostItem>(true).Where(i => i.gameObject.activeSelf).ToArray();

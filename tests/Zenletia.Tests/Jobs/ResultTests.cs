@@ -11,10 +11,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class ResultTests : IngameTest
 	{
-		static string Text(Component layer, string path)
-		{
-			return layer.transform.Find(path).GetComponent<UILabel>().text;
-		}
 
 		[Fact]
 		public void ClearingTheBoardShowsTheServersScoreAndStars()

@@ -201,11 +201,6 @@ namespace Zenletia.Tests
 			Assert.False(SharedData.instance.itemGachaInfo.free);
 		}
 
-		static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<UILabel>().text;
-		}
-
 		// Buys a star shop item through its confirmation.
 		void BuyForStars(StarShopItem item)
 		{

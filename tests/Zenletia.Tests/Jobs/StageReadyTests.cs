@@ -38,8 +38,6 @@ namespace Zenletia.Tests
 
 		static Transform At(Transform root, string path) { return root.Find(path); }
 
-		static string Text(Transform root, string path) { return At(root, path).GetComponent<UILabel>().text; }
-
 		[Fact]
 		public void StageInfoShowsTheServersStageAndReadyStartsTheGame()
 		{

@@ -23,11 +23,6 @@ namespace Zenletia.Tests
 			return layer;
 		}
 
-		static string Text(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void TheTreasureScreenShowsTheBookAndTheUsersSlots()
 		{

@@ -97,9 +97,9 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => panel.gameObject.activeSelf
 				&& (items = panel.GetComponentsInChildren<WorldNavigatorItem>().Where(i => i.transform.Find("animatedRoot").gameObject.activeSelf).ToArray()).Length == 4, 10), "no worlds listed");
 			RunFrames(30);
-			items = items.OrderBy(i => Label(i, "animatedRoot/world_no")).ToArray();
-			Assert.Equal(new[] { "1", "2", "3", "4" }, items.Select(i => Label(i, "animatedRoot/world_no")));
-			Assert.Equal("6/45", Label(items[0], "animatedRoot/star_bar/star_label"));
+			items = items.OrderBy(i => Text(i, "animatedRoot/world_no")).ToArray();
+			Assert.Equal(new[] { "1", "2", "3", "4" }, items.Select(i => Text(i, "animatedRoot/world_no")));
+			Assert.Equal("6/45", Text(items[0], "animatedRoot/star_bar/star_label"));
 			Assert.Equal(new[] { "navi_back_now", "navi_back_off", "navi_back_off", "navi_back_off" }, items.Select(i => i.transform.Find("animatedRoot").GetComponent<UISprite>().spriteName));
 
 			// World 2 tapped: the map scrolls to its first page and the list slides out.
@@ -123,23 +123,18 @@ namespace Zenletia.Tests
 			// The player's picture on the map.
 			Page(1).stageGates[0].myProfile.SendMessage("ShowMyProfile");
 			WorldMapProfileLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<WorldMapProfileLayer>()) != null && Label(layer, "Profile/Stage/StageNum") != "" && !SceneManager.instance.onPlayAnim, 10), "no profile");
-			Assert.Equal(new[] { "Text.Title.MyProfile", "4", "30" }, new[] { "Frame/Title/Text", "Profile/Stage/StageNum", "Profile/Star/StarNum" }.Select(p => Label(layer, p)));
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<WorldMapProfileLayer>()) != null && Text(layer, "Profile/Stage/StageNum") != "" && !SceneManager.instance.onPlayAnim, 10), "no profile");
+			Assert.Equal(new[] { "Text.Title.MyProfile", "4", "30" }, new[] { "Frame/Title/Text", "Profile/Stage/StageNum", "Profile/Star/StarNum" }.Select(p => Text(layer, p)));
 			// The player's own treasures (T01 at level 2, two empty slots), each changeable.
 			Transform slots = layer.transform.Find("Info/TreasureInfo");
-			Assert.Equal("2", Label(slots, "Slot0/Equip/LevelObj/Level"));
+			Assert.Equal("2", Text(slots, "Slot0/Equip/LevelObj/Level"));
 			Assert.True(slots.Find("Slot1/Empty").gameObject.activeSelf && slots.Find("Slot2/BtnChange").gameObject.activeSelf);
 
 			layer.SendMessage("ShowCouponInfoLayer");
 			CouponInfoLayer coupons = null;
 			Assert.True(RunUntil(() => (coupons = Object.FindObjectOfType<CouponInfoLayer>()) != null, 10), "no coupons");
 			// Premium spins, normal spins, 20 s and 10 s extenders, gacha coupons.
-			Assert.Equal(new[] { "2", "0", "0", "3", "0" }, Enumerable.Range(0, 5).Select(i => Label(coupons, "ScrollPanel/Grid/" + i + "/AmountLabel")));
-		}
-
-		static string Label(Component root, string path)
-		{
-			return root.transform.Find(path).GetComponent<UILabel>().text;
+			Assert.Equal(new[] { "2", "0", "0", "3", "0" }, Enumerable.Range(0, 5).Select(i => Text(coupons, "ScrollPanel/Grid/" + i + "/AmountLabel")));
 		}
 
 		[Fact]
@@ -160,9 +155,9 @@ namespace Zenletia.Tests
 				"world/gateOpen", "{\"code\":200,\"result\":{" + User.Replace("\"activeWorld\":1,\"activeStage\":4", "\"activeWorld\":2,\"activeStage\":11,\"totalCoin\":500") + "}}");
 			page.gate.ShowWorldOpenPopup();
 			GateLayer gate = null;
-			Assert.True(RunUntil(() => (gate = Object.FindObjectOfType<GateLayer>()) != null && Label(gate, "Body/OpenCoin/Area/LabelCost") != "" && !SceneManager.instance.onPlayAnim, 10), "no gate layer");
-			Assert.Equal(new[] { "500", "30", "/30" }, new[] { "Body/OpenCoin/Area/LabelCost", "Body/OpenCond/Area/LabelCurrent", "Body/OpenCond/Area/LabelTotal" }.Select(p => Label(gate, p)));
-			Assert.StartsWith("01:02:0", Label(gate, "Body/OpenTime/Area/Timer"));
+			Assert.True(RunUntil(() => (gate = Object.FindObjectOfType<GateLayer>()) != null && Text(gate, "Body/OpenCoin/Area/LabelCost") != "" && !SceneManager.instance.onPlayAnim, 10), "no gate layer");
+			Assert.Equal(new[] { "500", "30", "/30" }, new[] { "Body/OpenCoin/Area/LabelCost", "Body/OpenCond/Area/LabelCurrent", "Body/OpenCond/Area/LabelTotal" }.Select(p => Text(gate, p)));
+			Assert.StartsWith("01:02:0", Text(gate, "Body/OpenTime/Area/Timer"));
 			Assert.True(gate.transform.Find("Body/OpenCond/Button/Enable").gameObject.activeSelf && gate.transform.Find("Body/OpenCond/Area/Icon/Star").gameObject.activeSelf);
 			gate.SendMessage("OpenCoin");
 			Zenletia.Common.PopupLayer confirm = null;
