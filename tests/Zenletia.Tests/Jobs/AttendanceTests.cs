@@ -123,8 +123,7 @@ namespace Zenletia.Tests
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
 			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1900000000000, "
-					+ "\"socialPowerRemainSeconds\": 86400, \"puzzleType\": 2, \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": []}"),
-				"puzzleEvent/socialPower", "{\"code\":200,\"result\":{\"mySocialPower\": 1234, \"socialPowerGage\": 75}}");
+					+ "\"socialPowerRemainSeconds\": 86400, \"puzzleType\": 2, \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": []}"));
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
 			RunFrames(30);
 			Object.FindObjectOfType<Menu>().SendMessage("OnEventReady");

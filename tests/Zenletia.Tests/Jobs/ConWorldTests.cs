@@ -92,9 +92,7 @@ namespace Zenletia.Tests
 		public void TheSlotMachineAfterTheLastStageSpinsForItsReward()
 		{
 			StartToWorld();
-			Bodies("world/coin", "{\"code\":200,\"result\":{\"coinWorld\":{\"available\":true,\"minStageNum\":20001,\"remainSeconds\":97200,\"rewardsCoinPouchList\":[3,5,7,9,11],\"clearGrades\":[3,5,7,9,11]},\"coinWorldTotalCoin\":500,\"coinWorldSlotMachineExtraBuyCount\":1}}",
-				"world/coinSlotMachine", "{\"code\":200,\"result\":{\"coinWorldSlotMachineReward\":[{\"goodsType\":1,\"amount\":100},{\"goodsType\":2,\"amount\":1}],\"coinWorldSlotMachineExtraBuyCount\":1}}",
-				"world/coinSlotMachineBuy", "{\"code\":200,\"result\":{\"rewardResult\":{\"goodsList\":[{\"goodsType\":1,\"amount\":100}]},\"coinWorldSlotMachineExtraBuyCount\":0}}");
+			Bodies("world/coin", "{\"code\":200,\"result\":{\"coinWorld\":{\"available\":true,\"minStageNum\":20001,\"remainSeconds\":97200,\"rewardsCoinPouchList\":[3,5,7,9,11],\"clearGrades\":[3,5,7,9,11]},\"coinWorldTotalCoin\":500,\"coinWorldSlotMachineExtraBuyCount\":1}}");
 			SceneManager.instance.ShowLayer("ConWorldMainLayer", SceneManager.HidePrevLayerType.NONE, null);
 			Assert.True(RunUntil(() => Object.FindObjectOfType<ConWorldMapIcon>() != null && !SceneManager.instance.onPlayAnim, 10), "no con world map");
 			// The icon after the five stages opens the machine; its intro ends with the spins left.

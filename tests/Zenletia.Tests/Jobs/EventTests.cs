@@ -13,13 +13,15 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class EventTests : GameTest
 	{
-		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button.</summary>
-		T OpenEvent<T>(int puzzleType, string puzzleEventResult, string rewards = "{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}") where T : WindowBase
+		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button;
+		/// the event's progress is the server's (or this one).</summary>
+		T OpenEvent<T>(int puzzleType, string puzzleEventResult = null, string rewards = "{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}") where T : WindowBase
 		{
 			StartGame();
 			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1700000000000, \"puzzleType\": "
-					+ puzzleType + ", \"rewardCount\": 1, \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"),
-				"puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
+					+ puzzleType + ", \"rewardCount\": 1, \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"));
+			if (puzzleEventResult != null)
+				Bodies("puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
 			RunFrames(30);
 			Object.FindObjectOfType<Menu>().SendMessage("OnEventProgress");
@@ -68,8 +70,8 @@ namespace Zenletia.Tests
 		[Fact]
 		public void EventButtonShowsTheJigsawWithThePiecesCollected()
 		{
-			EventPuzzleLayer layer = OpenEvent<EventPuzzleLayer>((int)PuzzleType.JIGSAW,
-				"\"puzzleEventResult\": {\"gainPuzzles\": [0, 3, 5], \"gainRewardCount\": 0}");
+			// The server's progress: pieces 0, 3 and 5.
+			EventPuzzleLayer layer = OpenEvent<EventPuzzleLayer>((int)PuzzleType.JIGSAW);
 			Assert.Equal("3/12", layer.transform.Find("Reward/ProgressBar/SliderTop/Text").GetComponent<UILabel>().text);
 			Assert.True(layer.transform.Find("Reward/RewardInfo").gameObject.activeSelf);
 			Assert.False(layer.transform.Find("Reward/RewardClear").gameObject.activeSelf);

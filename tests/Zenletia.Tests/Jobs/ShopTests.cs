@@ -139,12 +139,9 @@ namespace Zenletia.Tests
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
 			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
-			Bodies("levelItem/receive", "{\"code\":200,\"result\":{\"rewardResult\": {\"goodsList\": [{\"goodsType\": 2, \"amount\": 5}]}}}",
-				"login", login.Replace("\"maxClearedStage\": 0", "\"maxClearedStage\": 12"),
-				"world/stages", With("world/stages", "levelItemDisplay", "{\"newReward\": true, \"purchased\": true}"),
-				"levelItem", "{\"code\":200,\"result\":{\"levelItemEvent\": [{\"stage\": 10, \"rewardGoodsType\": 1, \"rewardAmount\": 300, \"receive\": true},"
-					+ " {\"stage\": 12, \"rewardGoodsType\": 2, \"rewardAmount\": 5}, {\"stage\": 20, \"rewardFriendId\": \"A2\"}],"
-					+ " \"products\": [{\"productId\": \"BT001\", \"purchaseMethod\": 1, \"productGroup\": 12, \"salePriceDollar\": 9.9, \"iapProductId\": \"bungbung\"}]}}");
+			// A player who has cleared stage 12; the world tells of the ticket (bought, with a new reward).
+			Bodies("login", login.Replace("\"maxClearedStage\": 0", "\"maxClearedStage\": 12"),
+				"world/stages", With("world/stages", "levelItemDisplay", "{\"newReward\": true, \"purchased\": true}"));
 			Menu menu = null;
 			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && menu.bungBungTicket.activeSelf, 60), "no ticket on the menu");
 			Assert.True(menu.bungBungTicket.transform.Find("NewSprite").gameObject.activeSelf);
@@ -173,17 +170,10 @@ namespace Zenletia.Tests
 		[Fact]
 		public void ItemGachaFromTheMenuPullsFreeAndShowsItsReward()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartGame();
-			Bodies("gacha", "{\"code\":200,\"result\":{\"gachaEvent\":{\"free\":true,\"totalCount\":3,\"remainSeconds\":3600},"
-					+ "\"products\":[{\"productId\":\"GP001\",\"purchaseMethod\":3,\"salePrice\":500}]}}",
-				"gacha/useFreeGacha", "{\"code\":200,\"result\":{\"rewardGoods\":[{\"goodsType\":3,\"amount\":2}],\"gachaEvent\":{\"totalCount\":3,\"count\":1}}}");
-			Menu menu = null;
-			Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<Menu>()) != null && WorldInitializer.instance != null, 60), "no world");
-			RunFrames(30);
+			StartToSettledWorld();
 
-			// The menu's button plays its click, then the machine shows the free pull's button.
-			menu.OnClickItemGacha();
+			// The menu's button plays its click, then the machine shows the free pull's button (the server's first pull of the day).
+			Object.FindObjectOfType<Menu>().OnClickItemGacha();
 			ItemGachaLayer layer = null;
 			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ItemGachaLayer>()) != null && layer.transform.Find("GachaButton").gameObject.activeSelf, 10), "no gacha button");
 			Assert.True(layer.transform.Find("GachaButton/FreeButton").gameObject.activeSelf);

@@ -150,9 +150,6 @@ namespace Zenletia.Tests
 			Assert.NotNull(page.gate.profileObj);
 
 			// The gate tapped: its ways to open, from the server's conditions; it opens for 500 of the 1000 coins.
-			Bodies("world/gateOpenCondition", "{\"code\":200,\"result\":{\"gateOpenCondition\":{\"worldNum\":2,\"remainTime\":3725,\"gatheredStar\":30,"
-					+ "\"conditions\":[{\"type\":1,\"amount\":500},{\"type\":3,\"amount\":30},{\"type\":7,\"amount\":5}]}}}",
-				"world/gateOpen", "{\"code\":200,\"result\":{" + User.Replace("\"activeWorld\":1,\"activeStage\":4", "\"activeWorld\":2,\"activeStage\":11,\"totalCoin\":500") + "}}");
 			page.gate.ShowWorldOpenPopup();
 			GateLayer gate = null;
 			Assert.True(RunUntil(() => (gate = Object.FindObjectOfType<GateLayer>()) != null && Text(gate, "Body/OpenCoin/Area/LabelCost") != "" && !SceneManager.instance.onPlayAnim, 10), "no gate layer");
