@@ -172,8 +172,10 @@ namespace Zenletia.Tests
 		{
 			StartToSettledWorld();
 
-			// The menu's button plays its click, then the machine shows the free pull's button (the server's first pull of the day).
-			Object.FindObjectOfType<Menu>().OnClickItemGacha();
+			// The world's answer shows the menu's button; it plays its click, then the machine shows the free pull's button (the server's first pull of the day).
+			Menu menu = Object.FindObjectOfType<Menu>();
+			Assert.True(menu.itemGacha.activeSelf && menu.itemGacha.transform.Find("Event/FreeSprite").gameObject.activeSelf);
+			menu.OnClickItemGacha();
 			ItemGachaLayer layer = null;
 			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ItemGachaLayer>()) != null && layer.transform.Find("GachaButton").gameObject.activeSelf, 10), "no gacha button");
 			Assert.True(layer.transform.Find("GachaButton/FreeButton").gameObject.activeSelf);
