@@ -36,12 +36,15 @@ namespace Zenletia.Tests
 		public void AFailedGameOrTheTimeRunningOutGoesToItsOwnLayer()
 		{
 			StartToWorld();
-			string api = ServeCopy();
+			string api = ServeCopy(), detail = Path.Combine(api, "world", "stageDetail.json");
 			File.WriteAllText(Path.Combine(api, "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":false,\"score\":0}}}");
+			File.WriteAllText(detail, File.ReadAllText(detail).Replace("\"time\": 125", "\"time\": 9"));
 			PlayStage(1);
-			// Out of time: the time-extend offer first (none used yet).
-			IngameTimeManager.instance.MakeTimeZero();
-			Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null, 10), "no time-over offer");
+			// The nine-second clock runs down: seven seconds before the end the hurry alert plays its spine's "timealarm",
+			// then out of time, the time-extend offer first (none used yet).
+			var alarm = GameObject.Find("UI Root").transform.Find("UI/Effect/Hurry/spine").GetComponent<Spine.Unity.SkeletonAnimation>();
+			Assert.True(RunUntil(() => alarm.state.GetCurrent(0)?.Animation.Name == "timealarm", 10), "no time alarm");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null, 20), "no time-over offer");
 			Assert.Equal(BoardController.BoardStatus.TimeOver, BoardController.instance.CurrentBoardStatus);
 			// Giving up the offer ends the game; the server's answer says not cleared, so the fail layer, not the clear one.
 			Object.FindObjectOfType<TimeOverLayer>().SendMessage("CloseWindow");
