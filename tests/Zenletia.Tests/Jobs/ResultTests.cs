@@ -16,16 +16,20 @@ namespace Zenletia.Tests
 		public void ClearingTheBoardShowsTheServersScoreAndStars()
 		{
 			StartToWorld();
+			string save = Path.Combine(ServeCopy(), "game", "save.json");
+			File.WriteAllText(save, File.ReadAllText(save).Replace("\"clearGrade\": 3", "\"clearGrade\": 2"));
 			PlayStage(1);
 			MatchAPair();
 			MatchAPair();
 			Assert.True(RunUntil(() => Object.FindObjectOfType<ResultClearLayer>() != null, 15), "no clear result");
 			var layer = Object.FindObjectOfType<ResultClearLayer>();
-			// The save body's score counted up, its three stars, and the played stage.
+			// The save body's score counted up, its two stars (dropped in one by one), and the played stage.
 			Assert.True(RunUntil(() => Text(layer, "child/Top/Frame/Score/Text") == 1234.ToString("N0"), 10));
 			Assert.Equal("1", Text(layer, "child/Top/Frame/StageNum"));
 			Assert.True(RunUntil(() => layer.transform.Find("child/A/left").gameObject.activeSelf, 10));
-			Assert.True(layer.transform.Find("child/Top/StarGrade/Grade3").gameObject.activeSelf);
+			Assert.True(RunUntil(() => layer.transform.Find("child/Top/StarGrade/Grade2/spine").gameObject.activeSelf, 10), "no second star");
+			Assert.True(layer.transform.Find("child/Top/StarGrade/Grade1").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("child/Top/StarGrade/Grade3").gameObject.activeSelf);
 			Assert.True(layer.transform.Find("child/Center/button").gameObject.activeInHierarchy);
 			// The answer came, so the result kept on the device is gone.
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
