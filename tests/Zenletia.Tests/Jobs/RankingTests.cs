@@ -58,8 +58,10 @@ namespace Zenletia.Tests
 			Assert.Equal(new[] { "900", "500", "300", "300", "100" }, rows.Take(5).Select(r => r.score.text));
 			// The first three places show medals (no number); the tie at 300 shares third, so the last is fifth.
 			Assert.Equal(new[] { "", "", "", "", "5" }, rows.Take(5).Select(r => r.rankingLabel.text));
+			// The last row is the invite, with none of a ranking's buttons.
 			Assert.True(rows[5].inviteFriendObj.activeSelf);
 			Assert.False(rows[5].stageRankObj.activeSelf);
+			Assert.False(rows[5].sendButton.activeSelf || rows[5].doneButton.activeSelf || rows[5].disabledButton.activeSelf);
 		}
 
 		[Fact]
