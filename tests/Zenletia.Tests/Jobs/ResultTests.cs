@@ -16,16 +16,20 @@ namespace Zenletia.Tests
 		public void ClearingTheBoardShowsTheServersScoreAndStars()
 		{
 			StartToWorld();
+			string save = Path.Combine(ServeCopy(), "game", "save.json");
+			File.WriteAllText(save, File.ReadAllText(save).Replace("\"clearGrade\": 3", "\"clearGrade\": 2"));
 			PlayStage(1);
 			MatchAPair();
 			MatchAPair();
 			Assert.True(RunUntil(() => Object.FindObjectOfType<ResultClearLayer>() != null, 15), "no clear result");
 			var layer = Object.FindObjectOfType<ResultClearLayer>();
-			// The save body's score counted up, its three stars, and the played stage.
+			// The save body's score counted up, its two stars (dropped in one by one), and the played stage.
 			Assert.True(RunUntil(() => Text(layer, "child/Top/Frame/Score/Text") == 1234.ToString("N0"), 10));
 			Assert.Equal("1", Text(layer, "child/Top/Frame/StageNum"));
 			Assert.True(RunUntil(() => layer.transform.Find("child/A/left").gameObject.activeSelf, 10));
-			Assert.True(layer.transform.Find("child/Top/StarGrade/Grade3").gameObject.activeSelf);
+			Assert.True(RunUntil(() => layer.transform.Find("child/Top/StarGrade/Grade2/spine").gameObject.activeSelf, 10), "no second star");
+			Assert.True(layer.transform.Find("child/Top/StarGrade/Grade1").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("child/Top/StarGrade/Grade3").gameObject.activeSelf);
 			Assert.True(layer.transform.Find("child/Center/button").gameObject.activeInHierarchy);
 			// The answer came, so the result kept on the device is gone.
 			Assert.False(PlayerPrefs.HasKey("RecentResult"));
@@ -36,12 +40,15 @@ namespace Zenletia.Tests
 		public void AFailedGameOrTheTimeRunningOutGoesToItsOwnLayer()
 		{
 			StartToWorld();
-			string api = ServeCopy();
+			string api = ServeCopy(), detail = Path.Combine(api, "world", "stageDetail.json");
 			File.WriteAllText(Path.Combine(api, "game", "save.json"), "{\"code\":200,\"result\":{\"gameResult\":{\"cleared\":false,\"score\":0}}}");
+			File.WriteAllText(detail, File.ReadAllText(detail).Replace("\"time\": 125", "\"time\": 9"));
 			PlayStage(1);
-			// Out of time: the time-extend offer first (none used yet).
-			IngameTimeManager.instance.MakeTimeZero();
-			Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null, 10), "no time-over offer");
+			// The nine-second clock runs down: seven seconds before the end the hurry alert plays its spine's "timealarm",
+			// then out of time, the time-extend offer first (none used yet).
+			var alarm = GameObject.Find("UI Root").transform.Find("UI/Effect/Hurry/spine").GetComponent<Spine.Unity.SkeletonAnimation>();
+			Assert.True(RunUntil(() => alarm.state.GetCurrent(0)?.Animation.Name == "timealarm", 10), "no time alarm");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<TimeOverLayer>() != null, 20), "no time-over offer");
 			Assert.Equal(BoardController.BoardStatus.TimeOver, BoardController.instance.CurrentBoardStatus);
 			// Giving up the offer ends the game; the server's answer says not cleared, so the fail layer, not the clear one.
 			Object.FindObjectOfType<TimeOverLayer>().SendMessage("CloseWindow");
