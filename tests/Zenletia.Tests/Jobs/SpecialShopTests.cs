@@ -61,9 +61,10 @@ namespace Zenletia.Tests
 			Assert.Equal(new[] { "5  ", "10  ", "50%" }, new[] { layer.normalSalePrice.text, layer.normalOriginalPrice.text, layer.saleButtonRate.text });
 			Assert.True(layer.normalBuyButton.activeSelf && layer.saleIcon.activeSelf && !layer.prevPage.activeSelf && layer.nextPage.activeSelf);
 
-			// The second page, as the carousel centres it: bought with real money.
-			layer.DragFinished(items[1].gameObject);
-			Assert.True(layer.iapBuyButton.activeSelf && !layer.normalBuyButton.activeSelf && layer.prevPage.activeSelf && !layer.nextPage.activeSelf);
+			// The next arrow (as its button sends it) scrolls the carousel to the second page: bought with real money.
+			layer.SendMessage("MoveNextPage");
+			Assert.True(RunUntil(() => layer.iapBuyButton.activeSelf), "no second page");
+			Assert.True(!layer.normalBuyButton.activeSelf && layer.prevPage.activeSelf && !layer.nextPage.activeSelf && layer.nextButtonBoxCollider.enabled);
 			Assert.Equal("₩3300", layer.iapSalePrice.text);
 			layer.SendMessage("BuyItem");
 			Confirm();
@@ -75,8 +76,9 @@ namespace Zenletia.Tests
 			Assert.Equal(10, LineGameManager.instance.GetUser().totalDiamond);
 			Assert.True(layer.gameObject.activeSelf);
 
-			// Back to the first page: 5 of the 10 gems buy the coins; the shop closes and the menu keeps the sales the answer lists.
-			layer.DragFinished(items[0].gameObject);
+			// The previous arrow, back to the first page: 5 of the 10 gems buy the coins; the shop closes and the menu keeps the sales the answer lists.
+			layer.SendMessage("MovePrevPage");
+			Assert.True(RunUntil(() => layer.normalBuyButton.activeSelf), "no first page");
 			layer.SendMessage("BuyItem");
 			Confirm();
 			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().totalCoin != 1000, 10), "no purchase answer");
