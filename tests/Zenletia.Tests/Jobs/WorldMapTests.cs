@@ -33,10 +33,10 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void MapShowsTheStagesGradesAndThePlayersPlace()
+		public void MapShowsTheStagesGradesFriendsAndThePlayersPlace()
 		{
 			StartToWorld();
-			ReturnToWorld(User + ",\"clearGrades\":[3,2,1]");
+			ReturnToWorld(User + ",\"clearGrades\":[3,2,1],\"friendsLocations\":{\"2\":[{\"mid\":\"local-friend\"}]}");
 
 			StageGate[] gates = Page(1).stageGates;
 			Assert.Equal(new[] { "1", "2", "3", "4", "5" }, gates.Select(g => g.gateNum.text));
@@ -44,6 +44,9 @@ namespace Zenletia.Tests
 				gates.Take(4).Select(g => g.stageGateSprite.spriteName));
 			Assert.True(gates[1].grades.transform.Find("child/2").gameObject.activeSelf);
 			Assert.False(gates[1].grades.transform.Find("child/3").gameObject.activeSelf);
+			// The friend on stage 2: one of the three profile slots.
+			Assert.Equal(new[] { true, false, false }, gates[1].friendProfiles.GetComponent<FriendProfileItem>().profiles.Select(p => p.activeSelf));
+			Assert.False(gates[0].friendProfiles.activeSelf);
 			Assert.Null(gates[3].grades);
 			Assert.True(gates[3].myProfile.activeSelf);
 			Assert.False(gates[4].stageGateSprite.enabled);
