@@ -187,18 +187,25 @@ namespace Zenletia.Tests
 		public void StarEventOffersTheGiftStagesReachedAndATapOpensThatStageWithItsGift()
 		{
 			StartGame();
-			Bodies("world/stages", With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}],"
+			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			Bodies("login", login.Replace("\"activeStage\": 1,", "\"activeStage\": 3,"),
+				"world/stages", With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}],"
 				+ "\"stageSpecialEventGiftsRemainTime\":5000"));
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
 			RunFrames(30);
 			Menu menu = Object.FindObjectOfType<Menu>();
 			Assert.True(menu.starEvent.activeSelf);
+			// The map marks the gift stage behind the player (on stage 3) with the event, whose tap goes to that stage's gate.
+			StageGate gate = Object.FindObjectsOfType<WorldItem>().First(w => w.worldInfo.positionOrder == 1).stageGates[0];
+			Transform mark = gate.specialGift.transform.Find("Event");
+			Assert.True(mark.gameObject.activeSelf);
+			Assert.Same(gate.gameObject, mark.GetComponent<UIButtonMessage>().target);
 
 			menu.SendMessage("ShowStarEvent");
 			StarCollectionLayer layer = null;
 			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<StarCollectionLayer>()) != null && !SceneManager.instance.onPlayAnim));
-			// Only stage 1 is reached (the player is on it); the time left is in hours and minutes.
+			// Only stage 1 is reached (the player is past it); the time left is in hours and minutes.
 			StarCollectionItem[] items = layer.stageItems.Where(i => i.gameObject.activeSelf).ToArray();
 			Assert.Equal(new[] { "1" }, items.Select(i => i.eventNumLabel.text));
 			Assert.EndsWith("1" + I2.Loc.ScriptLocalization.Get("Text.Common.Hour") + " 23" + I2.Loc.ScriptLocalization.Get("Text.Common.Min"), layer.eventRemainTime.text);
