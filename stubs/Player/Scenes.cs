@@ -183,7 +183,9 @@ namespace Player
 			Child(menu, "specialShop/DiscountRate", "UILabel");
 			Child(menu, "Right/LimitedShop", "TweenScale");
 			Child(menu, "Right/LimitedShop/LimitTime", "UILabel");
-			Child(Field(menu, "questLevelLimit"), "Text", "UILabel");
+			// The quest and con world level limits' texts, which the menu formats with the stage they open at.
+			Child(Field(menu, "questLevelLimit"), "Text", "UILabel").GetComponent<UILabel>().text = "{0}";
+			Field(menu, "conWorldLevelLimitText").GetComponent<UILabel>().text = "{0}";
 			Child(Field(menu, "bungBungTicket"), "NewSprite");
 			foreach (string path in new[] { "Event/ProgressSprite:UISprite", "Event/FreeSprite", "Event/TimeLabel:UILabel", "IconSprite" })
 				Child(Field(menu, "itemGacha"), path.Split(':')[0], path.Split(':').Skip(1).ToArray());

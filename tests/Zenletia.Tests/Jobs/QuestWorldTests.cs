@@ -73,6 +73,20 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void BelowTheirStagesTheQuestAndConWorldButtonsShowTheStageTheyOpenAt()
+		{
+			StartGame();
+			Bodies("login", Into(With("login", "questWorldPlayableActiveStage", "20", "user"), "conWorldPlayableActiveStage", "30", "user"));
+			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && WorldInitializer.instance != null, 60), "the start did not reach World");
+			Menu menu = SceneManager.instance.menu;
+			// The player on stage 1: each button (as its UIButtonMessage sends it) shows its limit instead of going.
+			menu.SendMessage("GoToQuestWorld");
+			menu.SendMessage("ShowConWorld");
+			Assert.True(menu.questLevelLimit.activeSelf && menu.conWorldLevelLimit.activeSelf);
+			Assert.Equal(new[] { "20", "30" }, new[] { Text(menu.questLevelLimit.transform, "Text"), menu.conWorldLevelLimitText.text });
+		}
+
+		[Fact]
 		public void ClearsDecideTheOpenStageTheIntroAndTheClearedWorld()
 		{
 			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":3725,\"rewardType\":6,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[],\"specialGifts\":[]}");
