@@ -202,7 +202,11 @@ namespace Zenletia.Tests
 			StageGate gate = Object.FindObjectsOfType<WorldItem>().First(w => w.worldInfo.positionOrder == 1).stageGates[0];
 			Transform mark = gate.specialGift.transform.Find("Event");
 			Assert.True(mark.gameObject.activeSelf);
-			Assert.Same(gate.gameObject, mark.GetComponent<UIButtonMessage>().target);
+			mark.SendMessage("OnClick");
+			Assert.True(RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null && !SceneManager.instance.onPlayAnim), "the mark's tap opened no stage");
+			Assert.Equal(1, SharedData.instance.stage);
+			SceneManager.instance.HideLayer();
+			Assert.True(RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() == null && !SceneManager.instance.onPlayAnim));
 
 			menu.SendMessage("ShowStarEvent");
 			StarCollectionLayer layer = null;
