@@ -6,8 +6,8 @@ public enum FriendSlot
 	/// </summary>
 	NONE = -1,
 	NORMAL = 0,
-	EXPLORE_GOLD = 1,
+	EXPLORE_BRONZE = 1,
 	EXPLORE_SILVER = 2,
-	EXPLORE_BRONZE = 3,
+	EXPLORE_GOLD = 3,
 }
 }
