@@ -39,6 +39,12 @@ namespace Zenletia.Tests
 			return root.transform.Find(path).GetComponent<UILabel>();
 		}
 
+		// The explore tab's slot i (0 bronze, 1 silver, 2 gold).
+		static Transform Slot(Component layer, int i)
+		{
+			return layer.transform.Find("Background/anchor_top/Explore/slot" + i);
+		}
+
 		// A grid item (in the shop or the selector) showing the pet.
 		static GridItemPet Item(Component layer, string friendId)
 		{
@@ -49,8 +55,8 @@ namespace Zenletia.Tests
 		public void PetShopListsTheServersPetsAndEquipsOne()
 		{
 			PetShopLayer layer = OpenPetShop();
-			// Two pets owned of the three the metas list; the equipped one's level and the spin price from the server.
-			Assert.Equal("2/3", Label(layer, "Collected/OwnCount").text);
+			// Four pets owned of the five the metas list; the equipped one's level and the spin price from the server.
+			Assert.Equal("4/5", Label(layer, "Collected/OwnCount").text);
 			Assert.Equal("1", Label(layer, EquippedLevel).text);
 			Assert.Equal("Lv. 3", Label(Item(layer, "A2"), "NotEmpty/Level").text);
 			Assert.Equal("30", Label(layer, "Collected/BuyButton/Premium/Cost/Price").text);
@@ -64,13 +70,20 @@ namespace Zenletia.Tests
 			SceneManager.instance.HideLayer();
 			RunFrames(5);
 
-			// Change: the selector lists the owned pets; picking one sends it to the server.
+			// Change: the selector lists the owned pets, A2 marked as out exploring (the server's silver explorer);
+			// picking it asks to call it back first, and only the ok sends the change.
 			layer.SendMessage("OnEquipChange");
 			PetSelectorLayer selector = null;
 			Assert.True(RunUntil(() => (selector = Object.FindObjectOfType<PetSelectorLayer>()) != null));
 			RunFrames(5);
-			Assert.Equal(2, selector.GetComponentsInChildren<GridItemPet>().Count(i => i.transform.Find("NotEmpty").gameObject.activeSelf));
+			Assert.Equal(4, selector.GetComponentsInChildren<GridItemPet>().Count(i => i.transform.Find("NotEmpty").gameObject.activeSelf));
+			Assert.True(Item(selector, "A2").transform.Find("NotEmpty/Explore").gameObject.activeSelf);
 			Item(selector, "A2").SendMessage("OnClick");
+			PopupLayer ask = null;
+			Assert.True(RunUntil(() => (ask = Object.FindObjectOfType<PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no question");
+			Assert.Equal("Text.Pet.Explore.ExploreCancel", ask.generalText.text);
+			Assert.Equal("A1", LineGameManager.instance.GetUser().GetEquipPet().friendId);
+			ask.SendMessage("Ok");
 			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().GetEquipPet().friendId == "A2"), "the change was not answered");
 			RunFrames(5);
 			Assert.Equal("3", Label(layer, EquippedLevel).text);
@@ -96,6 +109,51 @@ namespace Zenletia.Tests
 			Assert.True(RunUntil(() => Label(reward, "mainFriend/Level").text == "LV.4" && window.transform.Find("buttons/ok").gameObject.activeInHierarchy, 10), "no upgrade shown");
 			Assert.Equal("pet_two", Label(reward, "info/Name").text);
 			Assert.True(window.transform.Find("buttons/retry").gameObject.activeInHierarchy);
+
+			// The retry (TP003, 300 of the 500 coins left) draws again through its own machine: a new pet this time.
+			window.SendMessage("OnClickRetry");
+			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<FriendsMaxLayer>()) != null && !SceneManager.instance.onPlayAnim), "no retry confirmation");
+			confirm.SendMessage("OnOk");
+			Assert.True(RunUntil(() => PetInspector.instance.HasPet("A3"), 10), "the retry was not answered");
+			Assert.Equal(200, LineGameManager.instance.GetUser().totalCoin);
+			Object.FindObjectOfType<FriendsMachineLayer>().SendMessage("OnPressTable");
+			window = Object.FindObjectOfType<RewardWindow>();
+			reward = (Component)window.CurrentInfo.rewardObjectInstance;
+			Assert.True(RunUntil(() => Label(reward, "info/Name").text == "pet_three" && Label(reward, "mainFriend/Level").text == "LV.1", 10), "no new pet shown");
+		}
+
+		[Fact]
+		public void ExploreTabShowsTheServersExplorersAndCallsBackSendsAndOpensTheirBoxes()
+		{
+			PetShopLayer layer = OpenPetShop();
+			layer.SendMessage("OnExplore");
+			RunFrames(5);
+			// The slots, bronze to gold, show the server's explorers: A4 back with its box, A2 and A5 still out.
+			Assert.Equal(new[] { "A4", "A2", "A5" }, Enumerable.Range(0, 3).Select(i => Slot(layer, i).Find("NotEmpty/FriendsObj").GetComponentInChildren<Friend>().FriendCode));
+			Assert.True(Slot(layer, 0).Find("NotEmpty/Alert").gameObject.activeSelf);
+			Assert.False(Slot(layer, 1).Find("NotEmpty/Alert").gameObject.activeSelf);
+
+			// A2 called back, after the question: its slot is empty and offers the silver pets; A2 goes out again.
+			layer.SendMessage("OnExploreNotEmpty", Slot(layer, 1).Find("NotEmpty").gameObject);
+			PopupLayer ask = null;
+			Assert.True(RunUntil(() => (ask = Object.FindObjectOfType<PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no question");
+			Assert.Equal("Text.Pet.Explore.Cancel", ask.generalText.text);
+			ask.SendMessage("Ok");
+			Assert.True(RunUntil(() => Slot(layer, 1).Find("Empty").gameObject.activeSelf), "the explore was not cancelled");
+			layer.SendMessage("OnExploreEmpty", Slot(layer, 1).Find("Empty").gameObject);
+			PetSelectorLayer selector = null;
+			Assert.True(RunUntil(() => (selector = Object.FindObjectOfType<PetSelectorLayer>()) != null && !SceneManager.instance.onPlayAnim), "no selector");
+			Assert.True(selector.transform.Find("Silver").gameObject.activeSelf);
+			Item(selector, "A2").SendMessage("OnClick");
+			Assert.True(RunUntil(() => Slot(layer, 1).Find("NotEmpty").gameObject.activeSelf), "the pet was not sent");
+
+			// A4's box: the server's 300 coins in the bronze explorer box.
+			layer.SendMessage("OnExploreNotEmpty", Slot(layer, 0).Find("NotEmpty").gameObject);
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null && window.CurrentInfo != null), "no reward");
+			Assert.Equal(RewardWindow.BoxType.ExplorerBronze, window.CurrentInfo.rewardFrom);
+			Assert.Equal(300, ((Goods)window.CurrentInfo.reward).amount);
+			Assert.Equal(1300, LineGameManager.instance.GetUser().totalCoin);
 		}
 
 		[Fact]
