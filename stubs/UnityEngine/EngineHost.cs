@@ -70,9 +70,14 @@ namespace UnityEngine
 
 		internal static void RequestScene(string name, AsyncOperation op) { pendingScene = name; pendingSceneOp = op; }
 
+		/// <summary>Hands in a finger's touch for a coming frame, as the device reports it: each call is one frame's, after
+		/// those handed in before (e.g. Began then Ended at one point: a tap); Input answers it on its frame.</summary>
+		public static void Touch(Vector2 position, TouchPhase phase) => Input.HandIn(position, phase);
+
 		public static void RunFrame()
 		{
 			Time.Advance(FrameTime);
+			Input.NextFrame();
 			if (pendingScene != null)
 			{
 				var op = pendingSceneOp;
@@ -132,7 +137,7 @@ namespace UnityEngine
 			while (LiveObjects().Any(g => g.transform.parent == null))
 				foreach (var go in LiveObjects()) if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); behaviours.Clear(); pendingDestroys.Clear();
-			Coroutines.all.Clear(); Invokes.list.Clear();
+			Coroutines.all.Clear(); Invokes.list.Clear(); Input.Clear();
 			pendingScene = null; pendingSceneOp = null; deferred = null;
 			currentScene = ""; QuitRequested = false;
 			Time.ResetClock();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (host): Input, Touch, Screen, SystemInfo, Handheld, Random, LayerMask (a headless device: no input).
+// Stand-in for the Unity engine (host): Input, Touch, Screen, SystemInfo, Handheld, Random, LayerMask (a device whose touches the host hands in; no mouse or keys).
 using System;
 using System.Collections.Generic;
 
@@ -16,8 +16,27 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static int touchCount => 0;
-		public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+		// The touches handed in for the coming frames (one finger's, one a frame) and this frame's.
+		static readonly Queue<(Vector2 position, TouchPhase phase)> coming = new Queue<(Vector2, TouchPhase)>();
+		static Touch? current;
+		static Vector2 lastPosition;
+
+		internal static void HandIn(Vector2 position, TouchPhase phase) => coming.Enqueue((position, phase));
+
+		// The frame loop's step: this frame's touch is the next one handed in, if any.
+		internal static void NextFrame()
+		{
+			current = null;
+			if (coming.Count == 0) return;
+			var (position, phase) = coming.Dequeue();
+			current = new Touch { fingerId = 0, position = position, phase = phase, deltaPosition = phase == TouchPhase.Began ? Vector2.zero : position - lastPosition };
+			lastPosition = position;
+		}
+
+		internal static void Clear() { coming.Clear(); current = null; }
+
+		public static int touchCount => current == null ? 0 : 1;
+		public static Touch GetTouch(int index) => index == 0 && current != null ? current.Value : throw new ArgumentException("Index out of bounds.");
 		public static Vector3 mousePosition => Vector3.zero;
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
