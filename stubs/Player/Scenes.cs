@@ -62,9 +62,11 @@ namespace Player
 			},
 			["Ingame"] = () =>
 			{
-				// The board's floor, which BlockManager finds under the SceneManager.
-				Child(Root().transform.parent.gameObject, "BlockGrid/Floor1");
-				Make("Main Camera", "UnityEngine.Camera");
+				// The board's floor, which BlockManager finds under the SceneManager: its twelve columns and thirteen rows
+				// (laid out in pixels) centred on the screen, under the screen's UI root.
+				GameObject uiRoot = Root().transform.parent.gameObject;
+				Child(uiRoot, "BlockGrid/Floor1").transform.localPosition = new Vector3(-344, 524, 0);
+				ScreenCamera("Main Camera", uiRoot);
 				Make("IngameUiRootCreator", "Zenletia.Game.IngameUiRootCreator");
 				// The purchases during play (no menu or header over the board).
 				GameObject coins = Make("CoinManager", "CoinManager");
@@ -103,9 +105,10 @@ namespace Player
 			{
 				Root();
 				Make("MoleGameUiRootCreator", "Zenletia.Game.MoleGameUiRootCreator");
-				Make("Camera", "UnityEngine.Camera");
 				// The board: the manager, its touch input and its layer on one object, with what the layer and the holes find by path.
 				GameObject board = Make("MoleGameManager", "MoleGameManager", "TouchInputManager", "MoleGameLayer");
+				// Its holes are laid out in pixels like a UI root's widgets; its touch input casts from the scene's camera.
+				Set(board, "cam2d", ScreenCamera("Camera", board));
 				foreach (string line in new[] { "TimeOver", "Dim", "PauseButton:UIButton", "Background/SideBgSprite:UISprite",
 					"Background/LightLSprite:UISprite:CustomSpriteAnimation", "Background/LightRSprite:UISprite:CustomSpriteAnimation",
 					"Background/BgLightSprite", "Background/BoardWarnSpine", "Background/BoardNeonDecoSpine",
@@ -238,6 +241,17 @@ namespace Player
 		{
 			foreach (Component c in go.GetComponents<Component>())
 				c.GetType().GetField(field)?.SetValue(c, value);
+		}
+
+		// A scene's camera as the game's SceneManager sets it (orthographicSize 1: the screen two units high), and the scale
+		// NGUI's UIRoot keeps on the objects whose widgets are laid out in pixels (2 / the screen's height: a unit a pixel).
+		static GameObject ScreenCamera(string name, GameObject pixels)
+		{
+			GameObject camera = Make(name, "UnityEngine.Camera");
+			camera.tag = "MainCamera";
+			camera.GetComponent<Camera>().orthographicSize = 1f;
+			pixels.transform.localScale = Vector3.one * (2f / Screen.height);
+			return camera;
 		}
 
 		static GameObject Attach(GameObject go, Transform parent)
