@@ -70,6 +70,17 @@ namespace Zenletia.Tests
 			return root.transform.Find(path).GetComponent<UILabel>().text;
 		}
 
+		/// <summary>A finger's tap at this point of the screen, handed in as the device would: down on the next frame, up
+		/// on the one after.</summary>
+		protected static void Tap(Vector3 screenPoint)
+		{
+			Xunit.Assert.True(screenPoint.x >= 0 && screenPoint.x <= Screen.width && screenPoint.y >= 0 && screenPoint.y <= Screen.height,
+				"off the screen: " + screenPoint);
+			EngineHost.Touch(screenPoint, TouchPhase.Began);
+			EngineHost.Touch(screenPoint, TouchPhase.Ended);
+			RunFrames(2);
+		}
+
 		protected static void RunFrames(int frames)
 		{
 			for (int i = 0; i < frames; i++)

@@ -52,7 +52,7 @@ namespace Zenletia.Tests
 				foreach (MoleHole hole in game.GetComponentsInChildren<MoleHole>())
 					if (hits < 3 && hole.currentState == MoleHoleStateType.EXPOSE)
 					{
-						hole.Touched();
+						Tap(Camera.main.WorldToScreenPoint(hole.transform.position));
 						hits++;
 					}
 				return Object.FindObjectOfType<MoleResultSubLayer>() != null;
@@ -94,7 +94,7 @@ namespace Zenletia.Tests
 				foreach (MoleHole hole in game.GetComponentsInChildren<MoleHole>())
 					if (step < 4 && hole.currentState == MoleHoleStateType.EXPOSE && (hole.moleType >= MoleType.BOMB_NORMAL ? 1 : 0) == wanted[step])
 					{
-						hole.Touched();
+						Tap(Camera.main.WorldToScreenPoint(hole.transform.position));
 						scores[step++] = game.gameResult.score;
 					}
 				return step == 4;
