@@ -108,7 +108,9 @@ namespace Zenletia.Tests
 		[Fact]
 		public void CheeringGiftHoldsBackOneHeartUntilItCloses()
 		{
-			var layer = StartToPopup<CheeringGiftLayer>(new[] { "masterHeartGift", "true" });
+			// The server's limited sale comes first; its close opens the gift.
+			StartToPopup<LimitedShopLayer>(new[] { "masterHeartGift", "true" }).CloseByButton();
+			var layer = Shown<CheeringGiftLayer>();
 			// The login's 5 hearts less the gift's while it shows; its close hands it over.
 			Assert.Equal(4, LineGameManager.instance.GetUser().totalHeart);
 			layer.Close();

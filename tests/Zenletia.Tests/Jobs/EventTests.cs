@@ -171,6 +171,10 @@ namespace Zenletia.Tests
 			Assert.False(ZenleTiaUtils.IsDontShowNotice(b));
 			layer.Close();
 			Assert.Null(SharedData.instance.fullNotices);
+			// The server's limited sale comes next, and is closed.
+			LimitedShopLayer sale = null;
+			Assert.True(RunUntil(() => (sale = Object.FindObjectOfType<LimitedShopLayer>()) != null && !SceneManager.instance.onPlayAnim), "no sale");
+			sale.CloseByButton();
 
 			// The settings' notice button asks the server for the list and shows all of it, the hidden one too, without the box.
 			Bodies("notice/list", "{\"code\":200,\"result\":{\"bannerNotice\":[],\"fullNotice\":[\"" + a + "\"],\"fullNoticeUrl\":[]}}");

@@ -109,14 +109,10 @@ namespace Zenletia.Tests
 		[Fact]
 		public void TheWorldOpensItsLimitedSaleAndGemsBuyIt()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartGame();
-			Bodies("world/stages", With("world/stages", "limitedSales", "[{\"limitedSaleType\": 1, \"discountRate\": 40, \"remainSeconds\": 7322, \"product\": "
-					+ "{\"productId\": \"LP003\", \"purchaseMethod\": 2, \"productGroup\": 12, \"goodsType\": 1, \"salePrice\": 6, \"originalPrice\": 6, \"totalGoodsAmount\": 1200}}]"),
-				"shop/purchaseLimited", With("shop/purchase", "limitedSales", "[]"));
-			// The world opens the sale by itself after it starts, and the menu shows its button.
+			StartToSettledWorld();
+			// The world opens the server's sale by itself after it starts, and the menu shows its button.
 			LimitedShopLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<LimitedShopLayer>()) != null && !SceneManager.instance.onPlayAnim, 60), "no limited sale");
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<LimitedShopLayer>()) != null && !SceneManager.instance.onPlayAnim), "no limited sale");
 			Assert.True(SceneManager.instance.menu.transform.Find("Right/LimitedShop").gameObject.activeSelf);
 			// 6 gems, worked back from 40% off to 10; coins are named on two lines.
 			Assert.Equal(new[] { "6", "10", "40%", "Text.Item.1.Name", "1200" }, new[] { "BuyButton/Price/Sale/Text", "BuyButton/Price/Original/Text",
