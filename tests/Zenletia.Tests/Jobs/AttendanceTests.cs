@@ -94,7 +94,6 @@ namespace Zenletia.Tests
 			Assert.Equal("Mina", Text(request, "Body/User/NameLabel"));
 			Assert.Equal("7", Text(request, "Body/BgSprite/AmountLabel"));
 
-			Bodies("social/friends/comeback", "{\"code\":200,\"result\":{}}");
 			request.SendMessage("RequestComebackToFriend");
 			PopupLayer done = null;
 			Assert.True(RunUntil(() => (done = SceneManager.instance.layerManagerHistories.LastOrDefault() as PopupLayer) != null), "no answer");
