@@ -138,6 +138,23 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void AGatesReviewPromptSendsTheReviewAndThanksThenOpensTheWorld()
+		{
+			StartToSettledWorld();
+			// The prompt as an opened gate shows it when the server asks for a review; its button sends the review.
+			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim));
+			WindowBase layer = SceneManager.instance.ShowLayer("MarketReview_Layer", SceneManager.HidePrevLayerType.ONE, WorldInitializer.instance);
+			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim));
+			layer.SendMessage("Review");
+			Zenletia.Common.PopupLayer thanks = null;
+			Assert.True(RunUntil(() => (thanks = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no thanks");
+			Assert.Equal("소중한 리뷰 감사해요!", thanks.generalText.text);
+			thanks.SendMessage("Ok");
+			Assert.True(RunUntil(() => !SceneManager.instance.layerManagerHistories.Contains(layer)), "the prompt stayed open");
+			Assert.True(SharedData.instance.isOpenNextStage);
+		}
+
+		[Fact]
 		public void AClearedLastStageSendsThePlayerToTheWorldGateWhichOpensForCoins()
 		{
 			StartToWorld();
