@@ -94,7 +94,6 @@ namespace Zenletia.Tests
 			Assert.Equal("Mina", Text(request, "Body/User/NameLabel"));
 			Assert.Equal("7", Text(request, "Body/BgSprite/AmountLabel"));
 
-			Bodies("social/friends/comeback", "{\"code\":200,\"result\":{}}");
 			request.SendMessage("RequestComebackToFriend");
 			PopupLayer done = null;
 			Assert.True(RunUntil(() => (done = SceneManager.instance.layerManagerHistories.LastOrDefault() as PopupLayer) != null), "no answer");
@@ -108,7 +107,9 @@ namespace Zenletia.Tests
 		[Fact]
 		public void CheeringGiftHoldsBackOneHeartUntilItCloses()
 		{
-			var layer = StartToPopup<CheeringGiftLayer>(new[] { "masterHeartGift", "true" });
+			// The server's limited sale comes first; its close opens the gift.
+			StartToPopup<LimitedShopLayer>(new[] { "masterHeartGift", "true" }).CloseByButton();
+			var layer = Shown<CheeringGiftLayer>();
 			// The login's 5 hearts less the gift's while it shows; its close hands it over.
 			Assert.Equal(4, LineGameManager.instance.GetUser().totalHeart);
 			layer.Close();
