@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 
 namespace Zenletia.Tests
@@ -50,10 +51,20 @@ namespace Zenletia.Tests
 			return Into(File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json")), field, json, into);
 		}
 
-		/// <summary>This body with this field added to its object "result" (or another).</summary>
+		/// <summary>This body with this field set in its object "result" (or another).</summary>
 		protected static string Into(string body, string field, string json, string into = "result")
 		{
-			return new System.Text.RegularExpressions.Regex("\"" + into + "\"\\s*:\\s*\\{").Replace(body, "\"" + into + "\": {\"" + field + "\": " + json + ",", 1);
+			JsonNode root = JsonNode.Parse(body);
+			Field(root, into)[field] = JsonNode.Parse(json);
+			return root.ToJsonString();
+		}
+
+		static JsonObject Field(JsonNode node, string name)
+		{
+			if (node is JsonObject o)
+				foreach (var pair in o)
+					if ((pair.Key == name ? pair.Value as JsonObject : Field(pair.Value, name)) is JsonObject found) return found;
+			return null;
 		}
 
 		/// <summary>StartToWorld for a player who has played before: the world opens without its first-start walk to

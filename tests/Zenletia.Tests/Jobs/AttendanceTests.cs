@@ -121,12 +121,8 @@ namespace Zenletia.Tests
 		[Fact]
 		public void FriendPowerShowsTheServersGaugeAndScore()
 		{
-			PlayerPrefs.SetString("gameStart", "gameStart");
-			StartGame();
-			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1900000000000, "
-					+ "\"socialPowerRemainSeconds\": 86400, \"puzzleType\": 2, \"rewardCount\": 1, \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": []}"));
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			// The server's event (the world's answer) is still in its friend power days.
+			StartToSettledWorld();
 			Object.FindObjectOfType<Menu>().SendMessage("OnEventReady");
 			var layer = Shown<CollectFriendPowerLayer>();
 			Assert.True(RunUntil(() => Text(layer, "gauge/percent") == "75%", 10), "no gauge");

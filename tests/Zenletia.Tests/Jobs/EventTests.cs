@@ -195,8 +195,8 @@ namespace Zenletia.Tests
 			StartGame();
 			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
 			Bodies("login", login.Replace("\"activeStage\": 1,", "\"activeStage\": 3,"),
-				"world/stages", With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}],"
-				+ "\"stageSpecialEventGiftsRemainTime\":5000"));
+				"world/stages", Into(With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}]"),
+					"stageSpecialEventGiftsRemainTime", "5000"));
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
 			RunFrames(30);
