@@ -141,24 +141,7 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
-		public void AGatesReviewPromptSendsTheReviewAndThanksThenOpensTheWorld()
-		{
-			StartToSettledWorld();
-			// The prompt as an opened gate shows it when the server asks for a review; its button sends the review.
-			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim));
-			WindowBase layer = SceneManager.instance.ShowLayer("MarketReview_Layer", SceneManager.HidePrevLayerType.ONE, WorldInitializer.instance);
-			Assert.True(RunUntil(() => !SceneManager.instance.onPlayAnim));
-			layer.SendMessage("Review");
-			Zenletia.Common.PopupLayer thanks = null;
-			Assert.True(RunUntil(() => (thanks = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no thanks");
-			Assert.Equal("소중한 리뷰 감사해요!", thanks.generalText.text);
-			thanks.SendMessage("Ok");
-			Assert.True(RunUntil(() => !SceneManager.instance.layerManagerHistories.Contains(layer)), "the prompt stayed open");
-			Assert.True(SharedData.instance.isOpenNextStage);
-		}
-
-		[Fact]
-		public void AClearedLastStageSendsThePlayerToTheWorldGateWhichOpensForCoins()
+		public void AClearedLastStageSendsThePlayerToTheWorldGateWhichOpensForCoinsAndAsksForAReview()
 		{
 			StartToWorld();
 			ReturnToWorld(User.Replace("\"activeStage\":4", "\"activeStage\":10,\"lastStageInWorld\":true,\"totalCoin\":1000") + ",\"clearGrades\":[3,3,3,3,3,3,3,3,3,3]");
@@ -180,11 +163,19 @@ namespace Zenletia.Tests
 			Zenletia.Common.PopupLayer confirm = null;
 			Assert.True(RunUntil(() => (confirm = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null), "no confirmation");
 			RunFrames(5);
+			// The server's answer asks for a review: the prompt's button sends it and thanks, then the world opens.
+			Bodies("world/gateOpen", With("world/gateOpen", "marketReviewEvent", "{\"eventType\":6}"));
 			confirm.SendMessage("Ok");
-			Assert.True(RunUntil(() => LineGameManager.instance.GetUser().activeWorld == 2, 10), "the gate did not open");
-			RunFrames(10);
+			WindowBase review = null;
+			Assert.True(RunUntil(() => (review = Object.FindObjectOfType<MarketReviewLayer>()) != null && !SceneManager.instance.onPlayAnim), "no review prompt");
+			Assert.Equal(2, LineGameManager.instance.GetUser().activeWorld);
 			Assert.DoesNotContain(gate, SceneManager.instance.layerManagerHistories);
 			Assert.Equal(500, LineGameManager.instance.GetUser().totalCoin);
+			review.SendMessage("Review");
+			Zenletia.Common.PopupLayer thanks = null;
+			Assert.True(RunUntil(() => (thanks = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no thanks");
+			Assert.Equal("소중한 리뷰 감사해요!", thanks.generalText.text);
+			thanks.SendMessage("Ok");
 			// The plane flies to the new world, whose first stage's info opens.
 			Assert.True(RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null, 20), "no walk into world 2");
 			Assert.Equal(11, SharedData.instance.stage);
