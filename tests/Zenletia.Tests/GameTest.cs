@@ -21,6 +21,12 @@ namespace Zenletia.Tests
 		protected void StartToWorld()
 		{
 			StartGame();
+			UntilWorld();
+		}
+
+		/// <summary>Runs the started game until the World scene is up and its WorldInitializer has started.</summary>
+		protected static void UntilWorld()
+		{
 			Xunit.Assert.True(RunUntil(() => Application.loadedLevelName == "World"
 				&& Object.FindObjectOfType<Zenletia.World.WorldInitializer>() != null, 60), "the start did not reach World");
 			RunFrames(30);
@@ -48,7 +54,13 @@ namespace Zenletia.Tests
 		/// <summary>The game server's body for this path with this field added to its object "result" (or another).</summary>
 		protected static string With(string path, string field, string json, string into = "result")
 		{
-			return Into(File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json")), field, json, into);
+			return Into(Body(path), field, json, into);
+		}
+
+		/// <summary>The game server's body for this path.</summary>
+		protected static string Body(string path)
+		{
+			return File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
 		}
 
 		/// <summary>This body with this field set in its object "result" (or another).</summary>

@@ -15,11 +15,6 @@ namespace Zenletia.Tests
 	[Collection("engine")]
 	public class AttendanceTests : GameTest
 	{
-		static string Body(string path)
-		{
-			return File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", path + ".json"));
-		}
-
 		static string Reward(int day, int goodsType, int amount)
 		{
 			return "{\"day\": " + day + ", \"reward\": {\"goodsList\": [{\"goodsType\": " + goodsType + ", \"amount\": " + amount + "}]}}";

@@ -22,8 +22,7 @@ namespace Zenletia.Tests
 					+ puzzleType + ", \"rewardCount\": 1, \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"));
 			if (puzzleEventResult != null)
 				Bodies("puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			UntilWorld();
 			Object.FindObjectOfType<Menu>().SendMessage("OnEventProgress");
 			T layer = null;
 			Assert.True(RunUntil(() => (layer = SceneManager.instance.layerManagerHistories.OfType<T>().FirstOrDefault()) != null && !SceneManager.instance.onPlayAnim));
@@ -157,7 +156,7 @@ namespace Zenletia.Tests
 		{
 			StartGame();
 			string a = ServerUrl + "/files/notice_a.png", b = ServerUrl + "/files/notice_b.png";
-			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			string login = Body("login");
 			Bodies("login", System.Text.RegularExpressions.Regex.Replace(login, "\"fullNotice\"\\s*:\\s*\\[\\]", "\"fullNotice\": [\"" + a + "\", \"" + b + "\"]"));
 			File.WriteAllBytes(Path.Combine(Player.Start.Server.Folder, "files", "notice_a.png"), new byte[] { 1 });
 			File.WriteAllBytes(Path.Combine(Player.Start.Server.Folder, "files", "notice_b.png"), new byte[] { 2 });
@@ -193,13 +192,12 @@ namespace Zenletia.Tests
 		public void StarEventOffersTheGiftStagesReachedAndATapOpensThatStageWithItsGift()
 		{
 			StartGame();
-			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			string login = Body("login");
 			Bodies("login", login.Replace("\"activeStage\": 1,", "\"activeStage\": 3,"),
 				"world/stages", Into(With("world/stages", "stageSpecialEventGifts", "[{\"goodsType\":1,\"amount\":10,\"stageNum\":1},{\"goodsType\":1,\"amount\":20,\"stageNum\":5}]"),
 					"stageSpecialEventGiftsRemainTime", "5000"));
 			PlayerPrefs.SetString("gameStart", "gameStart");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			UntilWorld();
 			Menu menu = Object.FindObjectOfType<Menu>();
 			Assert.True(menu.starEvent.activeSelf);
 			// The map marks the gift stage behind the player (on stage 3) with the event, whose tap goes to that stage's gate.

@@ -23,9 +23,7 @@ namespace Zenletia.Tests
 		{
 			StartGame();
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestRegisteredFriends", Friends);
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World"
-				&& UnityEngine.Object.FindObjectOfType<WorldInitializer>() != null, 60), "the start did not reach World");
-			RunFrames(30);
+			UntilWorld();
 		}
 
 
@@ -132,8 +130,7 @@ namespace Zenletia.Tests
 				+ "{\"id\": 21, \"uuid\": \"u-ara\", \"profileNickname\": \"Ara\", \"isAllowMsg\": true, \"talkOs\": \"android\"},"
 				+ "{\"id\": 22, \"uuid\": \"u-bo\", \"profileNickname\": \"Bo\", \"isAllowMsg\": true, \"talkOs\": \"windows\"}]}}");
 			TestEnv.DefineResponse("Valrinor://KakaoGameAPI.requestSendRecommendedInviteMessage", "{\"status\": 200, \"desc\": \"\", \"content\": {}}");
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && UnityEngine.Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			UntilWorld();
 
 			// As the invite entry of the heart list does.
 			SceneManager.instance.ShowLayer("LineFriendLayer", SceneManager.HidePrevLayerType.ONE, null);

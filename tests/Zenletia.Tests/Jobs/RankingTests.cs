@@ -95,7 +95,7 @@ namespace Zenletia.Tests
 		{
 			StartGame();
 			string Url(string name) => ServerUrl + "/files/" + name + ".png";
-			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			string login = Body("login");
 			// Three banners; the second in order has its images on a server that can't be reached, so it is left out.
 			Bodies("login", System.Text.RegularExpressions.Regex.Replace(login, "\"bannerNotice\"\\s*:\\s*\\[\\]", "\"bannerNotice\": ["
 				+ "{\"orderId\": 3, \"titleTextureName\": \"" + Url("c_title") + "\", \"contentTextureName\": \"" + Url("c_content") + "\"},"
@@ -103,8 +103,7 @@ namespace Zenletia.Tests
 				+ "{\"orderId\": 2, \"titleTextureName\": \"http://127.0.0.1:1/b_title.png\", \"contentTextureName\": \"http://127.0.0.1:1/b_content.png\"}]"));
 			foreach (string name in new[] { "a_title", "a_content", "c_title", "c_content" })
 				File.WriteAllBytes(Path.Combine(Player.Start.Server.Folder, "files", name + ".png"), new byte[] { 1 });
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			UntilWorld();
 
 			// The menu's notice button.
 			Object.FindObjectOfType<Menu>().SendMessage("ShowEventNoticeBanner");

@@ -143,9 +143,8 @@ namespace Zenletia.Tests
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
 			// Hearts not full: a reminder is worth setting.
-			Bodies("login", File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json")).Replace("\"totalHeart\": 5", "\"totalHeart\": 2"));
-			Assert.True(RunUntil(() => Application.loadedLevelName == "World" && Object.FindObjectOfType<WorldInitializer>() != null, 60));
-			RunFrames(30);
+			Bodies("login", Body("login").Replace("\"totalHeart\": 5", "\"totalHeart\": 2"));
+			UntilWorld();
 			string today = System.DateTime.Now.ToString("yyyy.MM.dd");
 
 			for (int i = 0; i < 3; i++)

@@ -134,7 +134,7 @@ namespace Zenletia.Tests
 		{
 			PlayerPrefs.SetString("gameStart", "gameStart");
 			StartGame();
-			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			string login = Body("login");
 			// A player who has cleared stage 12; the world tells of the ticket (bought, with a new reward).
 			Bodies("login", login.Replace("\"maxClearedStage\": 0", "\"maxClearedStage\": 12"),
 				"world/stages", With("world/stages", "levelItemDisplay", "{\"newReward\": true, \"purchased\": true}"));

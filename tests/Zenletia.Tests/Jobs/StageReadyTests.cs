@@ -100,7 +100,7 @@ namespace Zenletia.Tests
 		// The stand-in answers the game's ask for the stage with the stageDetail body changed by (old, new).
 		void AnswerStageDetail(string old, string changed)
 		{
-			string body = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "world", "stageDetail.json"));
+			string body = Body("world/stageDetail");
 			Assert.Contains(old, body);
 			Bodies("world/stageDetail", body.Replace(old, changed));
 		}

@@ -17,7 +17,7 @@ namespace Zenletia.Tests
 		void StartToWorldAt(int tutorialStep, string tutorials = "null")
 		{
 			StartGame();
-			string login = File.ReadAllText(Path.Combine(Player.Start.Server.Folder, "api", "login.json"));
+			string login = Body("login");
 			Bodies("login", login.Replace("\"tutorialStep\": 4", "\"tutorialStep\": " + tutorialStep)
 				.Replace("\"events\": []", "\"tutorials\": " + tutorials + ", \"events\": []"));
 			Assert.True(RunUntil(() => Application.loadedLevelName == "World"
