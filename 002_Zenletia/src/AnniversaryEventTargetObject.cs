@@ -59,9 +59,10 @@ public class AnniversaryEventTargetObject : MonoBehaviour
                     }
                     break;
                 case ApplyTargetType.NONE:
+                    break;
                 case ApplyTargetType.DEACTIVE:
                 default:
-                    // NONE is handled the same as DEACTIVE, and nothing happens when the event is
+                    // NONE leaves this object as it is, and nothing happens when the event is
                     // inactive.
                     gameObject.SetActive(false);
                     break;
