@@ -227,23 +227,11 @@ public class BlockManager : SingletonGameobject<BlockManager>
 
         int swapCount = 0;
         int _rm = 0, _mm = 0;
-        
-        System.Predicate<IBlock> pass1NeedRecalculate;
-
-        if (shapeShuffle == true)
-        {
-            // Blocks that the shuffle did not touch are ignored as b1 in the recount below.
-            pass1NeedRecalculate = p => !(p is Block_Normal && !p.GetType().IsSubclassOf(typeof(Block_Normal))) && !(p is Block_Blink) && !(p is Block_Question);
-        }
-        else
-        {
-            pass1NeedRecalculate = q => !shuffleTargetCondition(q);
-        }
 
         // 첫번째 패스
         swapCount += pass1(shapeShuffle, targetBlocks, blockPositions, noMatchablePositions, shapeDataList);
         
-        RecalculateMatchable(ref _rm, ref _mm, pass1NeedRecalculate);
+        RecalculateMatchable(ref _rm, ref _mm);
 
         // The number of pairs still missing after pass 1. For example, requiredMatchables=4 with 1
         // matchable pair now gives 3 more placements.
@@ -301,11 +289,11 @@ public class BlockManager : SingletonGameobject<BlockManager>
 
             // Pairs placed on matchable cells can be blocked again by other swaps, so the
             // shortfall is recomputed from the board itself rather than by counting placements.
-            RecalculateMatchable(ref _rm, ref _mm, pass1NeedRecalculate);
+            RecalculateMatchable(ref _rm, ref _mm);
             requiredMatchables2Pass = requiredMatchables - _mm;
         }
 
-        RecalculateMatchable(ref _rm, ref _mm, pass1NeedRecalculate);
+        RecalculateMatchable(ref _rm, ref _mm);
 
         // Restarts the whole shuffle when nothing is matchable even though candidates remained.
         // Nothing here bounds the number of restarts.
