@@ -132,7 +132,7 @@ public class BlockPairPosition :  IEquatable<BlockPairPosition>, IComparable<Blo
 
 	public override int GetHashCode ()
 	{
-		return base.GetHashCode ();
+		return b1.GetHashCode () + b2.GetHashCode ();
 	}
 	
 	//거리가 가까울 수록 - 많아짐
@@ -216,7 +216,7 @@ public class BlockPosition :  IEquatable<BlockPosition>
 	
 	public override int GetHashCode ()
 	{
-		return base.GetHashCode ();
+		return x * 31 + y;
 	}
 	
 	public static bool operator== (BlockPosition a, BlockPosition b)
