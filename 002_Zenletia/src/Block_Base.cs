@@ -134,7 +134,10 @@ public class Block_Base : MonoBehaviour, IBlock
         }
         set
         {
-            transform.localPosition = value;
+            if (isShakeRunning)
+                originalPosition = transform.parent != null ? transform.parent.TransformPoint(value) : (Vector3)value;
+            else
+                transform.localPosition = value;
         }
     }
 
