@@ -84,6 +84,10 @@ public class Block_Blink : Block_Normal
 
 	public void Blink(bool fast)
 	{
+		if (forceUncover)
+		{
+			return;
+		}
 		factor = -1f;
 		velocity = 0;
 		alpha = 1;
