@@ -8,7 +8,7 @@ using UnityEngine;
 public class Block_Invisible : IBlock
 {
     public bool IsPressable { get { return false; } }
-    public bool IsInvisible { get { return false; } }
+    public bool IsInvisible { get { return true; } }
     public bool IsDead { get { return true; }}
     public bool IsSame(IBlock other) { return false; }
 
