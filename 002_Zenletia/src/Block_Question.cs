@@ -36,7 +36,7 @@ public class Block_Question : Block_Normal {
 		base.SelectionAnimation ();
 		// The cover hides while the block is selected or flipped, so the player sees the tile only
 		// during selection.
-		cover.gameObject.SetActive(!IsSelected && !isFlipped);
+		cover.gameObject.SetActive(!IsSelected && !isFlipped && !forceUncover);
 	}
 
 	public void ForceShowBlock (bool show)
