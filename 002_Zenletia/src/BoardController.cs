@@ -263,6 +263,8 @@ public class BoardController : SingletonGameobject<BoardController>
             }
         }
 
+        if (!Debug.isDebugBuild && !SharedData.instance.isGameTestMode) return;
+
         if (Input.GetKeyDown(KeyCode.C))
         {
             ClearAllBlocks();
@@ -1245,14 +1247,14 @@ public class BoardController : SingletonGameobject<BoardController>
         }
 
 
-        PlayerPrefs.DeleteKey(UsedItemPlayerPrefsKey);
-        PlayerPrefs.DeleteKey(UsedItemStagePlayerPrefsKey);
-        PlayerPrefs.Save();
         SharedData.instance.ingameTreasureBoxType = TreasureBoxType.NONE;
 
         ApiRequest.SaveGame(req, true).Call(delegate(Result result)
                     {
                         GameResultTemporaryStorage.DeleteResultData();
+                        PlayerPrefs.DeleteKey(UsedItemPlayerPrefsKey);
+                        PlayerPrefs.DeleteKey(UsedItemStagePlayerPrefsKey);
+                        PlayerPrefs.Save();
 
                         if (success)
                         {

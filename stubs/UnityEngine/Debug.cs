@@ -18,6 +18,9 @@ namespace UnityEngine
 			}
 		}
 
+		// The player runs as a release build.
+		public static bool isDebugBuild => false;
+
 		public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", "");
 		public static void Log(object message, Object context) => Log(message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null", "");
