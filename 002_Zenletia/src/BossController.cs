@@ -251,8 +251,8 @@ public class BossController : SingletonGameobject<BossController>
 			bg.pitch = .7f;
 		}
 
-		// Invoke counts scaled time, so 2 seconds at 0.06 speed runs about 33 real seconds.
-		Invoke("SetTimeScaleNormal", 2f);
+		// Invoke counts scaled time, so the delay is multiplied by the time scale to last 2 real seconds.
+		Invoke("SetTimeScaleNormal", 2f * Time.timeScale);
 	}
 
 	private void SetTimeScaleNormal()
