@@ -522,12 +522,21 @@ public class CoinManager : MonoBehaviour {
                             SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, "결제가 정상적으로 처리되지 않았습니다!\n고객센터를 통해 문의바랍니다.", UIWidget.Pivot.Center, null, null);
                         }
 
+                        SceneManager.instance.HideLoading();
+
                         // Runs after every failure, whether or not the receipt was removed.
                         Zenletia.Support.ApiRequest.CreateHeart().Call(null, null);
                     });
 
                     break;
                 }
+            }
+
+            PlayerPrefs.SetString(receiptSaveKey, JsonMapper.ToJson(l));
+            PlayerPrefs.Save();
+
+            if (l.Count == 0) {
+                SceneManager.instance.HideLoading();
             }
         } else {
             Zentazo.Logger.LogWarning("no incomplete Receipts...");
