@@ -74,7 +74,7 @@ public class CollectBlockABCResultAnimation : MonoBehaviour
 				targetBlock=null;
 			}
 		
-		Block_Collectable target = targetBlock.GetComponent<Block_Collectable>();
+		Block_Collectable target = targetBlock ? targetBlock.GetComponent<Block_Collectable>() : null;
 		string sortingLayerName = target?target.SortingLayerName: "PopupTop";
 		int sortingOrder = target?target.SortingOrder:100;
 		// Drawn two orders above the target block so it shows over it.
@@ -103,7 +103,7 @@ public class CollectBlockABCResultAnimation : MonoBehaviour
 			AlwaysOnMonoBehaviour<SoundManager>.instance.PlaySound("se_event_overlap_alphabet");
 		yield return new WaitForSeconds(0.7f);
 		// Piece springs toward the target block slot in its word.
-		SpringPosition sp = SpringPosition.Begin(pieceObject, targetBlock.transform.localPosition, 5);
+		SpringPosition sp = SpringPosition.Begin(pieceObject, targetBlock ? targetBlock.transform.localPosition : pieceObject.transform.localPosition, 5);
 		sp.onFinished += () => { };
 
 		yield return new WaitForSeconds(0.6f);
