@@ -77,6 +77,15 @@ public class ConWorldSlotMachineLayer : WindowBase {
                         this.uniqueRewardGoodsList.Add(this.rewardPossibleList[i]);
                     }
                 }
+
+                // If the intro has already shown the reels, give them the list now.
+                if (!this.isPlayingMachine)
+                {
+                    for (int i = 0; i < this.itemSlots.Count; i++)
+                    {
+                        this.itemSlots[i].Initialize(this.uniqueRewardGoodsList, i);
+                    }
+                }
             }
             else
             {
@@ -185,12 +194,11 @@ public class ConWorldSlotMachineLayer : WindowBase {
             yield return new WaitForSeconds(0.8f);
 
             this.successSpine.gameObject.SetActive(true);
-            this.successSpine.state.SetAnimation(0, "eff_success", false);
-            this.successSpine.state.End += delegate
+            var successEntry = this.successSpine.state.SetAnimation(0, "eff_success", false);
+            successEntry.End += delegate
             {
                 this.successSpine.gameObject.SetActive(false);
-                // Every End event on this spine state calls this handler, and each win adds one
-                // more handler.
+                // Only this win's track entry calls this handler when it ends.
                 this.ShowResult(rewardResult.goodsList[0]);
             };
             SoundManager.instance.PlaySound("se_slotmachine_hit");
@@ -206,20 +214,24 @@ public class ConWorldSlotMachineLayer : WindowBase {
         List<GoodsType> showingGoodsTypes = new List<GoodsType>();
 
         // A loss shows two random types plus one that differs from one of them, so the three never
-        // all match; with fewer than three entries the reel loop below indexes past the list.
+        // all match unless only one type exists; with no type the reel loop below indexes past the list.
         if (this.uniqueRewardGoodsList.Count > 0)
         {
             showingGoodsTypes.Add(this.uniqueRewardGoodsList[UnityEngine.Random.Range(0, this.uniqueRewardGoodsList.Count)].goodsType);
             showingGoodsTypes.Add(this.uniqueRewardGoodsList[UnityEngine.Random.Range(0, this.uniqueRewardGoodsList.Count)].goodsType);
 
             var gt = showingGoodsTypes[UnityEngine.Random.Range(0, 2)];
-            // With only one unique type no differing type exists, so the list holds just two
-            // entries.
+            // With only one unique type no differing type exists, so the third reel repeats that
+            // type.
             var diffGoods = this.uniqueRewardGoodsList.FindAll(m => m.goodsType != gt);
 
             if (diffGoods.Count > 0)
             {
                 showingGoodsTypes.Add(diffGoods[UnityEngine.Random.Range(0, diffGoods.Count)].goodsType);
+            }
+            else
+            {
+                showingGoodsTypes.Add(gt);
             }
         }
 
@@ -242,8 +254,8 @@ public class ConWorldSlotMachineLayer : WindowBase {
         yield return new WaitForSeconds(0.8f);
 
         this.failSpine.gameObject.SetActive(true);
-        this.failSpine.state.SetAnimation(0, "eff_failed", false);
-        this.failSpine.state.End += delegate
+        var failEntry = this.failSpine.state.SetAnimation(0, "eff_failed", false);
+        failEntry.End += delegate
         {
             this.failSpine.gameObject.SetActive(false);
             this.ShowResult(null);

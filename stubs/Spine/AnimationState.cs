@@ -12,6 +12,12 @@ namespace Spine {
 		internal TrackEntry next;
 		internal System.Action done;
 
+		public event AnimationState.StartEndDelegate End;
+
+		internal void Ended (AnimationState state, int trackIndex) {
+			if (End != null) End(state, trackIndex);
+		}
+
 		internal TrackEntry (Animation animation, bool loop) {
 			Animation = animation;
 			Loop = loop;
@@ -128,6 +134,7 @@ namespace Spine {
 
 		void Ended (int trackIndex, TrackEntry entry) {
 			if (entry.done != null) entry.done();
+			entry.Ended(this, trackIndex);
 			if (End != null) End(this, trackIndex);
 		}
 	}
