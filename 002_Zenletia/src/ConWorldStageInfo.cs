@@ -96,6 +96,9 @@ public class ConWorldStageInfo : MonoBehaviour
         gameObject.SetActive(true);
         GetComponent<UIPanel>().enabled = true;
 
+        if (SharedData.instance.conWorld == null)
+            return;
+
         int clearCount = 0;
 
         // The last graded stage counts as cleared only when its grade reaches its coin-pouch
@@ -110,14 +113,15 @@ public class ConWorldStageInfo : MonoBehaviour
         }
         // The template icon gets the component before cloning, so every copy made below carries it
         // too.
-        mapIconObj.AddComponent<ConWorldMapIcon>();
+        if (mapIconObj.GetComponent<ConWorldMapIcon>() == null)
+            mapIconObj.AddComponent<ConWorldMapIcon>();
 
         for (int i = 0; i < ConWorldMainLayer.stageCount + 1; i++)
         {
-            // Slot 0 reuses the template in place; every later slot gets a clone under the
+            // Slot 0 reuses the template in place; every later slot gets a clone, made once, under the
             // matching numbered MapIcons child, reset to unit scale and the origin.
-            GameObject obj = mapIconObj;
-            if (i > 0)
+            GameObject obj = mapIcons[i] != null ? mapIcons[i].gameObject : mapIconObj;
+            if (i > 0 && mapIcons[i] == null)
             {
                 obj = Instantiate(mapIconObj);
                 obj.transform.parent = transform.Find("Content/MapIcons/" + i).transform;
