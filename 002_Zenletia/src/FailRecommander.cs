@@ -140,6 +140,7 @@ public class FailRecommander : UnityEngine.MonoBehaviour
     void SetItem()
     {
         DequeueNewRecommandType();
+        BuyAction = null;
 
         // Already-owned heart extender is skipped by moving to the next type; the recursion
         // consumes one more entry.
