@@ -223,6 +223,7 @@ public class FileDownloader : MonoBehaviour {
 			request.OnProgress = new OnDownloadProgressDelegate(OnProgressRequest);
 			
 			request.OnStreaming = new OnStreamingDelegate(OnStreaming);
+			request.Callback = (req, resp) => OnRequestFinished(rs, req, resp);
 
             request.Send();
 
@@ -241,6 +242,7 @@ public class FileDownloader : MonoBehaviour {
 				if (Time.time - currentRequestState.lastDownloadTime > timeout)
 				{
 					if (!currentRequestState.jhStream.IsClosed) {
+						currentRequestState.internalException = new TimeoutException();
 						currentRequestState.jhStream.CloseStream();
 					}
 				}
@@ -317,6 +319,10 @@ public class FileDownloader : MonoBehaviour {
 
         if (currentRequestState.jhStream != null)
         {
+			if (resp != null && (resp.StatusCode < 200 || resp.StatusCode >= 300) && !currentRequestState.jhStream.IsClosed) {
+				currentRequestState.internalException = new FileDownloadException(resp.StatusCode.ToString());
+				currentRequestState.jhStream.CloseStream();
+			}
 			if (currentRequestState.jhStream.IsClosed) {
                 request.Abort();
 			} else {
@@ -326,9 +332,21 @@ public class FileDownloader : MonoBehaviour {
         }
 	}
 
+	private static void OnRequestFinished(RequestState rs, HTTPRequest request, HTTPResponse response)
+	{
+		if (rs.jhStream.IsClosed) {
+			return;
+		}
+		if (request.State != HTTPRequestStates.Finished || response == null || response.StatusCode < 200 || response.StatusCode >= 300) {
+			rs.internalException = request.Exception ?? new FileDownloadException(request.State.ToString());
+		}
+		rs.jhStream.CloseStream();
+	}
+
 	void DownloadThreadBestHTTP(System.Object arg)
 	{
 		var rs = arg as RequestState;
+		try {
 		if (rs != null) 
         {
 			if (rs.FileDownloadType == DownloadType.DOWNLOAD) 
@@ -365,6 +383,10 @@ public class FileDownloader : MonoBehaviour {
 					}
 				}
 			}
+		}
+		} catch (Exception e) {
+			rs.internalException = e;
+			rs.jhStream.CloseStream();
 		}
 	}
 

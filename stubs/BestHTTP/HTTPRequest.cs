@@ -19,7 +19,6 @@ namespace BestHTTP
 
         readonly Uri uri;
         readonly HTTPMethods methodType;
-        readonly OnRequestFinishedDelegate callback;
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         CancellationTokenSource cancellation;
         int run;
@@ -32,7 +31,7 @@ namespace BestHTTP
         {
             this.uri = uri;
             this.methodType = methodType;
-            this.callback = callback;
+            Callback = callback;
             DisableCache = disableCache;
             Timeout = TimeSpan.FromSeconds(60);
             ConnectTimeout = TimeSpan.FromSeconds(20);
@@ -50,6 +49,7 @@ namespace BestHTTP
         public int StreamFragmentSize { get; set; }
         public OnStreamingDelegate OnStreaming { get; set; }
         public OnDownloadProgressDelegate OnProgress { get; set; }
+        public OnRequestFinishedDelegate Callback { get; set; }
 
         public HTTPRequestStates State { get; private set; }
         public HTTPResponse Response { get; private set; }
@@ -188,8 +188,8 @@ namespace BestHTTP
                 else
                     State = HTTPRequestStates.Error;
             }
-            if (callback != null)
-                callback(this, Response);
+            if (Callback != null)
+                Callback(this, Response);
         }
 
         static bool IsConnectTimeout(Exception error)
