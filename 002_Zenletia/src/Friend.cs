@@ -78,6 +78,9 @@ public class Friend : MonoBehaviour {
 				// copied from this object.
 				obj.transform.FindChild("spine").parent = this.transform;
 				spine = requestObj.spine;
+				actionAnimationName = requestObj.actionAnimationName;
+				noiseMaterialInstance = null;
+				skeletonMaterialInstance = null;
 				doingAction = false;
 
 				// Destroy is deferred to the end of the frame, so requestObj.spine was still valid
@@ -359,9 +362,9 @@ public class Friend : MonoBehaviour {
 	}
 
 	private void CalculateHeight() {
-		// The world-space bounds height is turned into the parent's local space, to match the
+		// The world-space bounds height is turned into the spine's parent local space, to match the
 		// local position set in ChangePivotPoint.
-		Vector3 ts = transform.parent.InverseTransformVector(0f, spine.GetComponent<MeshRenderer>().bounds.size.y, 0f);
+		Vector3 ts = spine.transform.parent.InverseTransformVector(0f, spine.GetComponent<MeshRenderer>().bounds.size.y, 0f);
 		height = ts.y;
 	}
 
