@@ -275,8 +275,8 @@ public class FriendsGameController : SingletonGameobject<FriendsGameController>
 			}
 		}
 
-		// Slash clears every PlayerPrefs key, including any stored unsent game result.
-		if (Input.GetKeyDown(KeyCode.Slash))
+		// In development builds, slash clears every PlayerPrefs key, including any stored unsent game result.
+		if (UnityEngine.Debug.isDebugBuild && Input.GetKeyDown(KeyCode.Slash))
 		{
 			PlayerPrefs.DeleteAll();
 			PlayerPrefs.Save();
