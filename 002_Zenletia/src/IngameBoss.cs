@@ -316,9 +316,8 @@ public class IngameBoss : MonoBehaviour {
 			moving = value;
 			if( moving)
 			{
-				// Set directly rather than through ChangeStatusTo, so this assignment is not
-				// blocked once the boss is Dead.
-				bossStatus = BossStatus.Climbing;
+				// Goes through ChangeStatusTo, so this assignment is ignored once the boss is Dead.
+				ChangeStatusTo(BossStatus.Climbing);
 				TrackEntry tracker = spine.state.GetCurrent(0);
 				if( tracker != null)
 				{
