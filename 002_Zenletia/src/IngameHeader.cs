@@ -463,7 +463,7 @@ public class IngameHeader : SingletonGameobject<IngameHeader>
         for (int i = 0; i < stageGradationSprites.Length; i++) {
             // A star is lit while the remaining time is at or above its threshold. For example,
             // with grades {60,30,10} and remain 35, stars 0 and 1 are lit.
-            if (stageGradationSprites[i] && stageTimeGrade.Length >= (i + 1)) {
+            if (stageGradationSprites[i] && stageTimeGrade != null && stageTimeGrade.Length >= (i + 1)) {
                 stageGradationSprites[i].spriteName = remain >= stageTimeGrade[i]
                                                     ? "ingame_gauge_star1"
                                                     : "ingame_gauge_star_01_dis";
