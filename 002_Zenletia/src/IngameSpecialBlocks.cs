@@ -133,6 +133,11 @@ public class IngameSpecialBlocks : MonoBehaviour
         spineAnimation.state.Event -= SpineAnimation_state_Event;
         spineAnimation.state.Complete -= SpineAnimation_state_Complete;
 
+        if (onComplete != null)
+        {
+            onComplete();
+        }
+
         Destroy(gameObject);
     }
 
