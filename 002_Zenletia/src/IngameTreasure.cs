@@ -117,7 +117,7 @@ public class IngameTreasureChest : MonoBehaviour {
 		gameObject.SetActive(true);
 
 		// IngameChest_Idle에는 애니메이션 트리거가 없기에 수동으로 비활성화함.
-		spriteAnimation = null;
+		spriteAnimation.enabled = false;
 
 		// 재생 시작.
 		isPlayingAnimation = true;
