@@ -548,11 +548,13 @@ public class IngameUIManager : SingletonGameobject<IngameUIManager> {
         // is then never called.
         if (UIEffectObjects.ContainsKey(type))
         {
-            // With no delay and no duration the change is immediate, and onComplete is not called
-            // on this path.
+            // With no delay and no duration the change is immediate, and onComplete is called
+            // right after it.
             if (delay <= 0 && duration <= 0)
             {
                 UIEffectObjects[type].SetActive(active);
+                if (onComplete != null)
+                    onComplete();
             }
             else
             {
