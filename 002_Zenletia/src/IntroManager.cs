@@ -69,7 +69,7 @@ public class IntroManager : MonoBehaviour
                 }
 
                 Spine.ExposedList<Spine.Animation> animations = spine.skeletonDataAsset.GetAnimationStateData().SkeletonData.Animations;
-                for (int i = 0; i < animations.Items.Length; i++)
+                for (int i = 0; i < animations.Count; i++)
                 {
                     // The first clip replaces whatever is playing. The rest are queued behind it,
                     // and only a clip named "loop" repeats.
@@ -384,9 +384,9 @@ public class IntroManager : MonoBehaviour
     {
         Hashtable hash = new Hashtable();
 
-        // Guests have no SDK account, so there is nothing to cancel. The popup stays closed with
-        // no further step.
-        if (LineGameManager.instance.GetIsGuest() == true) return;
+        // Guests have no SDK account, so there is nothing to cancel. Manual login is restored
+        // instead.
+        if (LineGameManager.instance.GetIsGuest() == true) { SetManualLogin(); return; }
 
         hash.Add("accessToken", SdkManager.instance.GetAccessToken());
         hash.Add("mid", SdkManager.instance.GetUserID(SdkManager.UserIdType.VALRINOR_ID));
