@@ -195,9 +195,8 @@ public class IntroMoviePlayer : MonoBehaviour
 			fadingFrom = 1f;
 			fadingTo = 0f;
 			fadingTime = Time.time;
-			// Fading stays off here, so Update never applies this 1 to 0 fade and the clip keeps
-			// playing.
-			isAudioFading = false;
+			// Update applies this 1 to 0 fade and stops the clip once it is silent.
+			isAudioFading = true;
 		}
 	}
 
