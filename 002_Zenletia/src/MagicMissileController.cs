@@ -36,6 +36,11 @@ public class MagicMissileController : SingletonGameobject<MagicMissileController
 
         GameObject missleObject = missilePool.Dequeue();
         IBlock target = targetBlockQueue.Dequeue();
+        // A target whose game object is already gone gets no missile; the missile returns to the pool.
+        if (target is Component && (Component)target == null) {
+            missilePool.Enqueue(missleObject);
+            return;
+        }
 
         MagicMissile missle = missleObject.GetComponent<MagicMissile>();
         // countFiring goes down on impact, so IsFiring covers flight time only, not the explosion.
