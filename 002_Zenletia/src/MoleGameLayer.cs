@@ -514,6 +514,9 @@ public class MoleGameLayer : MonoBehaviour {
         pooled = smokePool[i];
         pooled.transform.localPosition = hole.transform.localPosition + GetSmokeAddPosition(hole.rowIndex, hole.colIndex);
         pooled.SetActive(true);
+        pooled.GetComponent<TweenScale>().ResetToBeginning();
+        pooled.GetComponent<TweenScale>().PlayForward();
+        SoundManager.instance.PlaySound("se_bomb_bonus");
         return;
       }
     }
