@@ -660,6 +660,8 @@ public class MoleGameManager : MonoBehaviour {
 				layer.OnCloseLayer += delegate() {
 					isTutorial = false;
 				};
+			} else {
+				isTutorial = false;
 			}
 			// Start waits here until the tutorial layer reports it has closed, then runs the
 			// ready-go.
