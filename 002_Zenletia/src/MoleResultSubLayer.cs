@@ -115,6 +115,9 @@ public class MoleResultSubLayer : WindowBase {
 		int grade = Mathf.Clamp(gameResult.clearGrade, 1, 3);
 		List<_2dxFX_Shiny_Reflect> comps = new List<_2dxFX_Shiny_Reflect>();
 		int i=1;
+		for (int j = grade + 1; j <= 3; j++) {
+			StarGradeNode.FindChild(string.Format("Grade{0}", j)).gameObject.SetActive(false);
+		}
 		while(i <=grade) {
 			AlwaysOnMonoBehaviour<SoundManager>.instance.PlaySound(string.Format("se_star_{0}grade", i));
 			GameObject starClone = StarGradeNode.FindChild(string.Format("Grade{0}", i)).gameObject;
