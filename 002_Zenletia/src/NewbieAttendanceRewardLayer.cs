@@ -121,6 +121,10 @@ public class NewbieAttendanceRewardLayer : WorldPopupLayer
 			// indexing past the slot array.
 			targetDay = attendReward.Count;
 		}
+		else if (targetDay < 1)
+		{
+			targetDay = 1;
+		}
 
 		// Total Day
 		totalPage = attendReward.Count;
