@@ -29,17 +29,17 @@ public class ObjectMissile : MonoBehaviour
 
     public void Fire(Vector3 from, Vector3 to, float duration, Action complete, float delay = 0f, float width = 1.5f)
     {
-        // Both endpoints are converted into this object's local space, so the path is driven
+        // Both endpoints are converted into the parent's space, so the path is driven
         // through localPosition.
-        start = transform.InverseTransformPoint(from);
-        end = transform.InverseTransformPoint(to);
+        start = transform.parent ? transform.parent.InverseTransformPoint(from) : from;
+        end = transform.parent ? transform.parent.InverseTransformPoint(to) : to;
         waypoint = RandomWaypoint(start, end, width);
         onComplete = complete;
         gameObject.transform.localPosition = start;
         gameObject.SetActive(true);
 
         this.duration = duration;
-        startTime = Time.time;
+        startTime = Time.time + delay;
 
         gameObject.SetActive(true);
         StartCoroutine(Fly(delay));
