@@ -536,7 +536,8 @@ public class PetInspector
 		if( HasPet(nPetCode) )
 		{
 			UserPet pet = GetUserPet(nPetCode);
-			return pet.level;
+			if(pet != null)
+				return pet.level;
 		}
 		
 		return 0;
