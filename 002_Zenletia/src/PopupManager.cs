@@ -289,7 +289,7 @@ public class PopupManager : SingletonGameobject<PopupManager>
             {
                 // Only saves the layer and depth when not already in full-cover mode, so a second
                 // call does not overwrite the values to restore with the Loading ones.
-                if (dimObjectSortingLayerName != sortingLayers[2])
+                if (dimObject.sortingLayerName != sortingLayers[2])
                 {
                     dimObjectSortingLayerName = dimObject.sortingLayerName;
                     dimObjectDepth = dimObject.depth;
