@@ -119,8 +119,7 @@ public class RankProfileUI : MonoBehaviour
     }
     
     /// <summary>
-    /// With an empty URL the mask is left in its current state, so a reused card can still show an
-    /// earlier photo.
+    /// With an empty URL the mask is hidden, so a reused card shows no photo.
     /// </summary>
     private void LoadProfileImage(string profileUrl)
     {
@@ -128,6 +127,10 @@ public class RankProfileUI : MonoBehaviour
         {
             maskingProfile.gameObject.SetActive(true);
             ProfilePhotoManager.instance.LoadPhoto(profileUrl, profileTexture);
+        }
+        else
+        {
+            maskingProfile.gameObject.SetActive(false);
         }
     }
 
