@@ -198,8 +198,14 @@ public class RankingObjectItem : MonoBehaviour
 				break;
         }
 
-        // Cards are re-initialised, and each call creates another pet under friendRoot without
-        // removing any earlier one.
+        // Cards are re-initialised, so any earlier pet under friendRoot is removed before another
+        // is created.
+        CancelInvoke("DoFriendAction");
+        if (petFriend)
+        {
+            Destroy(petFriend.gameObject);
+            petFriend = null;
+        }
         var friend = Friend.Create(petId, friendRoot, rankFriend != null ? rankFriend.mid : null);
         if (friend != null)
         {
@@ -210,8 +216,8 @@ public class RankingObjectItem : MonoBehaviour
 
             petFriend = friend;
 
-            // Every 2 to 5 seconds the pet plays an action. Each call to CreateFriend starts its
-            // own repeating chain.
+            // Every 2 to 5 seconds the pet plays an action. The chain of an earlier pet was
+            // cancelled above, so only one chain runs.
             Invoke("DoFriendAction", UnityEngine.Random.Range(2f, 5f));
         }
     }
