@@ -246,7 +246,7 @@ public class ResultRankChangeLayer : WindowBase
         {
             // The target is cleared only after the hide finishes, so this result is not reused for
             // another rank-change screen.
-            result.rankupTarget = null;
+            if (result != null) result.rankupTarget = null;
 
             if (CloseAction != null)
             {
