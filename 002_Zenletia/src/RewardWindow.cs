@@ -197,7 +197,7 @@ public class RewardWindow : WindowBase
 	{
 		// The loop reads Count on every pass, so entries added inside the loop (unlock and upgrade
 		// follow-ups) are processed too.
-		for (int i = 0; i < rewards.Count; i++)
+		for (int i = rewards.Count - 1; i < rewards.Count; i++)
 		{
 			RewardDisplayInfo rd = rewards[i];
 			if (rd.from != RewardFrom.None)
