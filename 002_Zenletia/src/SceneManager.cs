@@ -53,6 +53,8 @@ public class SceneManager : MonoBehaviour
 
     private List<ParticleSystem> pausedParticles = new List<ParticleSystem>();
 
+    private static bool sceneScreenLockPushed = false;
+
     private Dictionary<string, AssetBundleManager.ASSET_BUNDLES> friendsPopupInfo = new Dictionary<string, AssetBundleManager.ASSET_BUNDLES>
     {
         {"StageReady_Layer", AssetBundleManager.ASSET_BUNDLES.WORLD_STAGEINFO},
@@ -179,10 +181,15 @@ public class SceneManager : MonoBehaviour
         if (Application.loadedLevelName == "Intro" || Application.loadedLevelName == "Loading" || Application.loadedLevelName == "Ingame"
             || Application.loadedLevelName == "MoleGame" || Application.loadedLevelName == "Battle")
         {
-            this.PushScreenLockPrevent();
+            if (!sceneScreenLockPushed)
+            {
+                sceneScreenLockPushed = true;
+                this.PushScreenLockPrevent();
+            }
         }
-        else
+        else if (sceneScreenLockPushed)
         {
+            sceneScreenLockPushed = false;
             this.PopScreenLockPrevent();
         }
     }
@@ -294,7 +301,7 @@ public class SceneManager : MonoBehaviour
                     }
                     else if (hidePrevLayerType == HidePrevLayerType.TWO)
                     {
-                        hideLayerCount = 2;
+                        hideLayerCount = Mathf.Min(2, layerManagerHistories.Count);
                     }
                     else
                     {
@@ -302,8 +309,8 @@ public class SceneManager : MonoBehaviour
                     }
                     // Pops hideLayerCount windows from the top; only the last one released builds
                     // the new layer, inside its release callback, so the new window appears after
-                    // that close finishes. Asking for TWO with one window in history would index
-                    // -1 and throw.
+                    // that close finishes. Asking for TWO with one window in history pops only
+                    // that one.
                     while (hideLayerCount > 0)
                     {
                         prevLayer = layerManagerHistories[layerManagerHistories.Count - 1];
