@@ -293,8 +293,8 @@ public class TreasureInspector
 	}
 	
 	/// <summary>
-	/// Only the first active slot with a non-empty treasureId is compared; the method returns on
-	/// that slot and does not check later ones.
+	/// Every active slot with a non-empty treasureId is compared; the method returns true on the
+	/// first slot whose skill matches.
 	/// </summary>
 	public bool CheckSameExploreTimeSkill(string sItemCode)
 	{
@@ -317,7 +317,10 @@ public class TreasureInspector
 				if(user.treasureId != string.Empty)
 				{						
 					TreasureSkillType type = this.GetTreasureEffect(user.treasureId, user.level).skillType;
-					return targetType == type;
+					if(targetType == type)
+					{
+						return true;
+					}
 				}
 			}
 		}
