@@ -63,7 +63,7 @@ public class TweenAlphaExtend : TweenAlpha
 	static public TweenAlphaExtend Begin (GameObject go, float duration, float alpha)
 	{
 		TweenAlphaExtend comp = UITweener.Begin<TweenAlphaExtend>(go, duration);
-		comp.from = comp.value;
+		comp.from = comp.valueChildSpriteRenderes;
 		comp.to = alpha;
 
 		// A zero or negative duration applies the end alpha at once and disables the tween.
