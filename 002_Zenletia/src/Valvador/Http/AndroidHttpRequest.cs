@@ -90,9 +90,11 @@ namespace Valvador.Http {
 			var keepaliveFailRetry = MaxKeepAliveFailRetry;
 			while (keepaliveFailRetry-- > 0) {
 				if (JniWorker()) {
-					break;
+					return;
 				}
 			}
+
+			OnInternalFailWithError(new Exception("Connection closed before a response was received."), interrupted ? HttpRequestStates.Aborted : HttpRequestStates.Error, true);
 		}
 
 #pragma warning disable 0168
