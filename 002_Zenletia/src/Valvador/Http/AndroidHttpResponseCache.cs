@@ -116,7 +116,9 @@ namespace Valvador.Http {
 		/// </summary>
 		public static void Close() {
 			using (var clsCache = new AndroidJavaClass("android.net.http.HttpResponseCache")) {
-				clsCache.CallStatic("close");
+				using (var cache = clsCache.CallStatic<AndroidJavaObject>("getInstalled")) {
+					if (cache != null) cache.Call("close");
+				}
 				enabled = false;
 			}
 		}
@@ -128,7 +130,9 @@ namespace Valvador.Http {
 			using (var clsCache = new AndroidJavaClass("android.net.http.HttpResponseCache")) {
 				// Removes the cached files as well as closing the cache, so Enabled reads false
 				// afterwards.
-				clsCache.CallStatic("delete");
+				using (var cache = clsCache.CallStatic<AndroidJavaObject>("getInstalled")) {
+					if (cache != null) cache.Call("delete");
+				}
 				enabled = false;
 			}
 		}
