@@ -300,10 +300,12 @@ namespace Zenletia.Common
             // position.
             float nMove =  _cell_height*nTargetIndex + _origin_scroll_v;
 			// Integer division drops a partly filled last line before converting to a height.
-			float nLastPos = _datas.Count / grid.maxPerLine * _cell_height - _clipping.w - 64.0f;
+			float nLastPos = (_datas == null ? 0 : _datas.Count) / grid.maxPerLine * _cell_height - _clipping.w - 64.0f;
 			
             if (nMove > nLastPos)
                 nMove = nLastPos;
+            if (nMove < _origin_scroll_v)
+                nMove = _origin_scroll_v;
             MoveRelative(new Vector3(0, nMove - transform.localPosition.y, 0));
 
         }
