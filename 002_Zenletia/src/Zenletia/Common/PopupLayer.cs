@@ -169,6 +169,10 @@ namespace Zenletia.Common
 
         private void ShowPopupInfo()
         {
+            if (quitContent != null)
+                quitContent.SetActive(false);
+            if (generalContent != null)
+                generalContent.SetActive(true);
             switch (popupType)
             {
                 case PopupType.GENERAL:
