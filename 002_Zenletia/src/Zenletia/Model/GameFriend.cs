@@ -56,8 +56,8 @@ namespace Zenletia.Model
         {
             get
             {
-                // This throws if mid is null, since a Dictionary key cannot be null.
-                if (SdkManager.instance.friendPetIds.ContainsKey(mid))
+                // A null mid cannot be a Dictionary key, so it falls back to the local field.
+                if (mid != null && SdkManager.instance.friendPetIds.ContainsKey(mid))
                 {
                     return SdkManager.instance.friendPetIds[mid];
                 }
