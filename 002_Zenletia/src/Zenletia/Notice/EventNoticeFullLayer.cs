@@ -80,9 +80,8 @@ namespace Zenletia.Notice
 
                 for (int i = 0; i < AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.Count; i++)
                 {
-                    // Blanking the matching URL at the same index keeps the two lists paired after
-                    // RemoveAll; a notice with an empty URL is removed from fullNoticeUrl too,
-                    // which shifts later pairs.
+                    // URLs are later removed by the index of their blanked notice, so a notice
+                    // with an empty URL keeps its slot and later pairs stay aligned.
                     if (ZenleTiaUtils.IsDontShowNotice(AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices[i]))
                     {
                         AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices[i] = string.Empty;
@@ -91,10 +90,12 @@ namespace Zenletia.Notice
                             AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl[i] = string.Empty;
                     }
                 }
-                AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.RemoveAll(m => string.IsNullOrEmpty(m) == true);
-
                 if(AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl != null)
-                    AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl.RemoveAll(m => string.IsNullOrEmpty(m) == true);
+                    for (int i = AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl.Count - 1; i >= 0; i--)
+                        if (i < AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.Count && string.IsNullOrEmpty(AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices[i]))
+                            AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl.RemoveAt(i);
+
+                AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.RemoveAll(m => string.IsNullOrEmpty(m) == true);
             }
             else
                 emptyObject.SetActive(true);
@@ -169,6 +170,9 @@ namespace Zenletia.Notice
                                          }
                                          else
                                          {
+                                             if (AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices == null || AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.Count == 0 || AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices[0] != noticeName)
+                                                 return;
+
                                              AlwaysOnMonoBehaviour<SharedData>.instance.fullNotices.RemoveAt(0);
 
                                              if (AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl != null && AlwaysOnMonoBehaviour<SharedData>.instance.fullNoticeUrl.Count > 0)
