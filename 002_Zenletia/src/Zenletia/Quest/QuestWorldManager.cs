@@ -221,6 +221,7 @@ namespace Zenletia.Quest
 
         private void SetSpecialStage()
         {
+            if (questWorld.specialGifts != null)
             foreach (var stageGift in questWorld.specialGifts)
             {
                 // stageSpecialGiftDic is never cleared here, so a second call with the same gifts
