@@ -93,7 +93,7 @@ namespace Zenletia.Quest
                 itemJsonData = JsonMapper.ToObject(textAsset.text);
                 // The JSON is keyed by the GoodsType enum name, and each entry must contain
                 // "largeIcon".
-                if (itemJsonData[goodsType.ToString()] != null)
+                if (((System.Collections.IDictionary)itemJsonData).Contains(goodsType.ToString()) && itemJsonData[goodsType.ToString()] != null)
                 {
                     resultItemSprite.spriteName = (string)itemJsonData[goodsType.ToString()]["largeIcon"];
                     resultItemSprite.MakePixelPerfect();
