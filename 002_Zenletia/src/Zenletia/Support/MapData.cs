@@ -26,8 +26,7 @@ namespace Zenletia.Support
         /// </summary>
         public void LoadMapData(PlayMap playmap)
         {
-            // Resets per-stage state and starts at phase 0. _totalMatchablePairs is not reset
-            // here, so its cached value carries over from an earlier map.
+            // Resets per-stage state, including _totalMatchablePairs, and starts at phase 0.
             this.ResetLocalValues();
 
             mapData = playmap;
@@ -47,6 +46,7 @@ namespace Zenletia.Support
         private void ResetLocalValues()
         {
             HasStarPouch = false;
+            _totalMatchablePairs = 0;
         }
 
         public CoinStageInfo CoinStageInfo
@@ -481,9 +481,8 @@ namespace Zenletia.Support
         {
             int totalMatchableBlocks = 0;
 
-            // The loop runs to phaseCount rather than phases.Count, so a list shorter than
-            // phaseCount throws.
-            for (var p = 0; p < mapData.phaseCount; ++p)
+            // The loop stops at whichever is smaller, phaseCount or phases.Count.
+            for (var p = 0; p < mapData.phaseCount && p < mapData.phases.Count; ++p)
             {
                 PlayMapPhase phase = mapData.phases[p];
 
