@@ -160,7 +160,7 @@ namespace Zenletia.World
 			{
 				this.SetStatus(DailyMissionStatus.PROGRESS);
 			}
-			else if (this.mission.progress > 0 && this.mission.rewardExists)
+			else if (this.mission.rewardExists)
 			{
 				this.SetStatus(DailyMissionStatus.ACCEPT);
 			}
