@@ -96,9 +96,9 @@ namespace Zenletia.World
 				progressMaskSmall = Resources.Load<Texture2D> ("Images/login_gauge_mask_s");
 				progressBarWidthMax = progressBar.width;
 
-				// Once any reward is gained, the clear panel replaces the reward info and the bar
+				// Once every reward is gained, the clear panel replaces the reward info and the bar
 				// shows full.
-				bool isCleared = puzzleEventResult.gainRewardCount > 0;
+				bool isCleared = puzzleEventResult.gainRewardCount >= puzzleEvent.rewardCount;
 				rewardInfoObj.SetActive(!isCleared);
 				rewardClearObj.SetActive(isCleared);
 
