@@ -19,6 +19,7 @@ namespace Zenletia.World
         UISprite progressBar;
         UILabel progressTimer;
         ExploreFriend exploreInfo;
+        Coroutine infoTimerRoutine;
 
         readonly double progressBarWidth = 188;
 
@@ -73,7 +74,11 @@ namespace Zenletia.World
                 {
                     this.progressBox.spriteName = GetIconSpriteName(exploreInfo.friendSlot);
                     this.progressBox.MakePixelPerfect();
-                    StartCoroutine(PlayInfoTimer());
+                    if (infoTimerRoutine != null)
+                    {
+                        StopCoroutine(infoTimerRoutine);
+                    }
+                    infoTimerRoutine = StartCoroutine(PlayInfoTimer());
                 }
             }
         }
