@@ -157,6 +157,7 @@ namespace Zenletia.World
 					break;
 				case 7:
                     desc.SetActive(false);
+                    touch.SetActive(false);
 
                     // 방금 연 다이아몬드 문 비활성화
                     step.transform.FindChild("6").gameObject.SetActive(false);
@@ -170,6 +171,8 @@ namespace Zenletia.World
                     desc.SetActive(true);
                     text.text = tutorialText[stepIndex];
                     desc.transform.localPosition = descPosition[0];
+
+                    touch.SetActive(true);
 					break;
                 case 8:
                     touch.SetActive(false);
