@@ -84,6 +84,8 @@ namespace Zenletia.World
             _sp_bg.gameObject.SetActive(true);
             _empty.SetActive(false);
             _not_empty.SetActive(pet == null ? false : true);
+            if (pet == null)
+                return;
 
             // The pet model is rebuilt only when the code differs, so refreshing the same pet
             // keeps the model.
