@@ -43,9 +43,7 @@ namespace Zenletia.World {
         }
 
         public override void SetData (object m) {
-            // A null value leaves the previous code in place, so the cell keeps showing its last
-            // treasure.
-            if(m == null) return;
+            // A null value clears the code, so the cell shows the empty state.
             _sItemCode = (string)m;
         }
 
@@ -61,6 +59,7 @@ namespace Zenletia.World {
             _empty.SetActive(false);
             if(tInspector == null) {
                 _not_empty.SetActive(false);
+                return;
             } else {
                 _not_empty.SetActive(true);
             }
@@ -73,6 +72,9 @@ namespace Zenletia.World {
                 _label_lv.text              = "LV." + my_item.level.ToString();
                 _texture_treasure.mainTexture   = TreasureInspector.instance.GetTextureLarge(_sItemCode);
                 _level.SetActive(true);
+            } else {
+                _texture_treasure.mainTexture   = null;
+                _level.SetActive(false);
             }
             _texture_treasure.MakePixelPerfect();
             // Halves the pixel-perfect size, e.g. a 200x160 texture is shown at 100x80.
