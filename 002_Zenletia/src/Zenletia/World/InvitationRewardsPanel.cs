@@ -53,8 +53,7 @@ namespace Zenletia.World
         /// </summary>
         public void Init(List<InviteReward> rewards)
         {
-            // A null list keeps the previous count, but AdoptInviteRewards below still reads
-            // list.Count.
+            // A null list keeps the previous count and the previous rewards.
             if (rewards != null)
             {
                 rewardCountMax = rewards.Count;
@@ -64,7 +63,7 @@ namespace Zenletia.World
             InitItems();
             InitProgress();
 
-            this.rewards = AdoptInviteRewards(rewards);
+            this.rewards = rewards != null ? AdoptInviteRewards(rewards) : this.rewards;
         }
 
         /// <summary>
