@@ -219,6 +219,8 @@ public class InviteFriendPopupLayer : WindowBase  {
             this.inviteDisableAction();
         }
 
+        this.okClicked = false;
+        this.cancelBoxCollider.enabled = true;
         if(this.lineFriendItem != null) {
             this.lineFriendItem.EnableClosedButton();
         }
