@@ -90,8 +90,7 @@ namespace Zenletia.World
         private IEnumerator Show()
         {
             // This waits until onFriendsComplete has set isFriendInit and until the pet metadata
-            // is loaded. If the friends request fails, isFriendInit is never set and this loop
-            // never ends.
+            // is loaded. If the friends request fails, the layer is closed instead.
             while (!isFriendInit || PetInspector.instance.petMetas == null)
             {
                 // 중간에 로딩창이 나오기 때문에 기다려줌.
@@ -269,9 +268,9 @@ namespace Zenletia.World
                 },
                 (apiErrorType) =>
                 {
-                    // On error only a log line is written. isFriendInit stays false, so Show keeps
-                    // waiting.
+                    // On error the layer closes, since Show would wait for isFriendInit forever.
                     Zentazo.Logger.Log("Kakao Friend Load Error : " + apiErrorType);
+                    Close();
                 });
         }
 
