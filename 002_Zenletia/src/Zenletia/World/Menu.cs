@@ -895,15 +895,15 @@ namespace Zenletia.World
 				this.limitedShop.SetActive(false);
 			}
 			
-			// This second visibility check runs after the sale check and overrides it, so the
-			// final state depends only on whether the list is null.
+			// This second visibility check runs after the sale check and keeps the button hidden
+			// when the list is null or no sale has time left.
 			if (limitedSales == null)
 			{
 				this.limitedShop.SetActive(false);
 			}
 			else
 			{
-				this.limitedShop.SetActive(true);
+				this.limitedShop.SetActive(this.selectLimitedSale != null);
 			}
 
 			RepositionGrid();
@@ -967,7 +967,7 @@ namespace Zenletia.World
 				this.StopCoroutine("UpdateDailyMissionTimer");
 				this.StartCoroutine("UpdateDailyMissionTimer");
 			}
-			else
+			else if (this.dailyMission != null)
 			{
 				this.dailyMission.SetActive(false);
 			}
