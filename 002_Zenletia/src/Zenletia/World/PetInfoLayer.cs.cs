@@ -62,6 +62,8 @@ namespace Zenletia.World
 
         System.Action onBuyFriends;
 
+        string buyDescFormat;
+
         void OnEnable()
         {
             // Cleared on every enable so a pooled window never shows ownership left over from the
@@ -157,6 +159,13 @@ namespace Zenletia.World
             // Loops one past the end of petSkills: that extra pass adds the product skill row, so
             // there is always at least one row.
             int num = 0;
+            for (int n = 0; ; n++)
+            {
+                Transform oldRow = skillObj.transform.parent.Find("Skill" + n);
+                if (oldRow == null) break;
+                Destroy(oldRow.gameObject);
+            }
+            skillObj.SetActive(true);
             for (int i = 0; i < pet.petSkills.Length + 1; i++)
             {
                 // Skills of type NONE get no row and do not advance num, so the rows stay packed
@@ -180,9 +189,8 @@ namespace Zenletia.World
                 ++num;
             }
 
-            // The template row is destroyed after cloning, so the skill loop can run only once per
-            // window instance.
-            Destroy(skillObj);
+            // The template row is hidden after cloning and shown again before the next cloning.
+            skillObj.SetActive(false);
 
             equipIcon.SetActive(PetInspector.instance.IsWorldSlotPet(pet.friendId));
             exploreIcon.SetActive(false);
@@ -348,9 +356,10 @@ namespace Zenletia.World
             // initial+medial pair) whether the last syllable has a final consonant, which picks
             // the object particle 을 or 를. Non-Hangul endings give an arbitrary result.
             bool hasFinalConsonant = !string.IsNullOrEmpty(friendName) && (friendName[friendName.Length - 1] - 44032) % 28 != 0;
-            // buyDesc.text is both the format template and the output, so a second buy view on the
-            // same window formats text that has already been filled in.
-            buyDesc.text = string.Format(buyDesc.text, friendName,
+            // The format template is kept from the first buy view, since buyDesc.text holds the output.
+            if (buyDescFormat == null)
+                buyDescFormat = buyDesc.text;
+            buyDesc.text = string.Format(buyDescFormat, friendName,
                 hasFinalConsonant ? "을" : "를", itemName, productInfo.price);
             buyOwnCount.text = LineGameManager.instance.GetUser().star.ToString();
             btnBuyPrice.text = productInfo.price.ToString();
