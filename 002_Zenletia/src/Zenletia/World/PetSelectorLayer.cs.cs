@@ -597,8 +597,8 @@ namespace Zenletia.World
             {
                 Pet pet = pets[i];
 
-                // Only owned pets' items are refreshed after a resort.
-                if (PetInspector.instance.HasPet(pet.friendId))
+                // Every pet's item is refreshed after a resort.
+                if (pet != null)
                 {
                     int pageNum = i / pageItemCount;
                     GridItemPet item = pageList[pageNum].transform.Find(i.ToString()).GetComponent<GridItemPet>();
@@ -606,6 +606,7 @@ namespace Zenletia.World
                     item.SetData(pet.friendId);
                     item.UpdateData();
                     item.ShowDim(slot != Model.FriendSlot.NORMAL && PetInspector.instance.IsWorldSlotPet(pet.friendId)); // 수정 #누적탐색스킬탐색보상_기획_24. 장착할 수 없는 이미 착용 펫 목록에 표시.
+                    item.ShowExplore(IsActiveExplore(pet.friendId));
                 }
             }
 
