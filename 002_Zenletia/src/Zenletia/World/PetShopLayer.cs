@@ -127,7 +127,7 @@ namespace Zenletia.World
                         var selectedPet = PetInspector.instance.GetPetInfo(nPetCode);
                         var equipPet = LineGameManager.instance.GetUser().GetEquipPet();
 
-                        if (equipPet.friendId == nPetCode)
+                        if (equipPet != null && equipPet.friendId == nPetCode)
                         {
                             var cancle = I2.Loc.ScriptLocalization.Get("Text.Pet.Explore.EquipCancel");
                             SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, cancle, UIWidget.Pivot.Center);
@@ -590,7 +590,12 @@ namespace Zenletia.World
                 int page = i / this.pageItemCount;
                 // Items are found by their index name, so the name given at creation must stay
                 // equal to the list position.
-                GridItemPet gridItemPet = this.pageList[page].transform.Find(i.ToString()).GetComponent<GridItemPet>();
+                Transform itemTransform = this.pageList[page].transform.Find(i.ToString());
+                if (itemTransform == null)
+                {
+                    continue;
+                }
+                GridItemPet gridItemPet = itemTransform.GetComponent<GridItemPet>();
 
                 // Always true here, because the loop bound equals friendsCount, so the Empty
                 // branch is never reached.
