@@ -689,6 +689,7 @@ namespace Zenletia.World
 				if (egg != null)
 				{
 					TweenPosition eggTP = egg.GetComponent<TweenPosition>();
+					eggTP.onFinished.Clear();
 					eggTP.ResetToBeginning();
 					eggTP.from = new Vector3(egg.transform.localPosition.x, 0, 0);
 					eggTP.to = new Vector3(0, 180, 0);
