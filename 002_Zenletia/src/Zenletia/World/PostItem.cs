@@ -175,6 +175,10 @@ namespace Zenletia.World
 					}
 				});
 			}
+			else
+			{
+				SceneManager.instance.SetTouchActivate(true);
+			}
 		}
 
 		/// <summary>
