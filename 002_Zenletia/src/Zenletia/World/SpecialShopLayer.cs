@@ -78,8 +78,8 @@ namespace Zenletia.World
 
         private void Show()
         {
-            // Requires items and pages to have one entry per sale. With an empty list, items[0]
-            // below throws.
+            // Requires items and pages to have one entry per sale. With an empty list, no item
+            // is centred.
             for (int i = 0; i < specialSales.Count; i++)
             {
                 items[i].Init(specialSales[i], this, pages[i]);
@@ -88,9 +88,12 @@ namespace Zenletia.World
             itemPanel.gameObject.SetActive(true);
             particle.SetActive(true);
 
-            items[0].UpdatePrice();
-            items[0].PageOn();
-            centerObj = items[0].gameObject;
+            if (items.Count > 0)
+            {
+                items[0].UpdatePrice();
+                items[0].PageOn();
+                centerObj = items[0].gameObject;
+            }
             MovePage(0);
             // Sets the page indicator and arrows for the first page, since MovePage(0) hides the
             // next arrow only when there are no items.
@@ -267,7 +270,7 @@ namespace Zenletia.World
         {
             iapSalePrice.text = '₩' + limitedSale.product.salePriceTwd.ToString();
             iapOriginalPrice.gameObject.SetActive(limitedSale.product.discountRate > 0);
-            iapOriginalPrice.text = limitedSale.product.originalPrice.ToString();
+            iapOriginalPrice.text = limitedSale.product.originalPriceTwd.ToString();
             iapSalePrice.transform.localPosition = new Vector3(iapSalePrice.transform.localPosition.x,
                 limitedSale.product.discountRate > 0 ? -16 : 0,
                 0);
