@@ -90,9 +90,14 @@ namespace Zenletia.World
 
       if (allStageNotCleared.activeSelf)
       {
-        // A random comparer gives an inconsistent order; it serves only as a rough shuffle before
-        // picking the first few.
-        stageNums.Sort((x, y) => UnityEngine.Random.Range(0, 100) < 50 ? -1 : 1);
+        // A random shuffle before picking the first few.
+        for (var i = stageNums.Count - 1; i > 0; i--)
+        {
+          var j = UnityEngine.Random.Range(0, i + 1);
+          var tmp = stageNums[i];
+          stageNums[i] = stageNums[j];
+          stageNums[j] = tmp;
+        }
         var challengeStageCount = (int)UnityEngine.Mathf.Min(stageNums.Count, stageItems.Length);
 
         List<int> challengeStageNums = new List<int>();
@@ -124,6 +129,7 @@ namespace Zenletia.World
       for (var i = 0; i < challengeStageCount; i++)
       {
         var stageNum = challengeStageNums[i];
+          stageItems[i].gameObject.SetActive(true);
           stageItems[i].Init(stageNum, isLastWorld);
       }
 
