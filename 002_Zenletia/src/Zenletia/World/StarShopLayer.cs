@@ -75,13 +75,14 @@ namespace Zenletia.World
             (ApiErrorType errorType) =>
             {
                 Zentazo.Logger.Log(errorType.ToString());
+                OnClose();
             });
         }
 
         private IEnumerator Show()
         {
             // Polls every 0.1 s until the product list arrives and pet metadata is loaded. If the
-            // request fails, isInit stays false and this loop never ends.
+            // request fails, the window is closed instead.
             while (isInit == false || PetInspector.instance.petMetas == null)
             {
                 yield return new WaitForSeconds(0.1f);
