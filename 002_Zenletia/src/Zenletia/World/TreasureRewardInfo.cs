@@ -20,6 +20,7 @@ namespace Zenletia.World
         private Friend friend;
         private Camera friendRenderCamera;
         private UITexture friendRenderedTexture;
+        private RenderTexture friendRenderTexture;
         #endregion
 
         void Awake()
@@ -31,6 +32,30 @@ namespace Zenletia.World
             friendObj = transform.Find("FriendObj").gameObject;
             friendRenderCamera = transform.Find("FriendObj/FriendRenderCamera").GetComponent<Camera>();
             friendRenderedTexture = transform.Find("FriendObj/FriendRenderTexture").GetComponent<UITexture>();
+        }
+
+        void OnDestroy()
+        {
+            ReleaseFriendRenderTexture();
+        }
+
+        private void ReleaseFriendRenderTexture()
+        {
+            if (friendRenderTexture == null)
+            {
+                return;
+            }
+            if (RenderTexture.active == friendRenderTexture)
+            {
+                RenderTexture.active = null;
+            }
+            if (friendRenderCamera != null && friendRenderCamera.targetTexture == friendRenderTexture)
+            {
+                friendRenderCamera.targetTexture = null;
+            }
+            friendRenderTexture.Release();
+            Destroy(friendRenderTexture);
+            friendRenderTexture = null;
         }
 
         public void Init(TreasureEffect effect, int treasureLevel)
@@ -72,7 +97,9 @@ namespace Zenletia.World
                         {
                             // 128x128 with a 24-bit depth buffer. The camera renders the companion
                             // into it, and the UITexture displays it inside NGUI.
+                            ReleaseFriendRenderTexture();
                             RenderTexture newRenderTexture = new RenderTexture(128, 128, 24);
+                            friendRenderTexture = newRenderTexture;
                             RenderTexture.active = newRenderTexture;
                             friendRenderCamera.targetTexture = newRenderTexture;
                             friendRenderedTexture.mainTexture = newRenderTexture;
