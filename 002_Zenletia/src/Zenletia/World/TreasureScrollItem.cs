@@ -98,7 +98,7 @@ namespace Zenletia.World
                     {
                         for (int i = 0; i < LineGameManager.instance.GetUser().activeTreasures.Length; i++)
                         {
-                            if (string.Equals(t.treasureId, LineGameManager.instance.GetUser().activeTreasures[i].treasureId))
+                            if (LineGameManager.instance.GetUser().activeTreasures[i] != null && string.Equals(t.treasureId, LineGameManager.instance.GetUser().activeTreasures[i].treasureId))
                             {
                                 treasureInUse.SetActive(true);
                                 break;
