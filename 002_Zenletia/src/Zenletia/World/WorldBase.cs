@@ -37,8 +37,8 @@ using Zenletia.Support;
                 AlwaysOnMonoBehaviour<SharedData>.instance.stage = endGate.stageNum;
             }                     
 
-            // The callback runs only if MoveStageAnim reaches its end. If either gate is null the
-            // coroutine exits early, so touch is never re-enabled.
+            // The callback runs when MoveStageAnim reaches its end. If either gate is null the
+            // coroutine exits early and runs the callback at once.
             StartCoroutine(MoveStageAnim(startGate, endGate, clearCount, ()=>
             {         
                 // 터치 막은 것 풀기
@@ -87,6 +87,10 @@ using Zenletia.Support;
         {
             if (startGate == null || endGate == null)
             {
+                if (callback != null)
+                {
+                    callback();
+                }
                 yield break;
             }
 
