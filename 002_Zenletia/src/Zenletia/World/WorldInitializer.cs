@@ -1129,7 +1129,7 @@ namespace Zenletia.World
 
             // Fallback dim split 350 units above the page origin; replaced by the gate's position
             // in dim space when a gate exists.
-            int dimPos = (int)(this.worldPanel.transform.localPosition.y + currentWorld.transform.localPosition.y + 350);
+            int dimPos = (int)(this.worldPanel.transform.localPosition.y + (currentWorld != null ? currentWorld.transform.localPosition.y : 0f) + 350);
             if (currentWorld != null && currentWorld.gate != null)
             {
                 Vector3 pos = this.worldOpenPopupDim.transform.InverseTransformPoint(currentWorld.gate.transform.position);
