@@ -71,7 +71,7 @@ namespace Valrinor.SDK
         //==============================================================================
         private void LoadPresets()
         {
-            if (!NZSharedData.instance.useSimulation) return;
+            if (NZSharedData.instance == null || !NZSharedData.instance.useSimulation) return;
 
             NZDebug.Verbose("[Claim Lock]");
             var s = System.IO.File.ReadAllText("Assets/Valrinor/Editor/ValrinorPresets.json");
@@ -131,6 +131,7 @@ namespace Valrinor.SDK
                 if (NZSharedData.instance == null)  NZDebug.Error("NZSharedData -> null");
                 // Any level without a case below leaves NZDebug.logLevel at whatever it was
                 // before.
+                if (NZSharedData.instance != null)
                 switch (NZSharedData.instance.configuration.debugLevel)
                 {
                     case NZConfiguration.NZDebugLevel.Verbose:
