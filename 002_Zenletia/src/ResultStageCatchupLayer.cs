@@ -274,7 +274,7 @@ public class ResultStageCatchupLayer : WindowBase
         SceneManager.instance.HideLayer(() =>
         {
             // Clearing the target stops this catch-up from being shown again for the same result.
-            result.catchupTarget = null;
+            if (result != null) result.catchupTarget = null;
 
             if (CloseAction != null)
             {
