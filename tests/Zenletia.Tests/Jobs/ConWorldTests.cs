@@ -112,5 +112,28 @@ namespace Zenletia.Tests
 			Object.FindObjectOfType<RewardWindow>().CloseByButton();
 			Assert.True(RunUntil(() => machine == null, 10), "the machine stayed");
 		}
+
+		[Fact]
+		public void ALossWhenTheMachineHoldsOneKindOfRewardEndsInItsPopup()
+		{
+			StartToWorld();
+			Bodies("world/coin", "{\"code\":200,\"result\":{\"coinWorld\":{\"available\":true,\"minStageNum\":20001,\"remainSeconds\":97200,\"rewardsCoinPouchList\":[3,5,7,9,11],\"clearGrades\":[3,5,7,9,11]},\"coinWorldTotalCoin\":500,\"coinWorldSlotMachineExtraBuyCount\":1}}",
+				"world/coinSlotMachine", "{\"code\":200,\"result\":{\"coinWorldSlotMachineReward\":[{\"goodsType\":1,\"amount\":100}],\"coinWorldSlotMachineExtraBuyCount\":1}}",
+				"world/coinSlotMachineBuy", "{\"code\":200,\"result\":{\"rewardResult\":{\"goodsList\":[]},\"coinWorldSlotMachineExtraBuyCount\":0}}");
+			SceneManager.instance.ShowLayer("ConWorldMainLayer", SceneManager.HidePrevLayerType.NONE, null);
+			Assert.True(RunUntil(() => Object.FindObjectOfType<ConWorldMapIcon>() != null && !SceneManager.instance.onPlayAnim, 10), "no con world map");
+			Object.FindObjectOfType<ConWorldMainLayer>().transform.Find("Map/MapIcons/5/MapIcon").SendMessage("OnStage");
+			ConWorldSlotMachineLayer machine = null;
+			Assert.True(RunUntil(() => (machine = Object.FindObjectOfType<ConWorldSlotMachineLayer>()) != null && machine.transform.Find("CloseButton").gameObject.activeSelf, 10), "no slot machine");
+			// Only coins can come, and the answer is a loss: the reels still stop and the loss popup shows.
+			machine.OnClickSlotMachine();
+			Zenletia.Common.PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim, 15), "no loss popup");
+			RunFrames(3);
+			Assert.Equal("꽝! 아쉽네요.\n다시 도전하세용!", popup.generalText.text);
+			// No spin left: its ok closes the machine.
+			popup.SendMessage("Ok");
+			Assert.True(RunUntil(() => machine == null, 10), "the machine stayed");
+		}
 	}
 }
