@@ -40,6 +40,8 @@ namespace Zenletia.Tests
 		public void MoleGameScoresTheHitsAndShowsTheResult()
 		{
 			StartToSettledWorld();
+			// The server grades the game's 300 points with two stars.
+			Bodies("game/bonusSave", With("game/bonusSave", "clearGrade", "2", "bonusGameResult"));
 			EnterMoleGame();
 			MoleGameManager game = MoleGameManager.instance;
 			Assert.Equal(30001, SharedData.instance.stage);
@@ -68,6 +70,9 @@ namespace Zenletia.Tests
 			// The server's best score (1,500) beats the one kept (1,200).
 			Assert.Equal("1,500", result.Find("BodyPanel/BestScoreLabel").GetComponent<UILabel>().text);
 			Assert.Equal("x100", result.Find("BodyPanel/Star2RewardItem/AmountLabel").GetComponent<UILabel>().text);
+			// Two stars show, the third stays off.
+			Assert.True(result.Find("TopPanel/StarGrade/Grade2").gameObject.activeSelf);
+			Assert.False(result.Find("TopPanel/StarGrade/Grade3").gameObject.activeSelf);
 
 			// Home goes back to the world, at the stage the bonus stage was entered from.
 			result.SendMessage("OnClickHome");
