@@ -123,6 +123,20 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void InviteListWhoseFriendRequestFailsClosesAfterTheErrorPopup()
+		{
+			StartToWorld();
+			Bodies("social/friends/kakao", "{\"code\":999,\"msg\":\"down\",\"errorAction\":\"NONE\"}");
+			SceneManager.instance.ShowLayer("LineFriendLayer", SceneManager.HidePrevLayerType.ONE, null);
+			Zenletia.Common.PopupLayer popup = null;
+			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<Zenletia.Common.PopupLayer>()) != null && !SceneManager.instance.onPlayAnim));
+			popup.CloseByButton();
+			// The window that could not load is not left open, unseen, on top.
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<LineFriendLayer>() == null, 10));
+			Assert.DoesNotContain(SceneManager.instance.layerManagerHistories, l => l is LineFriendLayer);
+		}
+
+		[Fact]
 		public void InviteListShowsTheSdksInvitableFriendsAndAnInviteMarksTheFriend()
 		{
 			StartGame();
