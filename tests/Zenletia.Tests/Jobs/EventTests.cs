@@ -123,18 +123,25 @@ namespace Zenletia.Tests
 			Assert.False(layer.gameObject.activeSelf);
 		}
 
-		[Fact]
-		public void NewPlayersAttendanceStampsTodayAndShowsTomorrowsReward()
+		// The world opens the attendance on its own, for a new player on the given login day with a reward of 100 coins a day.
+		NewbieAttendanceRewardLayer OpenAttendance(int loginDays, int days)
 		{
 			StartGame();
 			string day = "{{\"day\": {0}, \"reward\": {{\"friendId\": \"\", \"goodsList\": [{{\"goodsType\": 1, \"amount\": {1}}}]}}}}";
-			Bodies("login", With("login", "newUserLoginDays", "2", "user"),
+			Bodies("login", With("login", "newUserLoginDays", loginDays.ToString(), "user"),
 				"world/stages", With("world/stages", "newUserCumulativeLoginRewards", "{\"begin\": 0, \"end\": 0, \"newUserCumulativeLoginRewards\": ["
-					+ string.Join(",", string.Format(day, 1, 100), string.Format(day, 2, 200), string.Format(day, 3, 300)) + "]}"));
-			// The world opens the attendance on its own.
+					+ string.Join(",", Enumerable.Range(1, days).Select(d => string.Format(day, d, d * 100))) + "]}"));
 			NewbieAttendanceRewardLayer layer = null;
-			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<NewbieAttendanceRewardLayer>()) != null && !SceneManager.instance.onPlayAnim, 60));
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<NewbieAttendanceRewardLayer>()) != null && !SceneManager.instance.onPlayAnim
+				&& layer.transform.Find("Body/ListPanel/Grid/Reward0") != null, 60));
 			RunFrames(90);
+			return layer;
+		}
+
+		[Fact]
+		public void NewPlayersAttendanceStampsTodayAndShowsTomorrowsReward()
+		{
+			NewbieAttendanceRewardLayer layer = OpenAttendance(2, 3);
 			Transform grid = layer.transform.Find("Body/ListPanel/Grid");
 			Assert.Equal("Text.Item.1.Name x200", Text(grid.Find("Reward1"), "Name"));
 			Assert.Equal(3, grid.childCount);
@@ -149,6 +156,13 @@ namespace Zenletia.Tests
 			Assert.True(layer.transform.Find("SpineTop/Date/Tomorrow").gameObject.activeSelf);
 			Assert.True(layer.transform.Find("SpineTop/Button/Ok").gameObject.activeSelf);
 			Assert.Equal("Text.NewUserLoginEvent.Desc.Tomorrow", Text(layer.transform, "SpineTop/TipDesc"));
+		}
+
+		[Fact]
+		public void NewPlayersAttendanceOnDayZeroStillOpensOnTheFirstDay()
+		{
+			NewbieAttendanceRewardLayer layer = OpenAttendance(0, 2);
+			Assert.True(layer.transform.Find("SpineTop/Date/Today").gameObject.activeSelf);
 		}
 
 		[Fact]
