@@ -389,7 +389,7 @@ public class SdkManager : MonoBehaviour
     /// </summary>
     public SdkFriend GetGameSdkFriend(string gameId)
     {
-        if (sdkFriends != null && sdkFriends.ContainsKey(gameId))
+        if (sdkFriends != null && gameId != null && sdkFriends.ContainsKey(gameId))
         {
             return sdkFriends[gameId];
         }
