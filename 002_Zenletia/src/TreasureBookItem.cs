@@ -102,7 +102,7 @@ public class TreasureBookItem : MonoBehaviour
                     {
                         // The item is shown as in use when any active treasure slot holds this
                         // treasure id.
-                        if (string.Equals(userTreasure.treasureId, LineGameManager.instance.GetUser().activeTreasures[i].treasureId) == true)
+                        if (LineGameManager.instance.GetUser().activeTreasures[i] != null && string.Equals(userTreasure.treasureId, LineGameManager.instance.GetUser().activeTreasures[i].treasureId) == true)
                         {
                             treasureInUse.SetActive(true);
                             break;
