@@ -219,7 +219,7 @@ public class TreasureInspector
 	{
 		for(int i = 0; i < LineGameManager.instance.GetUser().activeTreasures.Length; ++i )
 		{
-			if(LineGameManager.instance.GetUser().activeTreasures[i].treasureId == sItemCode)
+			if(LineGameManager.instance.GetUser().activeTreasures[i] != null && LineGameManager.instance.GetUser().activeTreasures[i].treasureId == sItemCode)
 			{
 				return true;
 			}
@@ -314,7 +314,7 @@ public class TreasureInspector
 			for(int i = 0; i < LineGameManager.instance.GetUser().activeTreasures.Length; ++i)
 			{
 				UserTreasure user = LineGameManager.instance.GetUser().activeTreasures[i];
-				if(user.treasureId != string.Empty)
+				if(user != null && user.treasureId != string.Empty)
 				{						
 					TreasureSkillType type = this.GetTreasureEffect(user.treasureId, user.level).skillType;
 					if(targetType == type)
