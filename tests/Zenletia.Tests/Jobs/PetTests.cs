@@ -16,18 +16,22 @@ namespace Zenletia.Tests
 		const string EquippedLevel = "Background/anchor_top/Equip/PetInfoForWorld/NotEmpty/Left/Bg/LevelBg/Level";
 
 		// The world opens the stage to play next by itself after it starts; it is closed as a player would.
-		void StartToWorldAndCloseItsStage()
+		// beforeWorld, if any, runs once the game has started (to replace the server's bodies).
+		void StartToWorldAndCloseItsStage(System.Action beforeWorld = null)
 		{
-			StartToWorld();
+			StartGame();
+			if (beforeWorld != null)
+				beforeWorld();
+			UntilWorld();
 			if (RunUntil(() => Object.FindObjectOfType<StageInfoLayer>() != null && !SceneManager.instance.onPlayAnim, 5))
 				SceneManager.instance.HideLayer();
 			RunFrames(5);
 		}
 
 		// The pet shop as the world menu opens it, shown once its spin products and the pet metas are in.
-		PetShopLayer OpenPetShop()
+		PetShopLayer OpenPetShop(System.Action beforeWorld = null)
 		{
-			StartToWorldAndCloseItsStage();
+			StartToWorldAndCloseItsStage(beforeWorld);
 			var layer = (PetShopLayer)SceneManager.instance.ShowLayer("PetShopLayer", SceneManager.HidePrevLayerType.NONE, false);
 			Assert.True(RunUntil(() => Label(layer, "Collected/OwnCount").text != "", 10), "the pet shop did not show");
 			RunFrames(10);
@@ -154,6 +158,25 @@ namespace Zenletia.Tests
 			Assert.Equal(RewardWindow.BoxType.ExplorerBronze, window.CurrentInfo.rewardFrom);
 			Assert.Equal(300, ((Goods)window.CurrentInfo.reward).amount);
 			Assert.Equal(1300, LineGameManager.instance.GetUser().totalCoin);
+		}
+
+		[Fact]
+		public void AnOffSalePetGetsNoItemAndCallingAnExplorerBackStillGivesTheTouchBack()
+		{
+			// A3, which the player lacks, sold only before the shop's time 0: the list makes no item for it.
+			PetShopLayer layer = OpenPetShop(() => Bodies("friend/metas", Body("friend/metas").Replace(
+				"\"startDtm\":-1,\"endDtm\":-1,\"skill\":[{\"skillType\":\"TIME\"", "\"startDtm\":1,\"endDtm\":2,\"skill\":[{\"skillType\":\"TIME\"")));
+			Assert.Equal(4, layer.GetComponentsInChildren<GridItemPet>().Length);
+
+			// A2 called back: the list is refreshed and the touch, off during the request, comes back.
+			layer.SendMessage("OnExplore");
+			RunFrames(5);
+			layer.SendMessage("OnExploreNotEmpty", Slot(layer, 1).Find("NotEmpty").gameObject);
+			PopupLayer ask = null;
+			Assert.True(RunUntil(() => (ask = Object.FindObjectOfType<PopupLayer>()) != null && !SceneManager.instance.onPlayAnim), "no question");
+			ask.SendMessage("Ok");
+			Assert.True(RunUntil(() => Slot(layer, 1).Find("Empty").gameObject.activeSelf), "the explore was not cancelled");
+			Assert.True(RunUntil(() => !UICamera.ignoreAllEvents, 10), "touch stayed off");
 		}
 
 		[Fact]
