@@ -226,5 +226,15 @@ namespace Zenletia.Tests
 			Assert.Equal("7", Text(fail, "Content/Desc/UseInfo/Count"));
 			Assert.Equal(7, LineGameManager.instance.GetUser().star);
 		}
+
+		[Fact]
+		public void AStarShopTheServerRefusesClosesAfterItsNotice()
+		{
+			StartToWorldAndCloseItsStage();
+			Bodies("starShop", "{\"code\":500,\"msg\":\"closed\",\"errorAction\":\"NONE\"}");
+			SceneManager.instance.ShowLayer("StarShopLayer", SceneManager.HidePrevLayerType.ONE, null);
+			PressOk();
+			Assert.True(RunUntil(() => Object.FindObjectOfType<StarShopLayer>() == null, 10), "the star shop stayed open");
+		}
 	}
 }
