@@ -128,6 +128,15 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void QuestWithoutSpecialGiftsStillShowsItsStages()
+		{
+			// The answer has no specialGifts at all: the stages show and the dim goes.
+			QuestWorldManager manager = FlyToQuestWorld("{\"available\":true,\"remainSeconds\":90061,\"rewardType\":5,\"questMapId\":\"1\",\"minStageNum\":10041,\"clearGrades\":[3]}");
+			Assert.Equal(STAGE_OPEN_TYPE.OPEN, Gate(manager, 1).GetOpenType());
+			Assert.True(RunUntil(() => !manager.initDim.activeSelf, 10), "the dim stayed");
+		}
+
+		[Fact]
 		public void FirstClearOpensTheBoxOfTheRewardType()
 		{
 			QuestWorldManager manager = FlyToQuestWorld();
