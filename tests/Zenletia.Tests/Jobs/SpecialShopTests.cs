@@ -102,5 +102,15 @@ namespace Zenletia.Tests
 			// Two dots, 30 apart around the middle.
 			Assert.Equal(new[] { -15f, 15f }, layer.page.transform.Cast<Transform>().Select(t => t.localPosition.x));
 		}
+
+		[Fact]
+		public void ShopWhoseOnlySaleTheUserAlreadyHasOpensEmpty()
+		{
+			// The user holds a heart extender and the only sale is one: the shop opens with no page.
+			SpecialShopLayer layer = OpenSpecialShop("[" + Sale("SP010", 12) + "]",
+				() => new[] { "login", With("login", "ownItems", "[{\"itemType\": 8, \"amount\": 1}]", "user") });
+			Assert.Empty(layer.GetComponentsInChildren<SpecialShopItem>());
+			Assert.False(layer.prevPage.activeSelf || layer.nextPage.activeSelf);
+		}
 	}
 }
