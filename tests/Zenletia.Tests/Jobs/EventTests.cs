@@ -15,11 +15,11 @@ namespace Zenletia.Tests
 	{
 		/// <summary>Starts the game with an event running (the world's answer tells of it), and presses the menu's event button;
 		/// the event's progress is the server's (or this one).</summary>
-		T OpenEvent<T>(int puzzleType, string puzzleEventResult = null, string rewards = "{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}") where T : WindowBase
+		T OpenEvent<T>(int puzzleType, string puzzleEventResult = null, string rewards = "{\"count\": 1, \"reward\": {\"friendId\": \"A1\"}}", int rewardCount = 1) where T : WindowBase
 		{
 			StartGame();
 			Bodies("world/stages", With("world/stages", "puzzleEvent", "{\"remainSeconds\": 86400, \"begin\": 1700000000000, \"end\": 1900000000000, \"socialPowerEnd\": 1700000000000, \"puzzleType\": "
-					+ puzzleType + ", \"rewardCount\": 1, \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"));
+					+ puzzleType + ", \"rewardCount\": " + rewardCount + ", \"displayWords\": \"ZEN TIA\", \"puzzles\": [0,1,2,3,4,5,6,7,8,9,10,11], \"puzzleRewards\": [" + rewards + "]}"));
 			if (puzzleEventResult != null)
 				Bodies("puzzleEvent", "{\"code\":200,\"result\":{" + puzzleEventResult + "}}");
 			UntilWorld();
@@ -67,6 +67,23 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void FinishedMissionWhoseRewardWaitsOffersTheClaim()
+		{
+			StartToWorld();
+			Bodies("dailymission/list", "{\"code\":200,\"result\":{\"dailyMissionResetRemainSeconds\":3601,\"dailyMissions\":["
+					+ "{\"dailyMissionType\":2,\"progress\":-1,\"maxProgress\":3,\"rewardExists\":true,\"rewardGoodsType\":1,\"rewardAmount\":50},"
+					+ "{\"dailyMissionType\":99,\"progress\":1,\"maxProgress\":3,\"rewardExists\":true,\"rewardGoodsType\":3,\"rewardAmount\":5}]}}");
+			SceneManager.instance.ShowLayer("DailyMissionLayer", SceneManager.HidePrevLayerType.ONE, null);
+			DailyMissionLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<DailyMissionLayer>()) != null
+				&& layer.GetComponentsInChildren<DailyMissionItem>().Length == 2));
+			// Done (progress -1) with its reward still there: the accept button, not the stamp.
+			Transform row = layer.transform.Find("DailyMissionList").Cast<Transform>().Single(t => t.gameObject.activeSelf);
+			Assert.True(row.Find("Accept").gameObject.activeSelf);
+			Assert.False(row.Find("Complete").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void EventButtonShowsTheJigsawWithThePiecesCollected()
 		{
 			// The server's progress: pieces 0, 3 and 5.
@@ -76,6 +93,17 @@ namespace Zenletia.Tests
 			Assert.False(layer.transform.Find("Reward/RewardClear").gameObject.activeSelf);
 			// The menu remembers which event's icon was seen.
 			Assert.Equal("1700000000000:2", PlayerPrefs.GetString("eventIcon"));
+		}
+
+		[Fact]
+		public void JigsawWithARewardStillToGainShowsThePiecesCollected()
+		{
+			// One of the event's two rewards gained: not cleared, the pieces 0, 3 and 5 of twelve.
+			EventPuzzleLayer layer = OpenEvent<EventPuzzleLayer>((int)PuzzleType.JIGSAW,
+				"\"puzzleEventResult\": {\"gainPuzzles\": [0, 3, 5], \"gainRewardCount\": 1}", Rewards(1, 2), 2);
+			Assert.Equal("3/12", layer.transform.Find("Reward/ProgressBar/SliderTop/Text").GetComponent<UILabel>().text);
+			Assert.True(layer.transform.Find("Reward/RewardInfo").gameObject.activeSelf);
+			Assert.False(layer.transform.Find("Reward/RewardClear").gameObject.activeSelf);
 		}
 
 		static string Rewards(int first, int second)
