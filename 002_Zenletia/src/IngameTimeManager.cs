@@ -211,6 +211,8 @@ public class IngameTimeManager : SingletonGameobject< IngameTimeManager >
 			}
 		}
 		
+		if( !Debug.isDebugBuild && !SharedData.instance.isGameTestMode ) return;
+
 		if( Input.GetKeyDown(KeyCode.Minus) ) {
 			if( SingletonGameobject< BoardController >.instance.IsPlaying ) {
 				if( Input.GetKey(KeyCode.LeftControl) ) {
