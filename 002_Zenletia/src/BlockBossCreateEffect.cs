@@ -24,14 +24,14 @@ public class BlockBossCreateEffect : MonoBehaviour, IBlockCreateEffect
     protected static IBlockCreateEffect GetInstance(string prefabName, IBlock block)
     {
         GameObject gameObject = SingletonGameobject<AssetBundleManager>.instance.LoadFrom<GameObject>(AssetBundleManager.ASSET_BUNDLES.BOSS, prefabName);
-        if ((bool) (UnityEngine.Object) gameObject)
+        if (gameObject)
         {
             BlockBossCreateEffect component = NGUITools.AddChild(SingletonGameobject<BlockManager>.instance.Floor, gameObject).GetComponent<BlockBossCreateEffect>();
             component.Initialize(block);
             return (IBlockCreateEffect) component;
         }
         else
-            return (IBlockCreateEffect) null;
+            return null;
     }
 
     public void Initialize(IBlock block)
@@ -55,9 +55,9 @@ public class BlockBossCreateEffect : MonoBehaviour, IBlockCreateEffect
 
     private IEnumerator ShowSpineAnimation()
     {
-        ((Component) this.spine).gameObject.SetActive(true);
+        this.spine.gameObject.SetActive(true);
         // The spine is accessed on the line above before this null check.
-        if ((UnityEngine.Object) this.spine != (UnityEngine.Object) null)
+        if (this.spine != null)
         {
             while (this.spine.state == null)
                 yield return (object) null;
@@ -72,6 +72,6 @@ public class BlockBossCreateEffect : MonoBehaviour, IBlockCreateEffect
 
     private void DestroyGameobject()
     {
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
     }
 }

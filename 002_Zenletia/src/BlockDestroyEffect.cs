@@ -53,11 +53,11 @@ public class BlockDestroyEffect : MonoBehaviour
 
     public GameObject Initialize(BlockType blockType, BlockGroupData.BlockColorType colorType)
     {
-        Material material = (Material) null;
+        Material material = null;
         // Indexing throws KeyNotFoundException for a colour not in the map. If the material
         // doesn't load, the prefab's own material stays.
         material = SingletonGameobject<AssetBundleManager>.instance.LoadFrom<Material>(AssetBundleManager.ASSET_BUNDLES.INGAME_NORMAL, this.particleMaterialName[colorType]);
-        if ((bool) (UnityEngine.Object) material)
+        if (material)
             this.transform.FindChild("particles").GetComponent<Renderer>().material = material;
         this.gameObject.SetActive(true);
         return this.gameObject;

@@ -30,14 +30,14 @@ public class BlockFriendsCreateEffect : MonoBehaviour, IBlockCreateEffect
     protected static IBlockCreateEffect GetInstance(string prefabName, IBlock block, BlockFriendsCreateEffect.EffectType type)
     {
         GameObject gameObject = SingletonGameobject<AssetBundleManager>.instance.LoadFrom<GameObject>(AssetBundleManager.ASSET_BUNDLES.INGAME_NORMAL, prefabName);
-        if ((bool) (UnityEngine.Object) gameObject)
+        if (gameObject)
         {
             BlockFriendsCreateEffect component = NGUITools.AddChild(SingletonGameobject<BlockManager>.instance.Floor, gameObject).GetComponent<BlockFriendsCreateEffect>();
             component.Initialize(block, type);
             return (IBlockCreateEffect) component;
         }
         else
-            return (IBlockCreateEffect) null;
+            return null;
     }
 
     public void Initialize(IBlock block, BlockFriendsCreateEffect.EffectType type)
@@ -66,7 +66,7 @@ public class BlockFriendsCreateEffect : MonoBehaviour, IBlockCreateEffect
         // other type, including Treasure, ByTreasure and ByPet, uses oldSpine.
         SkeletonAnimation spine = this.effectType == BlockFriendsCreateEffect.EffectType.StarPouch ? this.starpouch : (this.effectType == BlockFriendsCreateEffect.EffectType.PuzzleEvent ? this.puzzleSpine : (this.effectType == BlockFriendsCreateEffect.EffectType.AlphabetEvent ? this.alphabetSpine : (this.effectType == BlockFriendsCreateEffect.EffectType.SpecialDay ? this.specialSpine : this.oldSpine)));
         string animationName = (string) null;
-        if ((UnityEngine.Object) spine != (UnityEngine.Object) null)
+        if (spine != null)
         {
             while (spine.state == null)
                 yield return (object) null;
@@ -88,7 +88,7 @@ public class BlockFriendsCreateEffect : MonoBehaviour, IBlockCreateEffect
 
     private void DestroyGameobject()
     {
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
     }
 
     public enum EffectType

@@ -38,7 +38,7 @@ public class IngameBossHeader : IngameHeader
             return;
         base.gameObject.SetActive(true);
         this.parentWidget = base.GetComponent<UIWidget>();
-        if ((bool) (UnityEngine.Object) this.parentWidget)
+        if (this.parentWidget)
         {
             // Anchors are recomputed only when the widget is enabled, not every frame.
             this.parentWidget.updateAnchors = UIRect.AnchorUpdate.OnEnable;
@@ -80,10 +80,10 @@ public class IngameBossHeader : IngameHeader
         int order = 0;
         foreach (GameObject stageGradationObject in this.stageGradationObjects)
         {
-            if ((bool) (UnityEngine.Object) stageGradationObject)
+            if (stageGradationObject)
             {
                 IngameBossStar component = stageGradationObject.GetComponent<IngameBossStar>();
-                if (!((UnityEngine.Object) component == (UnityEngine.Object) null))
+                if (!(component == null))
                     component.Appear((float) order++ * 0.3f);
             }
         }
@@ -115,7 +115,7 @@ public class IngameBossHeader : IngameHeader
     {
         for (int index = 0; index <= this.lastGradeIndex; ++index)
         {
-            if ((bool) (UnityEngine.Object) this.stageGradationObjects[index])
+            if (this.stageGradationObjects[index])
             {
                 if (remain <= this.stageTimeGrade[index])
                 {
@@ -158,10 +158,10 @@ public class IngameBossHeader : IngameHeader
             // Any stars from an earlier setup are destroyed before the array is rebuilt.
             for (int index = 0; index < this.stageGradationObjects.Length; ++index)
             {
-                if ((bool) (UnityEngine.Object) this.stageGradationObjects[index])
+                if (this.stageGradationObjects[index])
                 {
-                    UnityEngine.Object.Destroy((UnityEngine.Object) this.stageGradationObjects[index]);
-                    this.stageGradationObjects[index] = (GameObject) null;
+                    UnityEngine.Object.Destroy(this.stageGradationObjects[index]);
+                    this.stageGradationObjects[index] = null;
                 }
             }
         }
@@ -186,7 +186,7 @@ public class IngameBossHeader : IngameHeader
                 this.stageGradationObjects[index].GetComponent<IngameBossStar>().Initialize(y);
             }
             else
-                this.stageGradationObjects[index] = (GameObject) null;
+                this.stageGradationObjects[index] = null;
         }
         this.SetRemainTime((string) null, this.stageTimeLimit);
     }
@@ -199,7 +199,7 @@ public class IngameBossHeader : IngameHeader
     {
         // Only a boss clear info has HP; if it isn't one, the call does nothing.
         IngameHeaderBossClearInfo headerBossClearInfo = this.ingameHeaderClearInfo as IngameHeaderBossClearInfo;
-        if (!(bool) (UnityEngine.Object) headerBossClearInfo)
+        if (!headerBossClearInfo)
             return;
         headerBossClearInfo.UpdateHP(t);
     }
@@ -219,10 +219,10 @@ public class IngameBossHeader : IngameHeader
     protected override void InitializeClearInfo()
     {
         GameObject gameObject = SingletonGameobject<AssetBundleManager>.instance.GetObjectInstance(AssetBundleManager.ASSET_BUNDLES.BOSS, "BossClearInfo", this.gameObject);
-        if (!(bool) (UnityEngine.Object) gameObject)
+        if (!gameObject)
             return;
         this.ingameHeaderClearInfo = gameObject.GetComponent<IngameHeaderBossClearInfo>();
-        if ((bool) (UnityEngine.Object) this.ingameHeaderClearInfo)
+        if (this.ingameHeaderClearInfo)
             this.ingameHeaderClearInfo.Initialize();
         else
             Zentazo.Logger.LogWarning("-_-");

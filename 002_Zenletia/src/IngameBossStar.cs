@@ -95,7 +95,7 @@ public class IngameBossStar : MonoBehaviour
 
     private void DestroyObject()
     {
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
     }
 
     private enum Status

@@ -24,7 +24,7 @@ public class MagicCaveEntrance : MonoBehaviour
     /// </summary>
     public void ShowEffect()
     {
-        ((Component) this.spine).gameObject.SetActive(true);
+        this.spine.gameObject.SetActive(true);
         this.escapeParticle.SetActive(true);
         this.transform.FindChild("sprite/effect").gameObject.SetActive(false);
         this.transform.FindChild("sprite/particle").GetComponent<ParticleSystem>().Stop();
@@ -45,11 +45,11 @@ public class MagicCaveEntrance : MonoBehaviour
     public void CaveAnimation(bool enabled)
     {
         Transform transform = this.transform.FindChild("sprite/effect");
-        if (!(bool) (UnityEngine.Object) transform)
+        if (!transform)
             return;
         TweenRotation360 component = transform.GetComponent<TweenRotation360>();
-        if (!(bool) (UnityEngine.Object) component)
+        if (!component)
             return;
-        ((Behaviour) component).enabled = enabled;
+        component.enabled = enabled;
     }
 }
