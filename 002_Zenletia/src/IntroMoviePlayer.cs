@@ -70,8 +70,7 @@ public class IntroMoviePlayer : MonoBehaviour
 	{
 		if (cuts != null && cuts.Length > 0)
 		{
-			GameObject[] array = cuts;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject gameObject in cuts)
 			{
 				gameObject.SetActive(enabled);
 			}
@@ -90,8 +89,7 @@ public class IntroMoviePlayer : MonoBehaviour
 	private IEnumerator PerformPlayMovie()
 	{
 		EnableCuts(false);
-		GameObject[] array = cuts;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject gameObject in cuts)
 		{
 			Animator anim = gameObject.GetComponent<Animator>();
 			if (anim == null)
@@ -124,8 +122,7 @@ public class IntroMoviePlayer : MonoBehaviour
 
 	private void ChangeSceneStateDone(int cutNo)
 	{
-		GameObject[] array = cuts;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject gameObject in cuts)
 		{
 			Animator anim = gameObject.GetComponent<Animator>();
 			IntroCutScene cutScene = gameObject.GetComponent<IntroCutScene>();

@@ -21,13 +21,11 @@ public class IntroText : MonoBehaviour
 		};
 		if (msg != null)
 		{
-			string[] array = msg;
-			foreach (string text in array)
+			foreach (string text in msg)
 			{
-				string text2 = text;
-				for (int j = 0; j < text2.Length; j++)
+				for (int j = 0; j < text.Length; j++)
 				{
-					char c = text2[j];
+					char c = text[j];
 					// Skipping stops the typing and leaves the partial text; the trailing waits
 					// are skipped too.
 					if (skipped)

@@ -18,8 +18,7 @@ public class SwitchBackground : MonoBehaviour
 	{
 		if (objects != null)
 		{
-			GameObject[] array = objects;
-			foreach (GameObject gameObject in array)
+			foreach (GameObject gameObject in objects)
 			{
 				gameObject.SetActive(false);
 			}
