@@ -439,7 +439,7 @@ namespace Zenletia.Quest
             else if (SharedData.instance.backToBonusStageEntryPoint)
             {
                 // Below 10000, the flag is only cleared and no layer opens.
-                if(SharedData.instance.bonusStageEntryStageNum < 10000)
+                if(SharedData.instance.bonusStageEntryStageNum < Constant.QUEST_STAGE_START_NUM)
                 {
                     SharedData.instance.backToBonusStageEntryPoint = false;
                     return;

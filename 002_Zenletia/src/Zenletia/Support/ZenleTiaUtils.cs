@@ -99,8 +99,8 @@ namespace Zenletia.Support{
 			// Stage numbers from 10001 to 19999 count as quest stages even outside the QuestWorld
 			// scene. The "World" scene is checked first and always answers false.
 			if(	Application.loadedLevelName == "QuestWorld"
-				|| (AlwaysOnMonoBehaviour<SharedData>.instance.stage > 10000
-				&& AlwaysOnMonoBehaviour<SharedData>.instance.stage < 20000)) {
+				|| (AlwaysOnMonoBehaviour<SharedData>.instance.stage > Constant.QUEST_STAGE_START_NUM
+				&& AlwaysOnMonoBehaviour<SharedData>.instance.stage < Constant.CON_WORLD_STAGE_NUM)) {
 				return true;
 			}
 		
@@ -109,8 +109,8 @@ namespace Zenletia.Support{
 		
 		public static bool IsConWorld() {
 			// Stage numbers from 20001 to 29999 belong to the con world.
-			if(AlwaysOnMonoBehaviour<SharedData>.instance.stage > 20000
-				&& AlwaysOnMonoBehaviour<SharedData>.instance.stage < 30000) {
+			if(AlwaysOnMonoBehaviour<SharedData>.instance.stage > Constant.CON_WORLD_STAGE_NUM
+				&& AlwaysOnMonoBehaviour<SharedData>.instance.stage < Constant.BONUS_STAGE_NUM) {
 				return true;
 			}
 			return false;
@@ -386,7 +386,7 @@ namespace Zenletia.Support{
 			if(IsQuestWorld()) {
 				currentStageNum = AlwaysOnMonoBehaviour<SharedData>.instance.stage - AlwaysOnMonoBehaviour<SharedData>.instance.questWorldMapNum;
 			} else if (IsBonusWorld()) {
-				currentStageNum = AlwaysOnMonoBehaviour<SharedData>.instance.stage - 30000;
+				currentStageNum = AlwaysOnMonoBehaviour<SharedData>.instance.stage - Constant.BONUS_STAGE_NUM;
 			} else if (IsConWorld() && AlwaysOnMonoBehaviour<SharedData>.instance.conWorld != null) {
 				currentStageNum = AlwaysOnMonoBehaviour<SharedData>.instance.stage - AlwaysOnMonoBehaviour<SharedData>.instance.conWorld.minStageNum + 1;
 			} else {

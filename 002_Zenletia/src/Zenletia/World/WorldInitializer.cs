@@ -238,7 +238,7 @@ namespace Zenletia.World
             stage = Mathf.Min(stage, SharedData.instance.lastStageNum);
             // Stages at or above 10000 and the pending next-stage-open animation both force focus
             // on the active stage instead.
-            if (stage > 0 && stage < 10000 && !SharedData.instance.isOpenNextStage)
+            if (stage > 0 && stage < Constant.QUEST_STAGE_START_NUM && !SharedData.instance.isOpenNextStage)
             {
                 return stage;
             }
@@ -928,7 +928,7 @@ namespace Zenletia.World
                 {
                     // Entry from a bonus stage numbered above 10000 only clears the flag and
                     // returns before the receipt check.
-                    if (SharedData.instance.bonusStageEntryStageNum > 10000)
+                    if (SharedData.instance.bonusStageEntryStageNum > Constant.QUEST_STAGE_START_NUM)
                     {
                         SharedData.instance.backToBonusStageEntryPoint = false;
                         return;
