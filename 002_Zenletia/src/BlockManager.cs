@@ -40,9 +40,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
     {
         if(AlwaysOnMonoBehaviour<SharedData>.instance.gameStart_AutoHintItemEquipped == true)
         {
-            for(int i = 0; i < 12; i++)
+            for(int i = 0; i < Constant.NUM_COL; i++)
             {
-                for(int j = 0; j < 13; j++)
+                for(int j = 0; j < Constant.NUM_ROW; j++)
                 {
                     IBlock block = blockMap[i, j];
                     if(block != null && block.BlockSelectionBox != null && block.BlockSelectionBox is BlockAutoHintBox)
@@ -1124,9 +1124,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
     /// </summary>
     private void RemoveBlockFromMap(IBlock block)
     {
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 if (blockMap[x, y] == block)
                 {
@@ -1146,9 +1146,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
             return;
         }
 
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 if (blockMap[x, y] != null)
                 {
@@ -1177,10 +1177,10 @@ public class BlockManager : SingletonGameobject<BlockManager>
         float centerX = 5.5f;
         float centerY = 6f;
         bool blockDestroyed;
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {
             blockDestroyed = false;
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 if (blockMap[x, y] != null)
                 {
@@ -1207,7 +1207,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
     {
         if (blockMap == null)
         {
-            blockMap = new IBlock[12, 13];
+            blockMap = new IBlock[Constant.NUM_COL, Constant.NUM_ROW];
         }
 
         PlayMapPhase mapData = AlwaysOnMonoBehaviour<MapData>.instance.GetCurrentPhaseData();
@@ -1217,9 +1217,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
             return;
         }
 
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 if (mapData.map.Length > y && mapData.map[y].Length > x)
                 {
@@ -2021,7 +2021,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
             int x = cx + d;
             // A connecting column equal to p1.x or p2.x would collapse into the one-bend cases
             // already tried above, so those columns are skipped.
-            if (x >= 0 && x < 12 && x != p1.x && x != p2.x)
+            if (x >= 0 && x < Constant.NUM_COL && x != p1.x && x != p2.x)
             {
                 // The path goes p1 → (x,p1.y) → (x,p2.y) → p2. Both bend cells must be empty, and
                 // so must every cell on each of the three segments.
@@ -2036,7 +2036,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
             }
 
             x = cx - d;
-            if (x >= 0 && x < 12 && x != p1.x && x != p2.x)
+            if (x >= 0 && x < Constant.NUM_COL && x != p1.x && x != p2.x)
             {
                 if (IsEmptyBetween(exclude, p1, c1 = new BlockPosition(x, p1.y), c2 = new BlockPosition(x, p2.y), p2))
                 {
@@ -2049,7 +2049,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
             }
 
             int y = cy + d;
-            if (y >= 0 && y < 13 && y != p1.y && y != p2.y)
+            if (y >= 0 && y < Constant.NUM_ROW && y != p1.y && y != p2.y)
             {
                 if (IsEmptyBetween(exclude, p1, c1 = new BlockPosition(p1.x, y), c2 = new BlockPosition(p2.x, y), p2))
                 {
@@ -2062,7 +2062,7 @@ public class BlockManager : SingletonGameobject<BlockManager>
             }
 
             y = cy - d;
-            if (y >= 0 && y < 13 && y != p1.y && y != p2.y)
+            if (y >= 0 && y < Constant.NUM_ROW && y != p1.y && y != p2.y)
             {
                 if (IsEmptyBetween(exclude, p1, c1 = new BlockPosition(p1.x, y), c2 = new BlockPosition(p2.x, y), p2))
                 {
@@ -2198,9 +2198,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
 
         // build match table by comparing : O(N / 2) << O(N)
         IBlock b1, b2;
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {   
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 b1 = blockMap[x, y];
                 if (b1 == null || b1.IsDead == true)
@@ -2232,9 +2232,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
 
                 // Scans only the cells after (x,y) in row-major order, so each unordered pair is
                 // tested once. For a full board that is about N²/2 path checks, not N².
-                for (int di = y; di < 13; di++)
+                for (int di = y; di < Constant.NUM_ROW; di++)
                 {
-                    for (int dj = 0; dj < 12; dj++)
+                    for (int dj = 0; dj < Constant.NUM_COL; dj++)
                     {
                         if (y == di && dj <= x)
                         {
@@ -2571,9 +2571,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
 
     public void FlipBlocksimmediately()
     {
-        for (int i = 0; i < 13; i++)
+        for (int i = 0; i < Constant.NUM_ROW; i++)
         {
-            for (int j = 0; j < 12; j++)
+            for (int j = 0; j < Constant.NUM_COL; j++)
             {
                 if (null != blockMap[j, i])
                     blockMap[j, i].Flip(true, -1);
@@ -2601,9 +2601,9 @@ public class BlockManager : SingletonGameobject<BlockManager>
         float centerX = 5.5f;
         float centerY = 6f;
 
-        for (int y = 0; y < 13; y++)
+        for (int y = 0; y < Constant.NUM_ROW; y++)
         {   
-            for (int x = 0; x < 12; x++)
+            for (int x = 0; x < Constant.NUM_COL; x++)
             {
                 
                 if( blockMap[x,y] != null )

@@ -56,9 +56,9 @@ public class StageMinimapCreator {
         }
         // The first map index (13 rows) runs along texture y and is flipped so row 0 lands at the
         // top: i=0 gives px=12*17+7=211, i=12 gives px=7.
-        for( int i=0; i<13; i++) {
-            int px = ((13 - i - 1) * blockHeight) + 7;
-            for( int j=0; j<12; j++) {
+        for( int i=0; i<Constant.NUM_ROW; i++) {
+            int px = ((Constant.NUM_ROW - i - 1) * blockHeight) + 7;
+            for( int j=0; j<Constant.NUM_COL; j++) {
                 int block = mapBlock[0, i, j];
                 MINIMAP_BLOCK_TYPE blockType = GetBlockType(block);
                 if(blockType == MINIMAP_BLOCK_TYPE.NONE) {

@@ -82,14 +82,14 @@ namespace Zenletia.Support
 
             // A new array is allocated on every call. It has one layer of 13 rows and 12 columns,
             // indexed as [z, y, x].
-            matrix = new int[1, 13, 12];
+            matrix = new int[1, Constant.NUM_ROW, Constant.NUM_COL];
 
             // phase 단위 맵에 대한  정보. 
             for (var z = 0; z < 1; ++z)
             {
-                for (var y = 0; y < 13; ++y)
+                for (var y = 0; y < Constant.NUM_ROW; ++y)
                 {
-                    for (var x = 0; x < 12; ++x)
+                    for (var x = 0; x < Constant.NUM_COL; ++x)
                     {
                         matrix[z, y, x] = currentPhaseData.map[y][x];
                     }
@@ -188,9 +188,9 @@ namespace Zenletia.Support
         private void CalculateShapeBlocks()
         {
             int shapeBlocks = 0;
-            for (int y = 0; y < 13; ++y)
+            for (int y = 0; y < Constant.NUM_ROW; ++y)
             {
-                for (int x = 0; x < 12; ++x)
+                for (int x = 0; x < Constant.NUM_COL; ++x)
                 {
                     if (currentPhaseData.map[y][x] == 0) { continue; }
 
@@ -219,13 +219,13 @@ namespace Zenletia.Support
             int noBlockStart = -1;
             int noBlockCount = 0;
 
-            for (int x = 0; x < 12; ++x)
+            for (int x = 0; x < Constant.NUM_COL; ++x)
             {
                 bool isWideLinePosition = true;
 
                 if (currentPhaseData.map[0][x] == 0 || BlockRange.GetBlockTypeByNo(currentPhaseData.map[0][x]) == BlockType.Obstacle)
                 {
-                    for (int y = 1; y < 13; ++y)
+                    for (int y = 1; y < Constant.NUM_ROW; ++y)
                     {
                         if (currentPhaseData.map[y][x] != 0 && BlockRange.GetBlockTypeByNo(currentPhaseData.map[y][x]) != BlockType.Obstacle)
                         {
@@ -285,9 +285,9 @@ namespace Zenletia.Support
                     {
                         // Here x walks the 13 rows and y walks the 12 columns, so map[x][y] uses
                         // the same layout as map[y][x] elsewhere.
-                        for (int x = 0; x < 13; ++x)
+                        for (int x = 0; x < Constant.NUM_ROW; ++x)
                         {
-                            for (int y = 0; y < 12; ++y)
+                            for (int y = 0; y < Constant.NUM_COL; ++y)
                             {
                                 int b = p.map[x][y];
 
@@ -488,9 +488,9 @@ namespace Zenletia.Support
 
                 if(phase != null)
                 {
-                    for (int y = 0; y < 13; ++y)
+                    for (int y = 0; y < Constant.NUM_ROW; ++y)
                     {
-                        for (int x = 0; x < 12; ++x)
+                        for (int x = 0; x < Constant.NUM_COL; ++x)
                         {
                             BlockType type = BlockRange.GetBlockTypeByNo(phase.map[y][x]);
 
