@@ -35,7 +35,7 @@ public class PopupManager : SingletonGameobject<PopupManager>
     /// Each count step reserves 100 sorting orders and 10 panel depths, e.g. count 2 gives orders
     /// from 200 and depths from 520. GateLayer windows never turn the dim on.
     /// </summary>
-    public void Temp(WindowBase layer, int count)
+    public void SetTopLayerSorting(WindowBase layer, int count)
     {
         if(layer is GateLayer)
         {
@@ -63,10 +63,10 @@ public class PopupManager : SingletonGameobject<PopupManager>
     }
 
     /// <summary>
-    /// Same spacing as Temp but on the PopupDimmed layer, without the +500 depth offset and without
-    /// moving the dim.
+    /// Same spacing as SetTopLayerSorting but on the PopupDimmed layer, without the +500 depth
+    /// offset and without moving the dim.
     /// </summary>
-    public void Temp2(WindowBase layer, int count)
+    public void SetLowerLayerSorting(WindowBase layer, int count)
     {
         SetSortingLayer(layer, sortingLayers[0], count * 100, count * 10);
     }
@@ -249,7 +249,7 @@ public class PopupManager : SingletonGameobject<PopupManager>
         if (dimObject)
         {
             dimObjectSortingLayerName = dimObject.sortingLayerName = sortingLayers[1];
-            // Starts far below any popup until Temp or SetDimmingDepth places it.
+            // Starts far below any popup until SetTopLayerSorting or SetDimmingDepth places it.
             dimObject.sortingOrder = -100;
             dimObject.depth = dimObjectDepth = -1;
         }

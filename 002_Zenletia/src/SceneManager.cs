@@ -438,9 +438,9 @@ public class SceneManager : MonoBehaviour
         layerManagerHistories.ForEach(l =>  
         {
             if (l != layer)
-                SingletonGameobject<PopupManager>.instance.Temp2(l, idx++);
+                SingletonGameobject<PopupManager>.instance.SetLowerLayerSorting(l, idx++);
 		});
-        SingletonGameobject<PopupManager>.instance.Temp(layer, idx++);
+        SingletonGameobject<PopupManager>.instance.SetTopLayerSorting(layer, idx++);
 
         // Touch is enabled before Initialize so the window can disable it again during setup;
         // while an IAP is running, touch stays off.
@@ -557,7 +557,7 @@ public class SceneManager : MonoBehaviour
                 
                 // Ranks the new top window by history count; when the history is empty, topy is
                 // null and PopupManager receives null.
-                SingletonGameobject<PopupManager>.instance.Temp(topy, layerManagerHistories.Count);
+                SingletonGameobject<PopupManager>.instance.SetTopLayerSorting(topy, layerManagerHistories.Count);
 
                 if (menu != null)
                 {
