@@ -60,7 +60,7 @@ public class BlockBossCreateEffect : MonoBehaviour, IBlockCreateEffect
         if (this.spine != null)
         {
             while (this.spine.state == null)
-                yield return (object) null;
+                yield return null;
             // Plays the first animation of the skeleton, whatever its name.
             ExposedList<Spine.Animation> animations = this.spine.skeletonDataAsset.GetAnimationStateData().SkeletonData.Animations;
             if (animations.Count > 0)

@@ -65,11 +65,11 @@ public class BlockFriendsCreateEffect : MonoBehaviour, IBlockCreateEffect
         // StarPouch, PuzzleEvent, AlphabetEvent and SpecialDay each have their own skeleton; every
         // other type, including Treasure, ByTreasure and ByPet, uses oldSpine.
         SkeletonAnimation spine = this.effectType == BlockFriendsCreateEffect.EffectType.StarPouch ? this.starpouch : (this.effectType == BlockFriendsCreateEffect.EffectType.PuzzleEvent ? this.puzzleSpine : (this.effectType == BlockFriendsCreateEffect.EffectType.AlphabetEvent ? this.alphabetSpine : (this.effectType == BlockFriendsCreateEffect.EffectType.SpecialDay ? this.specialSpine : this.oldSpine)));
-        string animationName = (string) null;
+        string animationName = null;
         if (spine != null)
         {
             while (spine.state == null)
-                yield return (object) null;
+                yield return null;
             ExposedList<Spine.Animation> animations = spine.skeletonDataAsset.GetAnimationStateData().SkeletonData.Animations;
             if (animations.Count > 0)
             {

@@ -188,7 +188,7 @@ public class IngameBossHeader : IngameHeader
             else
                 this.stageGradationObjects[index] = null;
         }
-        this.SetRemainTime((string) null, this.stageTimeLimit);
+        this.SetRemainTime(null, this.stageTimeLimit);
     }
 
     protected override void SetGradation(int i)

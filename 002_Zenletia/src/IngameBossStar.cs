@@ -34,7 +34,7 @@ public class IngameBossStar : MonoBehaviour
     private IEnumerator InitializeSpine()
     {
         if (this.spine.state == null)
-            yield return (object) null;
+            yield return null;
     }
 
     public void Appear(float delay)

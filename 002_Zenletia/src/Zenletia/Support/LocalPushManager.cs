@@ -39,7 +39,7 @@ namespace Zenletia.Support
 
                 if (l != null)
                 {
-                    l.CallStatic("CancelNotificationAlarm", (int)18);
+                    l.CallStatic("CancelNotificationAlarm", 18);
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace Zenletia.Support
                 if (l != null)
                 {
                     Logger.LogWarning("SetNotificationAlarm - Heart");
-                    l.CallStatic("SetNotificationAlarm", (int)18, ZenleTiaUtils.DateTimeToJavaTimestamp(nextPushForSend), ScriptLocalization.Get("Text.LocalPushMessage"));
+                    l.CallStatic("SetNotificationAlarm", 18, ZenleTiaUtils.DateTimeToJavaTimestamp(nextPushForSend), ScriptLocalization.Get("Text.LocalPushMessage"));
                 }
             }
 
@@ -149,8 +149,8 @@ namespace Zenletia.Support
 
                 if (l != null)
                 {
-                    l.CallStatic("CancelNotificationAlarm", (int)18);
-                    l.CallStatic("CancelNotificationAlarm", (int)28);
+                    l.CallStatic("CancelNotificationAlarm", 18);
+                    l.CallStatic("CancelNotificationAlarm", 28);
                 }
             }
         }
