@@ -268,7 +268,7 @@ public class PetInspector
 	public bool IsMaxLevel(string petId)
 	{
 		UserPet pet = GetUserPet(petId);
-		if(pet != null && pet.level >= 10)
+		if(pet != null && pet.level >= Constant.MAX_PET_LEVEL)
 			return true;
 		
 		return false;

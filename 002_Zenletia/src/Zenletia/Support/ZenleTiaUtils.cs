@@ -536,7 +536,7 @@ namespace Zenletia.Support{
 		public static bool IsUserOwnedAllPetMaxiumLevel(string targetPetNumString = "all") {
 			// Returns false as soon as any pet in the chosen list is unowned or below level 10. An
 			// empty list returns true.
-			int ownListPetMaxLevel = 10;
+			int ownListPetMaxLevel = Constant.MAX_PET_LEVEL;
 			
 			List<UserPet> ownedPets = LineGameManager.instance.GetUser().ownPets;
 			bool isOwnedAllPetMax = true;
@@ -576,7 +576,7 @@ namespace Zenletia.Support{
 		/// threshold is reached.
 		/// </summary>
 		public static bool IsSuperPremiumPetSpinSpace(){
-			int ownListPetMaxLevel = 10;
+			int ownListPetMaxLevel = Constant.MAX_PET_LEVEL;
 			List<Pet> petList = PetInspector.instance.SuperPremiumPetList;
 			int fourStarPetNotOwned = 0;
 			int threeStarPetNotOwned = 0;

@@ -114,7 +114,7 @@ namespace Zenletia.World {
 			// A friend is shown if the reward has one and either its level is not 10 or the done
 			// panel is active. Otherwise the item view is used. SetInvitationComplete should run
 			// first for the done state to count.
-			isFriendType = reward.reward.friendId != null && reward.reward.friendId != string.Empty && (PetInspector.instance.GetLevel(reward.reward.friendId) != 10 || donePanel.gameObject.activeSelf);
+			isFriendType = reward.reward.friendId != null && reward.reward.friendId != string.Empty && (PetInspector.instance.GetLevel(reward.reward.friendId) != Constant.MAX_PET_LEVEL || donePanel.gameObject.activeSelf);
 			friendInfo.SetActive(isFriendType);
 			itemInfo.SetActive(!isFriendType);
 			
