@@ -167,7 +167,7 @@ namespace Zenletia.World
             // 프렌즈.
             else if(string.IsNullOrEmpty(_m.friendId) == false)
             {
-                // #13275 : 교환창의 프렌즈이 그리드가 재사용되면서 프렌즈 스파인이 변경되지 않음.
+                // 교환창의 프렌즈이 그리드가 재사용되면서 프렌즈 스파인이 변경되지 않음.
                 if(friend != null && friend.FriendCode != _m.friendId)
                 {
                     Destroy(friend.gameObject);
@@ -187,7 +187,7 @@ namespace Zenletia.World
                         friend.SetSortingLayer(wnd.SortingLayerName);
                         friend.SetSortingOrder(wnd.SortingOrderMax + 30);
 
-                        // #13197 프렌즈 스파인 이미지의 아틀라스 정보가 XML에 설정된 값으로 덮어씌여지는 문제 수정
+                        // 프렌즈 스파인 이미지의 아틀라스 정보가 XML에 설정된 값으로 덮어씌여지는 문제 수정
                         spineTop.sortingLayerName = wnd.SortingLayerName;
                         // Kept 5 above the friend spine so the top panel draws over it.
                         spineTop.sortingOrder = wnd.SortingOrderMax + 35;
