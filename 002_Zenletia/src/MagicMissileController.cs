@@ -37,7 +37,7 @@ public class MagicMissileController : SingletonGameobject<MagicMissileController
         GameObject missleObject = missilePool.Dequeue();
         IBlock target = targetBlockQueue.Dequeue();
         // A target whose game object is already gone gets no missile; the missile returns to the pool.
-        if (target is Component && (Component)target == null) {
+        if (target.GameObject == null) {
             missilePool.Enqueue(missleObject);
             return;
         }

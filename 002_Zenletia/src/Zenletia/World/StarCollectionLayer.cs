@@ -5,6 +5,7 @@ namespace Zenletia.World
   using Support;
   using System.Collections.Generic;
   using UnityEngine;
+  using ZenleTia.Extensions;
   
   /// <summary>
   /// Star collection popup: the last world lists stages below 3 stars, otherwise event-gift stages
@@ -91,13 +92,7 @@ namespace Zenletia.World
       if (allStageNotCleared.activeSelf)
       {
         // A random shuffle before picking the first few.
-        for (var i = stageNums.Count - 1; i > 0; i--)
-        {
-          var j = UnityEngine.Random.Range(0, i + 1);
-          var tmp = stageNums[i];
-          stageNums[i] = stageNums[j];
-          stageNums[j] = tmp;
-        }
+        stageNums.Shuffle();
         var challengeStageCount = (int)UnityEngine.Mathf.Min(stageNums.Count, stageItems.Length);
 
         List<int> challengeStageNums = new List<int>();
