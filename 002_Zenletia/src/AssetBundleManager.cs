@@ -127,6 +127,7 @@ public class AssetBundleManager : SingletonGameobject<AssetBundleManager>
             loadedAssetBundles[ name ].Unload( false );
 
         loadedAssetBundles.Remove( name );
+        bundleDependencies.Clear();
     }
 	
 	public void ReleaseAssetBundle()
@@ -142,6 +143,7 @@ public class AssetBundleManager : SingletonGameobject<AssetBundleManager>
 		}
 		
 		loadedAssetBundles.Clear();
+		bundleDependencies.Clear();
 
 		UnityEngine.Resources.UnloadUnusedAssets();
     }
