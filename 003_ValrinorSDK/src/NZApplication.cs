@@ -531,7 +531,7 @@ namespace Valrinor.SDK
         {
             return InterfaceBroker
                 .Request(
-                    uri: "Valrinor://Application.requestPermissions",
+                    uri: "Valrinor://Application.checkPermissions",
                     request: () =>
                     {
                         var rsp = new Dictionary<string, object>();

@@ -46,5 +46,17 @@ namespace Zenletia.Tests
 				TestEnv.DefineResponse("Valrinor://Application.start", Answer(200, "{\"isAuthorized\": true}"));
 			}
 		}
+
+		[Fact]
+		public void CheckPermissionsAsksForACheckAndNotForTheGrant()
+		{
+			NZApplication.Initialize();
+			TestEnv.DefineResponse("Valrinor://Application.requestPermissions", Answer(200, "{\"granted\": false}"));
+			TestEnv.DefineResponse("Valrinor://Application.checkPermissions", Answer(200, "{\"granted\": true}"));
+			NZResult<bool> result = null;
+			NZApplication.CheckPermissions(new System.Collections.Generic.List<string> { "android.permission.CAMERA" }, r => result = r);
+			Assert.True(RunUntil(() => result != null));
+			Assert.True(result.content);
+		}
 	}
 }
