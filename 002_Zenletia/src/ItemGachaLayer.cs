@@ -70,8 +70,9 @@ public class ItemGachaLayer : WindowBase
     {
         User user = LineGameManager.instance.GetUser();
 
-        // Without gacha info or a user, the layer closes and no buttons are shown.
-        if (SharedData.instance.itemGachaInfo != null && user != null)
+        // Without gacha info or a user, or without a product to pay a pull that is not free, the
+        // layer closes and no buttons are shown.
+        if (SharedData.instance.itemGachaInfo != null && user != null && (SharedData.instance.itemGachaInfo.free || conProduct != null))
         {
             if (SharedData.instance.itemGachaInfo.free)
             {

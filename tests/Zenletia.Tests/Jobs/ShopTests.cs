@@ -189,6 +189,30 @@ namespace Zenletia.Tests
 			Assert.False(SharedData.instance.itemGachaInfo.free);
 		}
 
+		// Opens the item gacha from the menu, with these fields in the gacha answer, until its buttons show or the layer is gone.
+		ItemGachaLayer OpenItemGacha(params string[] fieldsAndJson)
+		{
+			PlayerPrefs.SetString("gameStart", "gameStart");
+			StartGame();
+			string gacha = Body("gacha");
+			for (int i = 0; i < fieldsAndJson.Length; i += 2)
+				gacha = Into(gacha, fieldsAndJson[i], fieldsAndJson[i + 1]);
+			Bodies("gacha", gacha);
+			UntilWorld();
+			Object.FindObjectOfType<Menu>().OnClickItemGacha();
+			ItemGachaLayer layer = null;
+			Assert.True(RunUntil(() => (layer = Object.FindObjectOfType<ItemGachaLayer>()) != null, 10), "no gacha");
+			RunUntil(() => layer == null || layer.transform.Find("GachaButton").gameObject.activeSelf, 10);
+			return layer;
+		}
+
+		[Fact]
+		public void ItemGachaWithoutACoinProductClosesInsteadOfShowingItsButtons()
+		{
+			ItemGachaLayer layer = OpenItemGacha("gachaEvent", "{\"free\":false,\"totalCount\":3,\"count\":1,\"remainSeconds\":3600}", "products", "[]");
+			Assert.True(RunUntil(() => layer == null, 10), "the gacha stayed open");
+		}
+
 		// Buys a star shop item through its confirmation.
 		void BuyForStars(StarShopItem item)
 		{
