@@ -273,6 +273,7 @@ public class ItemGachaLayer : WindowBase
                 }, e =>
                 {
                     Logger.LogError(e.ToString());
+                    ProcessGachaAnimation();
                 });
             }
             else

@@ -207,6 +207,22 @@ namespace Zenletia.Tests
 		}
 
 		[Fact]
+		public void ItemGachaPaidPullStillOpensItsCapsuleWhenTheGachaInfoAfterItFails()
+		{
+			ItemGachaLayer layer = OpenItemGacha("gachaEvent", "{\"free\":false,\"totalCount\":3,\"count\":1,\"remainSeconds\":3600}");
+			Assert.True(layer.transform.Find("GachaButton/ConButton").gameObject.activeSelf);
+
+			// The coin pull is bought; the purchase's answer holds no gacha info, and asking for it fails after that.
+			Bodies("gacha", "{\"code\":500,\"msg\":\"busy\",\"errorAction\":\"NONE\"}");
+			layer.OnClickGachaButton();
+			PressOk();
+			PressOk();
+			RewardWindow window = null;
+			Assert.True(RunUntil(() => (window = Object.FindObjectOfType<RewardWindow>()) != null && window.CurrentInfo != null, 10), "no reward window");
+			Assert.Equal(1200, ((Goods)window.CurrentInfo.reward).amount);
+		}
+
+		[Fact]
 		public void ItemGachaWithoutACoinProductClosesInsteadOfShowingItsButtons()
 		{
 			ItemGachaLayer layer = OpenItemGacha("gachaEvent", "{\"free\":false,\"totalCount\":3,\"count\":1,\"remainSeconds\":3600}", "products", "[]");
