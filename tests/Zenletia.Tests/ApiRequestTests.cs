@@ -61,7 +61,7 @@ namespace Zenletia.Tests
 			try
 			{
 				Constant.GAME_SERVER_HOST = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port;
-				TimeoutManager.instance.requestTimeoutForDev = 0.5f;
+				TimeoutManager.instance.requestTimeout = 0.5f;
 				bool called = false;
 				ApiRequest.CheckService().Call(r => called = true, e => called = true);
 

@@ -458,9 +458,10 @@ namespace Zenletia.Support
 
 			request.ConnectTimeout = TimeSpan.FromSeconds(TimeoutManager.instance.connectTimeout);
 
-			// Only the first send uses the development request timeout, and only for paths that
-			// allow retries. Resends switch to the normal timeout in RequestAgain.
-			if (isFirstRequest && timeoutRetry != -1)
+			// In a development build only the first send uses the development request timeout, and
+			// only for paths that allow retries; a release build keeps the path's timeout from the
+			// table. Resends switch to the normal timeout in RequestAgain.
+			if (Debug.isDebugBuild && isFirstRequest && timeoutRetry != -1)
 			{
 				requestTimeout = TimeoutManager.instance.requestTimeoutForDev;
 			}
