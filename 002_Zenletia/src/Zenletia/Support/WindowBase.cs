@@ -91,9 +91,9 @@ namespace Zenletia.Support
 	        }
 	        else
 	        {
-	            // Adds a fade only if no TweenAlpha is already present, so it does not start a
-	            // second one.
-	            if (gameObject.GetComponent<TweenAlpha>() == null)
+	            // Starts the fade unless a TweenAlpha is already running, so it does not start a
+	            // second one; a finished one from an earlier show is started again.
+	            if (gameObject.GetComponent<TweenAlpha>() == null || !gameObject.GetComponent<TweenAlpha>().enabled)
 	                TweenAlpha.Begin(gameObject, 0.2f, 1.0f);
 				
 	            OnCompleteShow(action);
