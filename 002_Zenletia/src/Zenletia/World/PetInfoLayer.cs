@@ -119,6 +119,12 @@ namespace Zenletia.World
             // checks and throw on anything else.
             pet = (Pet)param[0];
             callType = (PET_INFO_CALL_TYPE)param[1];
+            // A reused window drops the figure of the companion it showed before.
+            if (friend != null && friend.FriendCode != pet.friendId)
+            {
+                Destroy(friend.gameObject);
+                friend = null;
+            }
             // productInfo and onBuyFriends are not reset here, so a reused window keeps them when
             // the new call omits them.
             exploreInfo = null;
