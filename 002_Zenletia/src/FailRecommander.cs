@@ -273,7 +273,8 @@ public class FailRecommander : UnityEngine.MonoBehaviour
                 if (AlwaysOnMonoBehaviour<SharedData>.instance.specialSales.Exists(m => m.product.productId == "SP001") == true)
                 {
                     // Removes every other special sale from the shared list so the special shop
-                    // shows only this product; the list is changed for the rest of the session.
+                    // shows only this product; the next fail result, or a world answer with
+                    // special sales, sets the list again.
                     AlwaysOnMonoBehaviour<SharedData>.instance.specialSales.RemoveAll(m => m.product.productId != "SP001");
                     BuyAction = () =>
                     {
